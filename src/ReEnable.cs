@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ReEnable : MonoBehaviour 
+{
+    protected void Start() 
+    {
+        gameObject.SetActive(false);
+        gameObject.SetActive(true);
+    }
+}
