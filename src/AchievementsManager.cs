@@ -336,6 +336,11 @@ public class AchievementsManager
 		return Achievement.None;
 	}
 
+	public void IncrementAchievement(Achievement achievement)
+	{
+		IncrementAchievement (achievement, 1, null);
+	}
+
 	public void IncrementAchievement(Achievement achievement, Action<Achievement, AchievementState> onDone)
 	{
 		IncrementAchievement (achievement, 1, onDone);

@@ -79,11 +79,6 @@ public class ActivateByTrigger : MonoBehaviour {
             return;
         }
 
-        // That all layers will activate this object.
-        if ((int)_activatedBy == -1) {
-            _activatableObject.Activate();
-        }
-
         // That specific layers activates the object.
         int layerMask = 1 << other.gameObject.layer;
         if ((int)_activatedBy == -1 || (layerMask & _activatedBy) != 0) {

@@ -206,7 +206,8 @@ public class GameManager : MonoBehaviour
 	{
 		get 
 		{
-			if (_actionManager == null)
+			// Without a player (the menus) this stays null, as PauseGame expects.
+			if (_actionManager == null && Player != null)
 			{
 				// Read from the `Player` object, so it follows that getter's re-search when the
 				// player is replaced.

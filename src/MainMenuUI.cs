@@ -59,13 +59,13 @@ public class MainMenuUI : MonoBehaviour
     public void ShowStore()
     {
         _buttonClick.Play();
-        GameManager.Instance.UIContoller.ShowStore();
+        GameManager.Instance.UIContoller.ShowStore(null);
     }
 
     public void ShowLeaderboard()
     {
         _buttonClick.Play();
-        GameManager.Instance.UIContoller.ShowEmailInput();
+        GameManager.Instance.UIContoller.ShowLeaderboard();
     }
 
     public void ShowAchievements()

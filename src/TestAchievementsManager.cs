@@ -27,7 +27,7 @@ public class TestAchievementsManager : MonoBehaviour
 
 		if (GUILayout.Button("Sign In", GUILayout.Height(40)))
 		{
-			SignInManager.Instance.SignIn();
+			SignInManager.Instance.SignIn(null, null);
 		}
 
 		if (GUILayout.Button("Sign Out", GUILayout.Height(40)))

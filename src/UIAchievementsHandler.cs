@@ -104,7 +104,7 @@ public class UIAchievementsHandler : MonoBehaviour
 							if (existingAchievementData.Pyramids >= 3 &&
 							    existingAchievementData.State == AchievementsManager.AchievementState.Unclaimed)
 							{
-								existingAchievementData.Pyramids = 2;
+								existingAchievementData.Pyramids = 3;
 								existingAchievementData.Achievement = achievementData.Achievement;
 								existingAchievementData.State = achievementData.State;
 							}

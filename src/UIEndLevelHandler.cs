@@ -418,7 +418,7 @@ public class UIEndLevelHandler : MonoBehaviour
 			Debug.LogError ("Highscore GameObject cannot be null.");
 		}
 
-		_starsObtained = WorldsDataManager.LevelStars.ZeroStars;
+		_starsObtained = (WorldsDataManager.LevelStars)GameManager.Instance.LevelProperties.StarsObtained();
 		DataManager.Instance.Inventory.SetItemGained(InventoryDataManager.Items.Scarab, GameManager.Instance.LevelProperties.ScarabsCollected);
 		StartCoroutine(UpdateScarabsCoroutine());
 		StartCoroutine(UpdateScoreCoroutine());

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AchievementsManager;
+using Achievement = AchievementsManager.Achievement;
 
 public class UISaveMeDialogHandler : MonoBehaviour
 {

@@ -157,7 +157,7 @@ public class WorldsDataManager {
             WorldLevelData cloudWorldLevelData = _cloudData.Find(ws => ws.World == localWorld.World && ws.Level == localWorld.Level);
 
             if (cloudWorldLevelData == null) {
-                _cloudData.Add(new WorldLevelData(localWorld.World, localWorld.Level, localWorld.HighScore, (int) localWorld.LevelStars));
+                _cloudData.Add(new WorldLevelData(localWorld.World, localWorld.Level, localWorld.HighScore, localWorld.LeaderboardScore, localWorld.LevelStars));
             } else {
                 //Check if what is in the cloud is better than what we have. If it is then update the local store.
                 if (localWorld.HighScore > cloudWorldLevelData.HighScore) {
@@ -185,7 +185,7 @@ public class WorldsDataManager {
             WorldLevelData localWorldLevelData = GetWorldLevel(cloudWorld);
 
             if (localWorldLevelData == null) {
-                _localData.Add(new WorldLevelData(cloudWorld.World, cloudWorld.Level, cloudWorld.HighScore, (int)cloudWorld.LevelStars));
+                _localData.Add(new WorldLevelData(cloudWorld.World, cloudWorld.Level, cloudWorld.HighScore, cloudWorld.LeaderboardScore, cloudWorld.LevelStars));
             }
         }
     }
