@@ -220,7 +220,7 @@ public class CameraController : MonoBehaviour
             desiredPosition = _target.position + newDir * MaxDistance;
         }
 
-        _trans.position = Vector3.Lerp(_trans.position, desiredPosition + Vector3.back * ZoomDistance, _cameraMovementSpeed * Time.deltaTime);
+        _trans.position = Vector3.Lerp(_trans.position, desiredPosition + Vector3.back * ZoomDistance, _cameraMovementSpeed * _deltaTime);
 
         _sphereCollider.radius = 1.5f * Mathf.Pow(ZoomDistance / _zoomDistanceMin, 1.5f);
     }

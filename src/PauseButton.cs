@@ -51,7 +51,7 @@ public class PauseButton : MonoBehaviour
 			}
 		}
 
-		GameManager.Instance.PauseGame.Pause(false);
+		GameManager.Instance.PauseGame.Pause(true);
 	}
 
 	#endregion

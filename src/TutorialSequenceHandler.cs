@@ -107,8 +107,8 @@ public class TutorialSequenceHandler : MonoBehaviour
 
 		// At third step, check if the bandages are still attached
 		Bandage[] attachedBandages = GameManager.Instance.ActionManager.BandageManager.GetAttachedBandages();
-		while (GameManager.Instance.ActionManager.BandageManager.MaxBandagesAttached && (attachedBandages[0].AttachedTo == _tutorialSteps[0]._tutorialObjects[0] && attachedBandages[1].AttachedTo == _tutorialSteps[1]._tutorialObjects[0]) ||
-		       (attachedBandages[0].AttachedTo == _tutorialSteps[1]._tutorialObjects[0] && attachedBandages[1].AttachedTo == _tutorialSteps[0]._tutorialObjects[0]) && _count == 2) {	
+		while (GameManager.Instance.ActionManager.BandageManager.MaxBandagesAttached && ((attachedBandages[0].AttachedTo == _tutorialSteps[0]._tutorialObjects[0] && attachedBandages[1].AttachedTo == _tutorialSteps[1]._tutorialObjects[0]) ||
+		       (attachedBandages[0].AttachedTo == _tutorialSteps[1]._tutorialObjects[0] && attachedBandages[1].AttachedTo == _tutorialSteps[0]._tutorialObjects[0])) && _count == 2) {	
 			attachedBandages = GameManager.Instance.ActionManager.BandageManager.GetAttachedBandages();
 			yield return new WaitForFixedUpdate();
 		}

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Shared setup of the tests: a fresh engine world, a fresh save folder, empty service stand-ins and
-/// fresh game singletons (every static `_instance` field of the game is cleared).
+/// fresh game singletons (every static `_instance` field of the game is cleared), no old service listeners.
 /// </summary>
 static class TestWorld
 {
@@ -20,6 +20,18 @@ static class TestWorld
 		PlayGameServices.Reset();
 		FB.Logout();
 		Unibiller.Reset();
+		// The services' static events would keep the handlers of earlier tests' managers.
+		BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (Type type in typeof(FB).Assembly.GetTypes())
+		{
+			foreach (FieldInfo field in type.GetFields(statics))
+			{
+				if (!type.ContainsGenericParameters && type.GetEvent(field.Name, statics) != null)
+				{
+					field.SetValue(null, null);
+				}
+			}
+		}
 		foreach (Type type in typeof(GameManager).Assembly.GetTypes())
 		{
 			FieldInfo field = type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
