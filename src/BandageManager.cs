@@ -181,14 +181,6 @@ public class BandageManager : MonoBehaviour
 		Detach(PickupBandage);
 	}
 
-	/// <summary>
-	/// Drops the carried object; the drop-off button's onClick calls this.
-	/// </summary>
-	public void DropPickup()
-	{
-		Detach(PickupBandage);
-	}
-
 	protected void Awake()
 	{
 		_bandagePoint = transform.FindChild(BANDAGE_POINT);

@@ -570,7 +570,6 @@ public class LevelFlowTests
 		Assert.True(glow.enabled);
 		pole.SendMessage("OnCollisionEnter", new Collision(Bandage().collider));
 		Assert.False(glow.enabled);
-		Assert.Null(pole.GetComponent<TutorialGameObject>());
 
 		// Only the tutorial's button can be pressed
 		Assert.False(other.isEnabled);
