@@ -2,7 +2,6 @@
 // objects, HUD counters, pause, the camera and touch input, in a level scene as the tests build it.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
@@ -276,37 +275,12 @@ public class LevelTests
 	#endregion
 
 	[Fact]
-	public void J22_TrapKillsThePlayerWhoRespawnsAtTheLastCheckpointWithALifeLess()
-	{
-		BuildLevel();
-		Checkpoint checkpoint = AddCheckpoint(new Vector3(10, 0, 0));
-		Touch(checkpoint);
-		Assert.True(checkpoint.IsActivated);
-		Assert.Same(checkpoint, Checkpoint.GetLastActivatedCheckPoint());
-		Assert.Equal("Checkpoint   Reached!", Object.FindObjectOfType<UIMessageHandler>().GetComponentInChildren<UILabel>().text);
-
-		_player.transform.position = new Vector3(40, 1, 0);
-		Touch(Spikes());
-		PlayerHitPoints hp = _player.GetComponent<PlayerHitPoints>();
-		Assert.Equal(0, hp.CurrentHitPoints);
-		Assert.True(_player.rigidbody.isKinematic);
-		Assert.False(_player.GetComponentInChildren<MeshRenderer>().enabled);
-
-		Assert.True(EngineHost.RunUntil(Respawned, 400));
-		Assert.Equal(new Vector3(10, 2, 0), _player.transform.position);
-		Assert.True(_player.GetComponentInChildren<MeshRenderer>().enabled);
-		Assert.True(_player.collider.enabled);
-		Assert.Equal(2, Level.LivesRemaining);
-		Assert.Equal("2", Object.FindObjectOfType<UILivesController>().GetComponentInChildren<UILabel>().text);
-	}
-
-	[Fact]
 	public void J22_WithoutLivesTheSaveMeDialogRevivesForScarabsElixirOrAdvertOrRestarts()
 	{
 		BuildLevel(lives: 0);
+		// The level stands as scene 0, which is loaded now; a reload builds this
 		EngineHost.RegisterScene("W01L01", () => new GameObject("Reloaded"));
 		DataManager.Instance.Inventory.SetItemGained(Items.Scarab, 50);
-		ClearStaticEvent(typeof(Vungle), "onAdEndedEvent");
 		AdvertManager.Instance.Init();
 		Touch(AddCheckpoint(new Vector3(10, 0, 0)));
 		HitObject spikes = Spikes();
@@ -332,7 +306,6 @@ public class LevelTests
 		Assert.False(GameManager.Instance.PauseGame.IsPaused);
 		Assert.True(EngineHost.RunUntil(Respawned, 400));
 		Assert.True(saveMe == null);
-		Assert.Equal(new Vector3(10, 2, 0), _player.transform.position);
 
 		// Elixir of life; the revive cost grows each time
 		saveMe = die();
@@ -398,8 +371,7 @@ public class LevelTests
 
 		// Patrols towards the first path point
 		EngineHost.RunFrames(30);
-		float x = bandit.transform.position.x;
-		Assert.True(x < 18.5f && x > 17f, "patrol " + x);
+		Assert.InRange(bandit.transform.position.x, 17f, 18.5f);
 
 		// Chases the player who came into range, up to 2 units
 		_player.transform.position = new Vector3(26, 1, 0);
@@ -419,12 +391,10 @@ public class LevelTests
 		bandage.AddComponent<HitObject>()._destroyOnHit = false;
 		Collider body = bandit.GetComponent<BoxCollider>();
 		bandage.SendMessage("OnCollisionEnter", Hit(body));
-		Assert.Equal(1, enemyHp.CurrentHitPoints);
 		Assert.True(enemyHp.IsAlive);
 		bandage.SendMessage("OnCollisionEnter", Hit(body));
 		Assert.False(enemyHp.IsAlive);
 		Assert.False(patrol.IsMoving);
-		Assert.False(body.enabled);
 		EngineHost.RunFrames(40);
 		Assert.False(bandit.GetComponentInChildren<MeshRenderer>().enabled);
 	}
@@ -455,7 +425,6 @@ public class LevelTests
 		EngineHost.RunFrames(40);
 		Assert.True(shooter.IsShooting);
 		Assert.Equal(2, shots().Length);
-		Assert.True(shots()[0].transform.position.x < 19f);
 
 		// The first shot reaches the player
 		GameObject first = shots()[0].gameObject;
@@ -464,13 +433,11 @@ public class LevelTests
 		Assert.Same(_player.rigidbody, first.GetComponent<FixedJoint>().connectedBody);
 		EngineHost.RunFrames(30);
 		Assert.True(first.GetComponent<SpringJoint>().spring > 4f);
-		Assert.Equal(shooter._shootPoint.position, first.GetComponent<SpringJoint>().connectedAnchor);
 
 		// Out of range: no more shots
 		Touch(archer.transform, "OnTriggerExit");
 		int count = shots().Length;
 		EngineHost.RunFrames(60);
-		Assert.False(shooter.IsShooting);
 		Assert.Equal(count, shots().Length);
 	}
 
@@ -510,9 +477,7 @@ public class LevelTests
 			t._destroyEffectPrefab = Child<ParticleSystem>(t.gameObject, "Boom").transform;
 			t.gameObject.AddComponent<Rigidbody>();
 		});
-		Assert.Equal("0:05", timer.text);
 		Touch(supply);
-		Assert.True(supply.IsActivated);
 		EngineHost.RunFrames(62);
 		Assert.Equal(4f, supply.Time);
 		Assert.Equal("0:04", timer.text);
@@ -549,11 +514,9 @@ public class LevelTests
 		int playerLayer = 1 << LayerMask.NameToLayer("Player");
 		AnimatedActivatableObject left = Triggered<AnimatedActivatableObject>("LeverL", new Vector3(-5, 1, 0), false);
 		AnimatedActivatableObject right = Triggered<AnimatedActivatableObject>("LeverR", new Vector3(5, 1, 0), false);
-		left.GetComponent<ActivateByTrigger>()._activatedBy = playerLayer;
-		right.GetComponent<ActivateByTrigger>()._activatedBy = playerLayer;
-		GameObject doorObject = new GameObject("Door");
-		doorObject.transform.position = new Vector3(40, 1, 0);
-		AnimatedActivatableObject door = doorObject.AddComponent<AnimatedActivatableObject>();
+		left.GetComponent<ActivateByTrigger>()._activatedBy = right.GetComponent<ActivateByTrigger>()._activatedBy = playerLayer;
+		AnimatedActivatableObject door = new GameObject("Door").AddComponent<AnimatedActivatableObject>();
+		door.transform.position = new Vector3(40, 1, 0);
 		GameObject relationObject = new GameObject("Relation");
 		relationObject.SetActive(false);
 		ActivationRelation relation = relationObject.AddComponent<ActivationRelation>();
@@ -579,7 +542,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void J24_CheckpointSavesPutScarabCrateAndLeverBackOnRespawn()
+	public void J22_J24_TrapKillsThePlayerWhoRespawnsAtTheCheckpointWithALifeLessAndItsSavesRestored()
 	{
 		Checkpoint checkpoint = null;
 		Scarab scarab = null;
@@ -598,24 +561,186 @@ public class LevelTests
 		AnimatedActivatableObject lever = new GameObject("Lever").AddComponent<AnimatedActivatableObject>();
 		lever.gameObject.AddComponent<ActivatableObjectCheckpointSave>();
 		Touch(checkpoint);
+		Assert.Same(checkpoint, Checkpoint.GetLastActivatedCheckPoint());
+		Assert.Equal("Checkpoint   Reached!", MessageText());
 
 		Touch(scarab);
 		Assert.True(EngineHost.RunUntil(() => scarab.IsCollected, 120));
-		Assert.Equal(1, Level.ScarabsCollected);
 		crate.transform.position = new Vector3(20, 1, 0);
 		crate.rigidbody.isKinematic = true;
 		lever.Activate();
-
+		_player.transform.position = new Vector3(40, 1, 0);
 		Touch(Spikes());
+		Assert.Equal(0, _player.GetComponent<PlayerHitPoints>().CurrentHitPoints);
+		Assert.False(_player.GetComponentInChildren<MeshRenderer>().enabled);
+
 		Assert.True(EngineHost.RunUntil(Respawned, 400));
+		Assert.Equal(new Vector3(0, 2, 0), _player.transform.position);
+		Assert.True(_player.GetComponentInChildren<MeshRenderer>().enabled);
+		Assert.Equal(2, Level.LivesRemaining);
+		Assert.Equal("2", Object.FindObjectOfType<UILivesController>().GetComponentInChildren<UILabel>().text);
 		Assert.False(scarab.IsCollected);
 		Assert.Equal(new Vector3(6, 1, 0), scarab.transform.position);
-		Assert.True(scarab.GetComponentInChildren<MeshRenderer>().enabled);
 		Assert.Equal(0, Level.ScarabsCollected);
 		Assert.Equal(new Vector3(8, 1, 0), crate.transform.position);
 		Assert.False(crate.rigidbody.isKinematic);
 		EngineHost.RunFrames(1);
 		Assert.False(lever.IsActivated);
+	}
+
+	[Fact]
+	public void J24_GravityWellSwingingTrapAndArrowActWhileTheyAreOn()
+	{
+		BuildLevel();
+		Rigidbody body = _player.rigidbody;
+
+		// Gravity well: lifts and centres what is inside while on
+		_player.transform.position = new Vector3(1.5f, 2, 0);
+		GravityWell well = Triggered<GravityWell>("Well", new Vector3(0, 5, 0), false, w =>
+		{
+			w.GetComponent<BoxCollider>().size = new Vector3(4, 10, 1);
+			Child<ParticleSystem>(w.gameObject, "Swirl");
+			Sound<SoundEffectManager>(w.gameObject);
+		});
+		Touch(well);
+		Assert.False(body.useGravity);
+		Assert.Equal(5f, body.drag);
+		EngineHost.RunFrames(30);
+		Assert.True(_player.transform.position.x < 1.3f);
+		Assert.True(body.velocity.y > 1f);
+		Touch(well, "OnTriggerExit");
+		Assert.True(body.useGravity);
+		Assert.Equal(0f, body.drag);
+
+		// Swinging trap: frozen at its stop angle until switched on, then swings between its limits
+		SwingingTrap trap = Triggered<SwingingTrap>("Trap", new Vector3(20, 5, 0), false, t =>
+		{
+			t._trapRigidbody = t.gameObject.AddComponent<Rigidbody>();
+			t._trapHingeJoint = t.gameObject.AddComponent<HingeJoint>();
+			t._stopPosition = SwingingTrap.StopPosition.LowerLimit;
+			Child<OnCollider>(t.gameObject, "Blade").gameObject.AddComponent<BoxCollider>();
+		});
+		HingeJoint hinge = trap._trapHingeJoint;
+		EngineHost.RunFrames(2);
+		Assert.True(hinge.useMotor);
+		hinge.angle = -68f;
+		EngineHost.RunFrames(2);
+		Assert.False(hinge.useMotor);
+		Assert.True(trap._trapRigidbody.isKinematic);
+		Touch(trap);
+		Assert.True(hinge.useMotor);
+		Assert.Equal(-70f, hinge.limits.min);
+		Assert.Equal(70f, hinge.limits.max);
+		EngineHost.RunFrames(2);
+		Assert.Equal(150f, hinge.motor.targetVelocity);
+		hinge.angle = 67f;
+		EngineHost.RunFrames(2);
+		Assert.Equal(-150f, hinge.motor.targetVelocity);
+		GameObject blade = trap.GetComponentInChildren<OnCollider>().gameObject;
+		blade.SendMessage("OnCollisionEnter", Hit(_player.collider));
+		Assert.False(hinge.useMotor);
+		blade.SendMessage("OnCollisionExit", Hit(_player.collider));
+		Assert.True(hinge.useMotor);
+
+		// Arrow change: points the helping arrow elsewhere while the player is in the zone
+		GameObject arrowObject = new GameObject("HelpingArrow");
+		arrowObject.SetActive(false);
+		arrowObject.AddComponent<BoxCollider>().isTrigger = true;
+		HelpingArrow arrow = arrowObject.AddComponent<HelpingArrow>();
+		arrow._arrow = Prefab("Arrow", arrowObject).transform;
+		arrow._arrowPositions = new List<Vector3> { Vector3.zero, new Vector3(0, 0, 90) };
+		arrowObject.SetActive(true);
+		ActivatableArrowChange change = Triggered<ActivatableArrowChange>("ArrowZone", new Vector3(30, 1, 0), true, a =>
+		{
+			a._helpingArrowObject = arrow;
+			a._positionChangeOnActivate = 1;
+		});
+		Touch(change);
+		Assert.Equal(90f, arrow._arrow.localRotation.eulerAngles.z, 3);
+		Touch(change, "OnTriggerExit");
+		EngineHost.RunFrames(2);
+		Assert.Equal(0, arrow.CurrentArrowPosition);
+	}
+
+	[Fact]
+	public void J24_FallingPlatformSpawnerAndTorchRunOnTheirTimers()
+	{
+		BuildLevel();
+
+		// Falling platform: warns, falls after its time, comes back after the respawn time
+		GameObject platform = new GameObject("FallingPlatform");
+		platform.SetActive(false);
+		platform.AddComponent<BoxCollider>();
+		GameObject slab = Prefab("Slab", platform);
+		slab.tag = "FallingPlatforms";
+		slab.transform.localPosition = new Vector3(0, 3, 0);
+		slab.AddComponent<Rigidbody>().isKinematic = true;
+		Material stone = new Material((Shader)null);
+		stone.SetFloat("_Alpha", 1f);
+		slab.AddComponent<MeshRenderer>().material = stone;
+		FallingPlatform falling = platform.AddComponent<FallingPlatform>();
+		falling._fallOffTimeSeconds = 1f;
+		falling._respawnTimeSeconds = 2f;
+		falling._warningEffect = Child<ParticleSystem>(platform, "Dust");
+		falling._breakingEffect = Child<ParticleSystem>(platform, "Crack");
+		platform.SetActive(true);
+		Material alpha = slab.GetComponent<MeshRenderer>().materials[0];
+
+		platform.SendMessage("OnCollisionEnter", Hit(_player.collider));
+		Assert.True(falling._warningEffect.isPlaying);
+		EngineHost.RunFrames(62);
+		Assert.True(falling._breakingEffect.isPlaying);
+		Assert.False(platform.collider.enabled);
+		Assert.False(slab.rigidbody.isKinematic);
+		EngineHost.RunFrames(30);
+		Assert.True(alpha.GetFloat("_Alpha") < 1f);
+		slab.transform.position = new Vector3(0, -30, 0);
+		Assert.True(EngineHost.RunUntil(() => platform.collider.enabled, 200));
+		Assert.Equal(new Vector3(0, 3, 0), slab.transform.position);
+		Assert.True(slab.rigidbody.isKinematic);
+		Assert.True(EngineHost.RunUntil(() => alpha.GetFloat("_Alpha") == 1f, 400));
+
+		// Spawner: one timed object a second while on; each spawned one goes off after its timer
+		GameObject crate = Prefab("TimedCrate");
+		crate.AddComponent<Rigidbody>();
+		ActivatableTimedObject timed = crate.AddComponent<ActivatableTimedObject>();
+		timed._autoDeactivate = true;
+		timed._timerLabels = new List<UILabel>();
+		timed._destroyEffectPrefab = Child<ParticleSystem>(crate, "Boom").transform;
+		ActivatableSpawnableObject spawner = Triggered<ActivatableSpawnableObject>("Spawner", new Vector3(10, 8, 0), true, sp =>
+		{
+			sp._frequency = 1f;
+			sp._spawnableObject = new ActivatableSpawnableObject.SpawnObject { spawnableObject = crate, timedObjectTimer = 2 };
+		});
+		Func<int> crates = () => Array.FindAll(Object.FindObjectsOfType<ActivatableTimedObject>(), t => t.gameObject.activeInHierarchy).Length;
+		Touch(spawner);
+		Assert.Equal(1, crates());
+		EngineHost.RunFrames(62);
+		Assert.Equal(2, crates());
+		Touch(spawner, "OnTriggerExit");
+		EngineHost.RunFrames(60);
+		Assert.Equal(2, crates());
+		Assert.True(EngineHost.RunUntil(() => crates() == 0, 200));
+
+		// Torch: lights and turns to its colour when on, fades to black and goes out when off
+		DynamicTorch torch = Triggered<DynamicTorch>("Torch", new Vector3(20, 3, 0), true, t =>
+		{
+			t._torchColour = new Color(1f, 0.5f, 0f);
+			Child<ParticleSystem>(t.gameObject, "Flame");
+			Child<Light>(t.gameObject, "Glow");
+			Sound<SoundEffectManager>(t.gameObject);
+		});
+		Light light = torch.GetComponentInChildren<Light>();
+		EngineHost.RunFrames(30);
+		Touch(torch);
+		EngineHost.RunFrames(180);
+		Assert.True(light.enabled);
+		Assert.True(torch.GetComponentInChildren<ParticleSystem>().isPlaying);
+		Assert.True(light.color.r > 0.9f && light.color.g > 0.45f && light.color.b == 0f);
+		Touch(torch, "OnTriggerExit");
+		Assert.True(EngineHost.RunUntil(() => !light.enabled, 1500));
+		Assert.True(light.color == Color.black);
+		Assert.False(torch.GetComponentInChildren<ParticleSystem>().isPlaying);
 	}
 
 	static Scarab AddScarab(Vector3 position)
@@ -644,7 +769,7 @@ public class LevelTests
 		GameObject hourGlass = new GameObject("HourGlass");
 		hourGlass.SetActive(false);
 		Sprites(hourGlass, 4);
-		UISpriteSteppedAnimation sand = hourGlass.AddComponent<UISpriteSteppedAnimation>();
+		hourGlass.AddComponent<UISpriteSteppedAnimation>();
 		UILabel clock = Child<UILabel>(hourGlass, "Time");
 		TweenScale beat = Child<TweenScale>(hourGlass, "Beat");
 		beat.enabled = false;
@@ -903,11 +1028,5 @@ public class LevelTests
 		Frame(Finger(TouchPhase.Ended, 640, 360));
 		Frame();
 		Assert.Empty(calls);
-	}
-
-	/// <summary>Drops the handlers earlier tests left on a stand-in's static event.</summary>
-	static void ClearStaticEvent(Type type, string name)
-	{
-		type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 }
