@@ -139,7 +139,7 @@ public class UIEndLevelHandler : MonoBehaviour
         DataManager.Instance.SaveAll();
 
 		// No levels after the last one, go back to world map
-		if (GameManager.Instance.LevelSequence.NextLevel.Level == LevelSequence.Levels.LevelOne)
+		if (GameManager.Instance.LevelSequence.NextLevel.Level == LevelSequence.Levels.LevelOne || GameManager.Instance.LevelSequence.NextLevel.IsNone())
 		{
 			GameManager.Instance.CurrentMenu = GameManager.MenuLoader.WorldMap;
 			GameManager.Instance.LevelSequence.LoadMainMenu();

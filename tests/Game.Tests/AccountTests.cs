@@ -75,8 +75,13 @@ public class AccountTests
 		DataManager.Instance.Leaderboard.SetHighscore(13000);
 		EngineHost.RunFrames(1);
 
-		UILeaderboardHandler screen = MenuScene.Inactive<UILeaderboardHandler>("Leaderboard", true);
-		GameObject go = screen.gameObject;
+		// The leaderboard prefab, asleep under an inactive holder until the main menu opens it
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		GameObject go = new GameObject("Leaderboard");
+		go.transform.parent = prefabs.transform;
+		MenuScene.Sound(go);
+		UILeaderboardHandler screen = go.AddComponent<UILeaderboardHandler>();
 		screen._tab1Button = MenuScene.Child<UIButton>(go, "Tab1");
 		MenuScene.Child<UILabel>(screen._tab1Button.gameObject, "Label");
 		screen._tab2Button = MenuScene.Child<UIButton>(go, "Tab2");
@@ -97,8 +102,12 @@ public class AccountTests
 		labels._nicknameLabel = MenuScene.Child<UILabel>(item, "Name");
 		labels._scoreLabel = MenuScene.Child<UILabel>(item, "Score");
 		screen._leaderboardItemPrefab = item;
-		screen.gameObject.SetActive(true);
+		GameManager.Instance.UIContoller._leaderboardPrefab = go;
+		MainMenuUI menu = MenuScene.Inactive<MainMenuUI>("MainMenu");
+		menu._buttonClick = MenuScene.Sound(new GameObject("Click"));
+		menu.ShowLeaderboard();
 		EngineHost.RunFrames(5);
+		screen = UnityEngine.Object.FindObjectOfType<UILeaderboardHandler>();
 
 		Assert.Equal("Division 2", screen._tab1DivisionName.text);
 		Assert.Equal("LeaderboardDivisionDivision2", screen._tab1DivisionIcon.spriteName);

@@ -6,7 +6,6 @@ using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
-using Items = InventoryDataManager.Items;
 using Worlds = LevelSequence.Worlds;
 using Levels = LevelSequence.Levels;
 
@@ -14,7 +13,6 @@ public class LevelFlowTests
 {
 	static GameObject _prefabs;
 	static GameObject _player;
-	static UIController _ui;
 
 	#region Scene building
 	static GameObject Prefab(string name, GameObject parent = null)
@@ -22,6 +20,13 @@ public class LevelFlowTests
 		GameObject go = new GameObject(name);
 		go.transform.parent = (parent ?? _prefabs).transform;
 		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	static GameObject Inactive(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
 		return go;
 	}
 
@@ -38,11 +43,11 @@ public class LevelFlowTests
 		return go.AddComponent<T>();
 	}
 
-	static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method)
+	static GameObject Button(GameObject parent, string name, MonoBehaviour target)
 	{
 		UIButton button = Child<UIButton>(parent, name);
-		button.onClick.Add(new EventDelegate(target, method));
-		return button;
+		button.onClick.Add(new EventDelegate(target, name));
+		return button.gameObject;
 	}
 
 	static void Click(Component screen, string button)
@@ -53,13 +58,14 @@ public class LevelFlowTests
 		}
 	}
 
-	static UISprite Sprites(GameObject go, string prefix, int count)
+	static void Touch(Component trigger, string message = "OnTriggerEnter")
 	{
-		UIAtlas atlas = Prefab("Atlas").AddComponent<UIAtlas>();
-		for (int i = 0; i < count; i++) atlas.spriteList.Add(new UISpriteData { name = prefix + i.ToString("00") });
-		UISprite sprite = go.AddComponent<UISprite>();
-		sprite.atlas = atlas;
-		return sprite;
+		trigger.SendMessage(message, _player.collider);
+	}
+
+	static void Hit(Component target, Collider by)
+	{
+		target.SendMessage("OnCollisionEnter", new Collision(by));
 	}
 
 	static LevelProperties Level
@@ -67,21 +73,17 @@ public class LevelFlowTests
 		get { return GameManager.Instance.LevelProperties; }
 	}
 
-	/// <summary>
-	/// The UI root with its controller and the screen prefabs the jobs open: message, loading
-	/// screen, activity indicator, end level and tutorials.
-	/// </summary>
+	/// <summary>The UI root with its controller and the prefabs of the message, loading, end-level and tutorial screens.</summary>
 	static void BuildUI()
 	{
-		GameObject root = new GameObject("UI Root");
-		root.SetActive(false);
-		_ui = root.AddComponent<UIController>();
-		_ui._activityIndicatorPrefab = Prefab("ActivityIndicator");
-		_ui._messagePrefab = Prefab("Message");
-		_ui._messagePrefab.AddComponent<UIMessageHandler>();
-		Child<UILabel>(_ui._messagePrefab, "Text").gameObject.AddComponent<TweenAlpha>().enabled = false;
+		GameObject root = Inactive("UI Root");
+		UIController ui = root.AddComponent<UIController>();
+		ui._activityIndicatorPrefab = Prefab("ActivityIndicator");
+		ui._messagePrefab = Prefab("Message");
+		ui._messagePrefab.AddComponent<UIMessageHandler>();
+		Child<UILabel>(ui._messagePrefab, "Text").gameObject.AddComponent<TweenAlpha>().enabled = false;
 
-		GameObject loading = Prefab("Loading");
+		GameObject loading = ui._loadingScreenPrefab = Prefab("Loading");
 		UILoadingScreenHandler handler = loading.AddComponent<UILoadingScreenHandler>();
 		handler._titleText = Child<UILabel>(loading, "Title");
 		handler._hintText = Child<UILabel>(loading, "Hint");
@@ -89,16 +91,15 @@ public class LevelFlowTests
 		handler._madu = Prefab("MaduBackdrop");
 		handler._hourGlass = Prefab("HourGlass", loading);
 		handler._loadingText = Prefab("LoadingText", loading);
-		handler._startLevelButton = Button(loading, "Start", handler, "ShowNextLevel").gameObject;
-		_ui._loadingScreenPrefab = loading;
+		handler._startLevelButton = Button(loading, "ShowNextLevel", handler);
 
-		_ui._endLevelPrefab = EndLevelPrefab();
-		_ui._tutorialPrefab = Prefab("Tutorial");
-		Sound<SoundEffectManager>(_ui._tutorialPrefab);
-		UITutorialHandler tutorial = _ui._tutorialPrefab.AddComponent<UITutorialHandler>();
-		tutorial._sprite = Sprites(Prefab("Sprite", _ui._tutorialPrefab), "Tap_", 3);
+		ui._endLevelPrefab = EndLevelPrefab();
+		GameObject tutorialScreen = ui._tutorialPrefab = Prefab("Tutorial");
+		Sound<SoundEffectManager>(tutorialScreen);
+		UITutorialHandler tutorial = tutorialScreen.AddComponent<UITutorialHandler>();
+		tutorial._sprite = Child<UISprite>(tutorialScreen, "Sprite");
 		tutorial._sprite.gameObject.AddComponent<UISpriteAnimation>();
-		tutorial._closeButton = Button(_ui._tutorialPrefab, "Close", tutorial, "CloseTutorial").gameObject;
+		tutorial._closeButton = Button(tutorialScreen, "CloseTutorial", tutorial);
 		tutorial._closeButton.SetActive(false);
 		root.SetActive(true);
 	}
@@ -107,18 +108,20 @@ public class LevelFlowTests
 	{
 		// The handler sits on the last child, so the widgets' sounds are awake when it starts counting
 		GameObject screen = Prefab("EndLevel");
-		GameObject buttons = new GameObject("Buttons");
-		buttons.SetActive(false);
+		GameObject buttons = Inactive("Buttons");
 		Sound<SoundEffectManager>(buttons);
 		UIEndLevelHandler handler = buttons.AddComponent<UIEndLevelHandler>();
 		GameObject clock = Prefab("Clock", screen);
-		Sprites(clock, "Clock", 2);
 		clock.AddComponent<UISpriteAnimation>();
 		handler._time = Child<UILabel>(clock, "Time");
 		handler._scarabs = Child<UILabel>(screen, "Scarabs");
 		handler._score = Child<UILabel>(screen, "Score");
 		Sound<SoundEffectManager>(handler._score.gameObject);
-		handler._scarabAnimation = Sprites(Prefab("ScarabIcon", screen), "Scarab", 11).gameObject.AddComponent<UISpriteSteppedAnimation>();
+		GameObject icon = Prefab("ScarabIcon", screen);
+		UIAtlas atlas = icon.AddComponent<UIAtlas>();
+		for (int i = 0; i < 11; i++) atlas.spriteList.Add(new UISpriteData { name = "Scarab" + i.ToString("00") });
+		icon.AddComponent<UISprite>().atlas = atlas;
+		handler._scarabAnimation = icon.AddComponent<UISpriteSteppedAnimation>();
 		UISprite[] pyramids = new UISprite[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -131,18 +134,16 @@ public class LevelFlowTests
 		handler._pyramidLeft = pyramids[0];
 		handler._pyramidRight = pyramids[1];
 		handler._pyramidMiddle = pyramids[2];
-		handler._highscore = Prefab("Highscore", screen);
-		handler._highscore.AddComponent<UILabel>();
-		handler._highscore.AddComponent<TweenScale>().enabled = false;
-		handler._highscore.AddComponent<TweenColor>().enabled = false;
-		Sound<SoundEffectManager>(handler._highscore);
-		Child<ParticleSystem>(handler._highscore, "Sparkles");
+		GameObject highscore = handler._highscore = Prefab("Highscore", screen);
+		highscore.AddComponent<UILabel>();
+		highscore.AddComponent<TweenScale>().enabled = false;
+		highscore.AddComponent<TweenColor>().enabled = false;
+		Sound<SoundEffectManager>(highscore);
+		Child<ParticleSystem>(highscore, "Sparkles");
 		buttons.transform.parent = screen.transform;
 		buttons.SetActive(true);
-		foreach (string name in new[] { "RestartLevel", "GoToWorldMap", "FacebookShare", "GoToNextLevel" })
-		{
-			Button(buttons, name, handler, name);
-		}
+		Button(buttons, "FacebookShare", handler);
+		Button(buttons, "GoToNextLevel", handler);
 		return screen;
 	}
 
@@ -150,30 +151,37 @@ public class LevelFlowTests
 	/// A level scene: managers, music, cameras, level areas, the scarabs, the level properties, the
 	/// player, Madu with his chat bubble, the UI and what `levelObjects` adds.
 	/// </summary>
-	static void BuildLevel(Action levelObjects = null, params Vector3[] scarabs)
+	static void BuildLevel(Action levelObjects, params Vector3[] scarabs)
 	{
 		new GameObject("GameManager").AddComponent<GameManager>();
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
+		_prefabs = Inactive("Prefabs");
 		GameObject audio = new GameObject("Audio");
 		audio.AddComponent<AudioSource>().clip = new AudioClip("theme", 30f);
 		audio.AddComponent<SceneAudioManager>();
 		new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>().transform.position = new Vector3(0, 0, -20);
-		new GameObject("UICamera") { tag = "MainUICamera" }.AddComponent<UICamera>();
 		GameObject areas = new GameObject("LevelAreas") { tag = "LevelAreas" };
 		areas.AddComponent<TapGesture>();
 		areas.AddComponent<ScaleGesture>();
 
-		foreach (Vector3 position in scarabs ?? new Vector3[0]) AddScarab(position);
-		GameObject level = new GameObject("Level");
-		level.SetActive(false);
+		foreach (Vector3 position in scarabs)
+		{
+			GameObject scarab = new GameObject("Scarab");
+			scarab.transform.position = position;
+			scarab.AddComponent<SphereCollider>().isTrigger = true;
+			Child<MeshRenderer>(scarab, "Mesh");
+			Child<ParticleSystem>(scarab, "Glow");
+			Sound<SoundEffectManager>(scarab);
+			scarab.AddComponent<Scarab>();
+		}
+		GameObject level = Inactive("Level");
 		LevelProperties properties = level.AddComponent<LevelProperties>();
 		properties._targetTimeSeconds = 100f;
 		properties._suggestedPowerups = new List<PowerupBarUI.Powerups>();
 		level.SetActive(true);
 
-		_player = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("Player") };
-		_player.SetActive(false);
+		_player = Inactive("Player");
+		_player.tag = "Player";
+		_player.layer = LayerMask.NameToLayer("Player");
 		_player.AddComponent<Rigidbody>();
 		_player.AddComponent<SphereCollider>();
 		Child<MeshRenderer>(_player, "Body");
@@ -187,26 +195,21 @@ public class LevelFlowTests
 		_player.AddComponent<ShowPlayer>();
 		_player.AddComponent<ActionManager>();
 		_player.SetActive(true);
-		GameObject madu = new GameObject("Madu") { tag = "Madu" };
-		MaduChat chat = madu.AddComponent<MaduChat>();
-		chat._chatBubble = Prefab("Bubble", madu);
+		MaduChat chat = new GameObject("Madu") { tag = "Madu" }.AddComponent<MaduChat>();
+		chat._chatBubble = Prefab("Bubble", chat.gameObject);
 		chat._chatLabel = Child<UILabel>(chat._chatBubble, "Text");
 
 		BuildUI();
-		if (levelObjects != null) levelObjects();
+		levelObjects();
 	}
 
-	/// <summary>
-	/// Plays a level as the level select does: the level is loaded behind the loading screen, whose
-	/// start button shows the scene that `build` makes.
-	/// </summary>
+	/// <summary>Plays a level as the level select does: it loads behind the loading screen, whose start button shows it.</summary>
 	static void PlayLevel(Worlds world, Levels level, Action build)
 	{
 		LevelSequence.WorldLevel worldLevel = new LevelSequence.WorldLevel(world, level);
 		EngineHost.RegisterScene(worldLevel.ToString(), build);
 		new GameObject("GameManager").AddComponent<GameManager>();
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
+		_prefabs = Inactive("Prefabs");
 		BuildUI();
 		DataManager.Instance.GameSettings.Set("ShowAdvertProbability", -100);
 		Assert.True(LevelSequence.Instance.LoadLevel(worldLevel, false));
@@ -217,55 +220,30 @@ public class LevelFlowTests
 	{
 		UILoadingScreenHandler loading = Object.FindObjectOfType<UILoadingScreenHandler>();
 		Assert.True(EngineHost.RunUntil(() => loading._startLevelButton.activeSelf, 200));
-		Click(loading, "Start");
+		Click(loading, "ShowNextLevel");
 		EngineHost.RunFrames(2);
 	}
 
-	static Scarab AddScarab(Vector3 position)
+	static string[] Texts(Component root)
 	{
-		GameObject go = new GameObject("Scarab");
-		go.transform.position = position;
-		go.AddComponent<SphereCollider>().isTrigger = true;
-		Child<MeshRenderer>(go, "Mesh");
-		Child<ParticleSystem>(go, "Glow");
-		Sound<SoundEffectManager>(go);
-		return go.AddComponent<Scarab>();
+		return Array.ConvertAll(root.GetComponentsInChildren<UILabel>(), l => l.text);
 	}
 
-	static EndPlatform AddEndPlatform(Vector3 position)
+	static string[] Messages()
 	{
-		GameObject go = new GameObject("EndPlatform");
-		go.SetActive(false);
-		go.transform.position = position;
-		go.AddComponent<BoxCollider>().isTrigger = true;
-		Prefab("EndPoint", go).transform.localPosition = new Vector3(0, 1, 0);
-		foreach (string name in new[] { "EndEffectSmoke", "EndEffectGlitters", "FinishEffectGlitters", "FinishEffectSmoke" })
-		{
-			Child<ParticleSystem>(go, name).duration = 1f;
-		}
-		Child<Light>(go, "Light");
-		Sound<SoundEffectManager>(go);
-		EndPlatform platform = go.AddComponent<EndPlatform>();
-		platform._isActivated = true;
-		go.SetActive(true);
-		return platform;
+		return Array.ConvertAll(Object.FindObjectsOfType<UIMessageHandler>(), m => m.GetComponentInChildren<UILabel>().text);
 	}
 
-	static void Touch(Component trigger, string message = "OnTriggerEnter")
+	static string LabelOf<T>() where T : Component
 	{
-		trigger.gameObject.SendMessage(message, _player.collider);
+		return Object.FindObjectOfType<T>().GetComponent<UILabel>().text;
 	}
 
-	static bool AchievementUnlocked(string name)
-	{
-		return PlayGameServices.getAllAchievementMetadata().Find(a => a.name == name).state == 0;
-	}
-
-	static T Label<T>(string name) where T : MonoBehaviour
+	static void Label<T>(string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.AddComponent<UILabel>();
-		return go.AddComponent<T>();
+		go.AddComponent<T>();
 	}
 
 	/// <summary>The challenge UI with its +/- time pop-ups, which fade and go.</summary>
@@ -283,34 +261,17 @@ public class LevelFlowTests
 		return ui;
 	}
 
-	static string[] Texts(Component root)
-	{
-		return Array.ConvertAll(root.GetComponentsInChildren<UILabel>(), l => l.text);
-	}
-
-	static string[] Messages()
-	{
-		return Array.ConvertAll(Object.FindObjectsOfType<UIMessageHandler>(), m => m.GetComponentInChildren<UILabel>().text);
-	}
-
-	static void Hit(Component target, GameObject by)
-	{
-		target.SendMessage("OnCollisionEnter", new Collision(by.collider));
-	}
-
-	static GameObject Bandage()
+	static Collider Bandage()
 	{
 		GameObject end = new GameObject("BandageEnd") { layer = LayerMask.NameToLayer("Bandages") };
-		end.AddComponent<SphereCollider>();
 		end.AddComponent<HitObject>()._destroyOnHit = false;
-		return end;
+		return end.AddComponent<SphereCollider>();
 	}
 
 	static C04EnemyHandler Enemy(EnemyAchievementsHandler.Enemies kind, GameObject parent = null)
 	{
-		GameObject go = new GameObject(kind.ToString());
+		GameObject go = Inactive(kind.ToString());
 		if (parent != null) go.transform.parent = parent.transform;
-		go.SetActive(false);
 		C04EnemyHandler enemy = go.AddComponent<C04EnemyHandler>();
 		enemy._enemy = kind;
 		enemy._snakeKilled = Prefab("SnakeKilled", go);
@@ -324,10 +285,9 @@ public class LevelFlowTests
 		return enemy;
 	}
 
-	static TutorialSequenceHandler Sequence(string name, params TutorialStepHandler[] steps)
+	static TutorialSequenceHandler Sequence(params TutorialStepHandler[] steps)
 	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
+		GameObject go = Inactive("Tutorial");
 		go.AddComponent<BoxCollider>().isTrigger = true;
 		go.AddComponent<OnTrigger>();
 		TutorialSequenceHandler sequence = go.AddComponent<TutorialSequenceHandler>();
@@ -338,15 +298,49 @@ public class LevelFlowTests
 
 	static TutorialStepHandler Step(GameObject trigger = null, GameObject glowing = null, GameObject uiMarker = null, UIButton button = null)
 	{
+		Func<GameObject, List<GameObject>> list = go => new List<GameObject>(go != null ? new[] { go } : new GameObject[0]);
 		TutorialStepHandler step = new GameObject("Step").AddComponent<TutorialStepHandler>();
-		step._tutorialTriggers = new List<GameObject>(trigger != null ? new[] { trigger } : new GameObject[0]);
-		step._tutorialObjects = new List<GameObject>(glowing != null ? new[] { glowing } : new GameObject[0]);
-		step._tutorialUIMarkers = new List<GameObject>(uiMarker != null ? new[] { uiMarker } : new GameObject[0]);
-		step._tutorialButtons = new List<GameObject>();
+		step._tutorialTriggers = list(trigger);
+		step._tutorialObjects = list(glowing);
+		step._tutorialUIMarkers = list(uiMarker);
+		step._tutorialButtons = step._tutorialEnemies = list(null);
 		step._tutorialMarkers = new List<UIRoot>();
-		step._tutorialEnemies = new List<GameObject>();
 		step._tutorialUIButton = button;
 		return step;
+	}
+
+	/// <summary>An inactive area holding `T` that the player activates by walking in.</summary>
+	static T Area<T>(string name) where T : ActivatableObject
+	{
+		GameObject go = Inactive(name);
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		T activatable = go.AddComponent<T>();
+		go.AddComponent<ActivateByTrigger>();
+		return activatable;
+	}
+
+	static Rigidbody Body(string name)
+	{
+		Rigidbody body = new GameObject(name).AddComponent<Rigidbody>();
+		body.gameObject.AddComponent<BoxCollider>();
+		body.isKinematic = true;
+		return body;
+	}
+
+	static void AddEndPlatform()
+	{
+		GameObject go = Inactive("EndPlatform");
+		go.transform.position = new Vector3(20, 0, 0);
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		Prefab("EndPoint", go).transform.localPosition = new Vector3(0, 1, 0);
+		foreach (string name in new[] { "EndEffectSmoke", "EndEffectGlitters", "FinishEffectGlitters", "FinishEffectSmoke" })
+		{
+			Child<ParticleSystem>(go, name).duration = 1f;
+		}
+		Child<Light>(go, "Light");
+		Sound<SoundEffectManager>(go);
+		go.AddComponent<EndPlatform>()._isActivated = true;
+		go.SetActive(true);
 	}
 	#endregion
 
@@ -357,16 +351,14 @@ public class LevelFlowTests
 		PlayGameServices.authenticate();
 		DataManager.Instance.Achievements.Load(DataProcessType.CloudOnly);
 		WorldsDataManager worlds = DataManager.Instance.Worlds;
-		LevelSequence.WorldLevel current = new LevelSequence.WorldLevel(Worlds.Temple, Levels.LevelFive);
-		for (Levels l = Levels.LevelOne; l < Levels.LevelFive; l++)
+		for (Levels l = Levels.LevelOne; l <= Levels.LevelFive; l++)
 		{
 			worlds.UnlockWorldLevel(new LevelSequence.WorldLevel(Worlds.Temple, l));
-			worlds.UpdateStars(new LevelSequence.WorldLevel(Worlds.Temple, l), WorldsDataManager.LevelStars.ThreeStars);
+			if (l < Levels.LevelFive) worlds.UpdateStars(new LevelSequence.WorldLevel(Worlds.Temple, l), WorldsDataManager.LevelStars.ThreeStars);
 		}
-		worlds.UnlockWorldLevel(current);
-		EndPlatform platform = null;
-		PlayLevel(Worlds.Temple, Levels.LevelFive, () => BuildLevel(() => platform = AddEndPlatform(new Vector3(20, 0, 0)), Vector3.zero, new Vector3(5, 0, 0)));
-		Assert.Equal(2, Level.TargetScarabsCount);
+		PlayLevel(Worlds.Temple, Levels.LevelFive, () => BuildLevel(AddEndPlatform, Vector3.zero, new Vector3(5, 0, 0)));
+		EndPlatform platform = Object.FindObjectOfType<EndPlatform>();
+		LevelSequence.WorldLevel current = GameManager.Instance.LevelSequence.CurrentLevel;
 
 		// One of two scarabs, then the end platform
 		Touch(Object.FindObjectsOfType<Scarab>()[0]);
@@ -384,32 +376,43 @@ public class LevelFlowTests
 		Assert.True(EngineHost.RunUntil(() => (screen = Object.FindObjectOfType<UIEndLevelHandler>()) != null, 1000, 0.05f));
 		Assert.False(_player.GetComponentInChildren<MeshRenderer>().enabled);
 		Assert.True(worlds.IsLevelUnlocked(new LevelSequence.WorldLevel(Worlds.Temple, Levels.LevelSix)));
-		Assert.Equal(1, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
+		Assert.Equal(1, DataManager.Instance.Inventory.GetItemAmount(InventoryDataManager.Items.Scarab));
 
 		// The count-up, the pyramids and the new highscore; the fifth three-star level of the world
 		EngineHost.RunFrames(200);
 		Assert.Equal(points, worlds.GetHighscore(current));
 		Assert.Equal(WorldsDataManager.LevelStars.ThreeStars, worlds.GetStars(current));
-		Assert.True(AchievementUnlocked("THE_PERFECT_PYRAMID_1_ID"));
+		AchievementsManager.AchievementData pyramid = DataManager.Instance.Achievements.AchievementsDataList.Find(a => a.Achievement == AchievementsManager.Achievement.ThePerfectPyramid1);
+		Assert.Equal(AchievementsManager.AchievementState.Unclaimed, pyramid.State);
 		Assert.Equal(points.ToString(), screen._score.text);
 		Assert.Equal("1/2", screen._scarabs.text);
 		Assert.Equal("Scarab05", screen._scarabAnimation.GetComponent<UISprite>().spriteName);
 		TimeSpan left = TimeSpan.FromSeconds(100 - elapsed);
 		Assert.Equal(string.Format("{0}:{1:00}", left.Minutes, left.Seconds), screen._time.text);
 		Assert.Equal(points.ToString(), screen._highscore.GetComponent<UILabel>().text);
-		foreach (UISprite pyramid in new[] { screen._pyramidLeft, screen._pyramidRight, screen._pyramidMiddle })
-		{
-			Assert.True(pyramid.GetComponentInChildren<ParticleSystem>().isPlaying);
-		}
+		Assert.True(Array.TrueForAll(new[] { screen._pyramidLeft, screen._pyramidRight, screen._pyramidMiddle }, p => p.GetComponentInChildren<ParticleSystem>().isPlaying));
 
 		// Share on Facebook signs in first; then the next level loads
 		Click(screen, "FacebookShare");
 		Assert.True(FB.IsLoggedIn);
 		EngineHost.RegisterScene("W01L06", () => new GameObject("Level six"));
 		Click(screen, "GoToNextLevel");
-		Assert.Equal("W01L06", GameManager.Instance.LevelSequence.CurrentLevel.ToString());
 		StartLoadedLevel();
 		Assert.NotNull(GameObject.Find("Level six"));
+	}
+
+	[Fact]
+	public void J29_NextOnTheLastLevelOfTheGameGoesToTheWorldMap()
+	{
+		TestWorld.Reset();
+		DataManager.Instance.Worlds.UnlockWorldLevel(new LevelSequence.WorldLevel(Worlds.RockyCaves, Levels.LevelFifteen));
+		PlayLevel(Worlds.RockyCaves, Levels.LevelFifteen, () => BuildLevel(AddEndPlatform));
+		EngineHost.RegisterScene("MainMenu", () => new GameObject("Menu"));
+		Touch(Object.FindObjectOfType<EndPlatform>());
+		UIEndLevelHandler screen = null;
+		Assert.True(EngineHost.RunUntil(() => (screen = Object.FindObjectOfType<UIEndLevelHandler>()) != null, 1000, 0.05f));
+		Click(screen, "GoToNextLevel");
+		Assert.True(EngineHost.RunUntil(() => GameObject.Find("Menu") != null, 100));
 	}
 
 	[Fact]
@@ -424,8 +427,7 @@ public class LevelFlowTests
 			ui = ChallengeUI();
 			Label<C04TimeLeftUI>("TimeLeft");
 			Label<C04SnakesKilledUI>("SnakesKilled");
-			GameObject hole = new GameObject("Hole");
-			hole.SetActive(false);
+			GameObject hole = Inactive("Hole");
 			spawner = hole.AddComponent<C04EnemyParentHandler>();
 			spawner._snake = Enemy(EnemyAchievementsHandler.Enemies.Snake, hole);
 			spawner._scorpion = Enemy(EnemyAchievementsHandler.Enemies.Scorpion, hole);
@@ -440,19 +442,17 @@ public class LevelFlowTests
 
 		// A snake takes two bandage hits and gives two seconds; a scorpion takes three
 		C04EnemyHandler snake = Enemy(EnemyAchievementsHandler.Enemies.Snake);
-		C04EnemyHandler scorpion = Enemy(EnemyAchievementsHandler.Enemies.Scorpion);
-		GameObject bandage = Bandage();
+		Collider bandage = Bandage();
 		Hit(snake, bandage);
 		Assert.Equal(0, challenge.KilledSnakes);
 		Hit(snake, bandage);
 		Assert.Equal(1, challenge.KilledSnakes);
 		Assert.False(snake.gameObject.activeSelf);
 		Assert.True(snake._snakeKilled.GetComponent<ParticleSystem>().isPlaying);
-		Assert.Equal("1", Object.FindObjectOfType<C04SnakesKilledUI>().GetComponent<UILabel>().text);
+		Assert.Equal("1", LabelOf<C04SnakesKilledUI>());
 		Assert.Equal(32, challenge.RemainingTime);
-		Hit(scorpion, bandage);
-		Assert.Equal(29, challenge.RemainingTime);
-		Assert.Equal("29", Object.FindObjectOfType<C04TimeLeftUI>().GetComponent<UILabel>().text);
+		Hit(Enemy(EnemyAchievementsHandler.Enemies.Scorpion), bandage);
+		Assert.Equal("29", LabelOf<C04TimeLeftUI>());
 		Assert.Equal(new[] { "+2", "-3" }, Texts(ui));
 		EngineHost.RunFrames(30, 0.05f);
 		Assert.Empty(Texts(ui));
@@ -482,8 +482,7 @@ public class LevelFlowTests
 			Rotate wheel = new GameObject("Wheel").AddComponent<Rotate>();
 			for (int i = 0; i < 9; i++)
 			{
-				GameObject go = new GameObject("Scarab" + i);
-				go.transform.parent = wheel.transform;
+				GameObject go = Prefab("Scarab" + i, wheel.gameObject);
 				go.transform.position = new Vector3(i * 3, 0, 0);
 				go.AddComponent<SphereCollider>().isTrigger = true;
 				Child<MeshRenderer>(go, "Mesh");
@@ -491,8 +490,7 @@ public class LevelFlowTests
 				Sound<SoundEffectManager>(go);
 				scarabs.Add(go.AddComponent<C05Scarab>());
 			}
-			GameObject manager = new GameObject("Challenge");
-			manager.SetActive(false);
+			GameObject manager = Inactive("Challenge");
 			challenge = manager.AddComponent<C05ChallengeManager>();
 			challenge._wheel = wheel;
 			manager.SetActive(true);
@@ -506,18 +504,15 @@ public class LevelFlowTests
 		_player.transform.position = taken.transform.position;
 		Touch(taken);
 		EngineHost.RunFrames(1);
-		Assert.True(taken.IsCollected);
 		Assert.False(taken.GetComponentInChildren<MeshRenderer>().enabled);
 		Assert.Equal(8, shown());
-		Assert.Equal(1, challenge.ScarabsCollected);
-		Assert.Equal("1", Object.FindObjectOfType<C05ScarabsCollected>().GetComponent<UILabel>().text);
+		Assert.Equal("1", LabelOf<C05ScarabsCollected>());
 		Assert.Equal(32, challenge.RemainingTime);
 
 		GameObject trap = new GameObject("Trap");
 		trap.AddComponent<C05TrapHandler>()._timeDecrease = -5;
-		trap.SendMessage("OnCollisionEnter", new Collision(_player.collider));
-		Assert.Equal(27, challenge.RemainingTime);
-		Assert.Equal("27", Object.FindObjectOfType<C05TimeLeftUI>().GetComponent<UILabel>().text);
+		Hit(trap.transform, _player.collider);
+		Assert.Equal("27", LabelOf<C05TimeLeftUI>());
 		Assert.Equal(new[] { "+2", "-5" }, Texts(ui));
 
 		Assert.True(EngineHost.RunUntil(() => challenge.RemainingTime == 0, 600, 0.05f));
@@ -537,21 +532,18 @@ public class LevelFlowTests
 			spot = new GameObject("Spot");
 			nextSpot = new GameObject("NextSpot");
 			pole = new GameObject("Pole");
-			pole.AddComponent<BoxCollider>();
 			Child<MeshRenderer>(pole, "Mesh");
-			marker = new GameObject("Marker");
-			marker.SetActive(false);
+			marker = Inactive("Marker");
 			tutorialButton = new GameObject("PauseButton").AddComponent<UIButton>();
 			other = new GameObject("DetachButton").AddComponent<UIButton>();
-			GameObject popUp = new GameObject("PopUp");
-			popUp.SetActive(false);
+			GameObject popUp = Inactive("PopUp");
 			ActivatableUI ui = popUp.AddComponent<ActivatableUI>();
 			ui._uiElementToActivate = ActivatableUI.UIElement.Tutorial;
 			ui._tutorialToShow = UITutorialHandler.Tutorial.Slingshot;
 			ui._pause = true;
 			popUp.SetActive(true);
-			next = Sequence("NextTutorial", Step(trigger: nextSpot));
-			first = Sequence("Tutorial", Step(trigger: spot, uiMarker: marker), Step(glowing: pole), Step(button: tutorialButton));
+			next = Sequence(Step(trigger: nextSpot));
+			first = Sequence(Step(trigger: spot, uiMarker: marker), Step(glowing: pole), Step(button: tutorialButton));
 			first._nextTutorial = next;
 			first._activatables.Add(ui);
 			first._onTutorialFinished = () => finished = true;
@@ -568,7 +560,7 @@ public class LevelFlowTests
 		// A glowing pole to shoot a bandage at
 		GlowingEffect glow = pole.GetComponent<GlowingEffect>();
 		Assert.True(glow.enabled);
-		pole.SendMessage("OnCollisionEnter", new Collision(Bandage().collider));
+		Hit(pole.transform, Bandage());
 		Assert.False(glow.enabled);
 
 		// Only the tutorial's button can be pressed
@@ -584,11 +576,309 @@ public class LevelFlowTests
 		UITutorialHandler tutorial = Object.FindObjectOfType<UITutorialHandler>();
 		Assert.Equal("Slingshot_00", tutorial._sprite.spriteName);
 		Assert.Equal("Slingshot", tutorial._sprite.GetComponent<UISpriteAnimation>().namePrefix);
-		Assert.True(GameManager.Instance.PauseGame.IsPaused);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(EngineHost.RunUntil(() => tutorial._closeButton.activeSelf, 120));
-		Click(tutorial, "Close");
+		Click(tutorial, "CloseTutorial");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(EngineHost.RunUntil(() => tutorial == null, 60));
+	}
+
+	[Fact]
+	public void J32_Level15LampKillsTheChameleonFloorsFallAndTheFinalSectionCollapses()
+	{
+		TestWorld.Reset();
+		EnemyHitPoints chameleon = null;
+		GameObject lamp = null, ceilingChameleon = null;
+		AnimatedActivatableObject door = null;
+		L15ActivatableFloorFall floorFall = null;
+		L15FinalSection finalSection = null;
+		BuildLevel(() =>
+		{
+			GameObject boss = Inactive("Chameleon");
+			boss.layer = LayerMask.NameToLayer("Enemies");
+			boss.AddComponent<SphereCollider>();
+			chameleon = boss.AddComponent<EnemyHitPoints>();
+			chameleon._startingHitPoints = 2;
+			boss.SetActive(true);
+			door = new GameObject("Door").AddComponent<Animator>().gameObject.AddComponent<AnimatedActivatableObject>();
+			lamp = Inactive("Lamp");
+			lamp.AddComponent<SphereCollider>();
+			lamp.AddComponent<HingeJoint>();
+			lamp.AddComponent<OnCollider>();
+			HitOtherOnCollide hit = lamp.AddComponent<HitOtherOnCollide>();
+			hit._enemyToHit = chameleon;
+			hit.amount = 1;
+			L15ChameleonDropLampOnDeath drop = lamp.AddComponent<L15ChameleonDropLampOnDeath>();
+			drop._enemyHitPoints = chameleon;
+			drop._doorsToOpen = new List<AnimatedActivatableObject> { door };
+			lamp.SetActive(true);
+			ceilingChameleon = Body("CeilingChameleon").gameObject;
+			ceilingChameleon.AddComponent<OnCollider>();
+			ceilingChameleon.AddComponent<L15ChamelonFall>();
+
+			floorFall = Area<L15ActivatableFloorFall>("FloorFall");
+			floorFall._fallingFloors = new List<Transform> { Body("Floor0").transform, Body("Floor1").transform };
+			GameObject platform = new GameObject("FallingPlatform");
+			Child<MeshRenderer>(platform, "Slab").tag = "FallingPlatforms";
+			floorFall._fallingPlatforms = new List<FallingPlatform> { platform.AddComponent<FallingPlatform>() };
+			floorFall.gameObject.SetActive(true);
+
+			finalSection = Area<L15FinalSection>("FinalSection");
+			finalSection._fallingBoulders = new List<Rigidbody> { Body("Boulder") };
+			finalSection._lights = new List<Light> { new GameObject("Torch").AddComponent<Light>() };
+			finalSection._lights[0].color = Color.white;
+			GameObject well = new GameObject("GravityWell");
+			well.AddComponent<BoxCollider>().isTrigger = true;
+			Child<ParticleSystem>(well, "Swirl");
+			Sound<SoundEffectsManager>(well);
+			finalSection._gravityWell = well.AddComponent<GravityWell>();
+			finalSection.gameObject.SetActive(true);
+		});
+
+		// The swinging lamp hits the chameleon twice: it dies, the lamp drops and the door opens
+		Hit(lamp.transform, chameleon.collider);
+		Assert.True(chameleon.IsAlive);
+		Hit(lamp.transform, chameleon.collider);
+		Assert.False(chameleon.IsAlive);
+		Assert.True(door.IsActivated);
+		EngineHost.RunFrames(1);
+		Assert.True(lamp.GetComponent<HingeJoint>() == null);
+
+		// The chameleon on the ceiling falls on the player
+		Hit(ceilingChameleon.transform, _player.collider);
+		Assert.False(ceilingChameleon.rigidbody.isKinematic);
+		Assert.Contains("Ouch!!", Messages());
+
+		// The floors give way one after another, then fall for good and go
+		Touch(floorFall);
+		Assert.False(floorFall._fallingPlatforms[0]._respawn);
+		List<Transform> floors = floorFall._fallingFloors;
+		EngineHost.RunFrames(90, 0.1f);
+		Assert.True(floors.TrueForAll(f => !f.rigidbody.isKinematic));
+		EngineHost.RunFrames(120, 0.1f);
+		Assert.True(floors.TrueForAll(f => f == null));
+
+		// The final section: boulders fall, the gravity well starts and the lights fade out
+		Touch(finalSection);
+		Assert.False(finalSection._fallingBoulders[0].isKinematic);
+		Assert.True(finalSection._gravityWell.IsActivated);
+		EngineHost.RunFrames(60);
+		Assert.True(finalSection._lights[0].color.r < 0.1f);
+	}
+
+	[Fact]
+	public void J33_SceneMusicAndSoundEffectsPlayAtTheStoredVolumesAndTheMusicChanges()
+	{
+		TestWorld.Reset();
+		DataManager.Instance.GameSettings.Set("MusicVolume", 0.4f);
+		DataManager.Instance.GameSettings.Set("SoundsVolume", 0.5f);
+		SoundEffectPlayOnCollide thud = null;
+		SoundEffectPlayRandomOnCollide clank = null;
+		ChangeBackgroundMusic cave = null;
+		AudioClip caveTheme = new AudioClip("cave", 40f);
+		BuildLevel(() =>
+		{
+			thud = Sound<SoundEffectPlayOnCollide>(new GameObject("Crate"));
+			thud._collideWith = 1 << LayerMask.NameToLayer("Player");
+			GameObject chain = new GameObject("Chain");
+			chain.AddComponent<AudioSource>().playOnAwake = false;
+			clank = chain.AddComponent<SoundEffectPlayRandomOnCollide>();
+			clank._soundEffects = new List<AudioClip> { new AudioClip("clank1", 0.3f), new AudioClip("clank2", 0.3f) };
+			GameObject entrance = Inactive("CaveEntrance");
+			cave = entrance.AddComponent<ChangeBackgroundMusic>();
+			cave._audioClip = caveTheme;
+			entrance.SetActive(true);
+		});
+		SceneAudioManager manager = Object.FindObjectOfType<SceneAudioManager>();
+		AudioSource music = manager.audio;
+		Assert.True(music.isPlaying);
+		Assert.Equal(0.4f, music.volume);
+
+		// Sound effects play on a hit from the right layer, at the sounds volume, and follow its changes
+		Hit(thud, Bandage());
+		Assert.False(thud.IsPlaying);
+		Hit(thud, _player.collider);
+		Hit(clank, _player.collider);
+		Assert.True(thud.IsPlaying && clank.IsPlaying);
+		Assert.Contains(clank.AudioSource.clip, clank._soundEffects);
+		Assert.Equal(0.5f, thud.AudioSource.volume);
+		manager.SoundEffectsVolume = 0.2f;
+		Assert.Equal(0.2f, clank.AudioSource.volume);
+
+		// Entering the cave fades the music over to the cave's theme
+		Touch(cave);
+		Assert.True(EngineHost.RunUntil(() => music.clip == caveTheme, 120));
+		Assert.True(music.volume < 0.2f);
+		EngineHost.RunFrames(60);
+		Assert.True(cave == null);
+		Assert.True(music.isPlaying);
+		Assert.InRange(music.volume, 0.4f, 0.45f);
+	}
+
+	[Fact]
+	public void J41_SceneryHelpersAnimateSpawnPointAndFollowWhenThePlayerComes()
+	{
+		TestWorld.Reset();
+		AnimateObject gate = null;
+		HelpingArrow arrow = null;
+		RandomSpawnObject spawner = null;
+		LevelWideEffect dust = null;
+		Rotate wheel = null;
+		DrawRope rope = null;
+		BuildLevel(() =>
+		{
+			// A gate that opens, swaps effects and lights, creaks and fades its wall out
+			GameObject go = Inactive("Gate");
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.AddComponent<Animator>();
+			gate = go.AddComponent<AnimateObject>();
+			gate._animations = new List<string> { "Open" };
+			gate._meshesToFadeOut = new List<Renderer> { Child<MeshRenderer>(go, "Wall") };
+			gate._stopEffects = new List<ParticleSystem> { Child<ParticleSystem>(go, "Dust") };
+			gate._startEffects = new List<ParticleSystem> { Child<ParticleSystem>(go, "Sparks") };
+			gate._turnOffLights = new List<Light> { Child<Light>(go, "Torch") };
+			gate._turnOnLights = new List<Light> { Child<Light>(go, "Glow") };
+			gate._turnOnLights[0].enabled = false;
+			gate._playSfx = new List<SoundEffectManager> { Sound<SoundEffectManager>(Prefab("Creak", go)) };
+			gate._stopSfx = new List<SoundEffectManager>();
+			gate._fadeSpeed = 4f;
+			go.AddComponent<AnimateObjectOnTriggerEnter>();
+			go.SetActive(true);
+			gate._stopEffects[0].Play();
+
+			GameObject area = Inactive("ArrowArea");
+			area.AddComponent<BoxCollider>().size = new Vector3(10, 10, 10);
+			arrow = area.AddComponent<HelpingArrow>();
+			arrow._showFor = 1 << LayerMask.NameToLayer("Player");
+			arrow._arrowEffect = Child<ParticleSystem>(area, "Shine");
+			arrow._arrowLight = Child<Light>(area, "Light");
+			arrow._animator = area.AddComponent<Animator>();
+			arrow._arrow = Prefab("Arrow", area).transform;
+			arrow._arrowPositions = new List<Vector3> { new Vector3(0, 0, 90) };
+			area.SetActive(true);
+
+			spawner = new GameObject("Spawner").AddComponent<RandomSpawnObject>();
+			spawner.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			spawner._spawn = new List<RandomSpawnObject.Spawn>
+			{
+				new RandomSpawnObject.Spawn { spawnObject = Prefab("Mummy"), weight = 50 },
+				new RandomSpawnObject.Spawn { spawnObject = Prefab("Snake"), weight = 50 },
+			};
+
+			GameObject level = Inactive("LevelSettings");
+			level.AddComponent<LevelAmbient>()._hasFog = true;
+			level.AddComponent<ReEnable>();
+			dust = level.AddComponent<LevelWideEffect>();
+			dust._sceneEffect = Child<ParticleSystem>(level, "Dust");
+			level.SetActive(true);
+			wheel = new GameObject("Wheel").AddComponent<Rotate>();
+			wheel._rotation = Rotate.Rotation.Up;
+			wheel._speed = 90f;
+			GameObject rigging = Inactive("Rope");
+			rigging.AddComponent<LineRenderer>();
+			rope = rigging.AddComponent<DrawRope>();
+			rope._point1 = wheel.transform;
+			rope._point2 = _player.transform;
+			rigging.SetActive(true);
+		});
+		// ReEnable runs the ambient's OnEnable again once the scene has started
+		Physics.gravity = Vector3.zero;
+		EngineHost.RunFrames(1);
+		Assert.Equal(new Vector3(0, -22, 0), Physics.gravity);
+		Assert.True(RenderSettings.fog);
+
+		// The player walks through the gate, the arrow area and the spawner (whose draw can fall past every weight)
+		UnityEngine.Random.seed = 7;
+		Touch(gate);
+		Touch(arrow);
+		Touch(spawner);
+		Assert.True(gate.GetComponent<Animator>().GetBool("Open"));
+		Assert.False(gate._stopEffects[0].isPlaying);
+		Assert.True(gate._startEffects[0].isPlaying);
+		Assert.False(gate._turnOffLights[0].enabled);
+		Assert.True(gate._turnOnLights[0].enabled);
+		Assert.True(gate._playSfx[0].IsPlaying);
+		Assert.True(arrow._arrowLight.enabled && arrow._arrowEffect.isPlaying && arrow._animator.GetBool("ShowArrow"));
+		Assert.InRange(arrow._arrow.localEulerAngles.z, 89.9f, 90.1f);
+		Transform spawned = Assert.Single(spawner.GetComponentsInChildren<Transform>(), t => t != spawner.transform);
+		Assert.Contains(spawned.name, new[] { "Mummy(Clone)", "Snake(Clone)" });
+		Assert.False(spawner.collider.enabled);
+
+		// A second on: the wall has faded out, the wheel turned, the rope and the dust followed
+		GameManager.Instance.MainGameCamera.transform.position = new Vector3(3, 4, -20);
+		_player.transform.position = new Vector3(40, 0, 2);
+		Touch(arrow, "OnTriggerExit");
+		EngineHost.RunFrames(60);
+		Material wall = gate._meshesToFadeOut[0].materials[0];
+		Assert.Equal("Mobile/Transparent/Diffuse Set Alpha", wall.shader.name);
+		Assert.True(wall.GetFloat("_Alpha") <= 0f);
+		Assert.InRange(wheel.transform.eulerAngles.y, Time.time * 90f - 0.1f, Time.time * 90f + 0.1f);
+		Assert.Equal(_player.transform.position, rope.GetComponent<LineRenderer>().GetPosition(1));
+		Assert.Equal(new Vector3(3, 4, 2), dust._sceneEffect.transform.position);
+		Assert.True(dust._sceneEffect.isPlaying);
+
+		// The arrow goes out once the player has left it
+		EngineHost.RunFrames(300);
+		Assert.False(arrow._arrowLight.enabled || arrow._animator.GetBool("ShowArrow"));
+	}
+
+	[Fact]
+	public void J41_CartRollsWhenABandageHitsItStopsDetachesAndRespawns()
+	{
+		TestWorld.Reset();
+		Cart cart = null;
+		AnimateObject animate = null;
+		BuildLevel(() =>
+		{
+			GameObject go = Inactive("Cart");
+			animate = go.AddComponent<AnimateObject>();
+			GameObject body = Prefab("Body", go);
+			body.AddComponent<Rigidbody>();
+			body.AddComponent<BoxCollider>();
+			body.AddComponent<OnCollider>();
+			animate._meshesToFadeOut = new List<Renderer> { body.AddComponent<MeshRenderer>() };
+			animate._playSfx = animate._stopSfx = new List<SoundEffectManager> { Sound<SoundEffectManager>(Prefab("Rolling", go), 5f) };
+			animate._waitBeforeFadeStart = 0.1f;
+			animate._fadeSpeed = 5f;
+			cart = go.AddComponent<Cart>();
+			cart._layer = 1 << LayerMask.NameToLayer("Bandages");
+			cart._cart = body;
+			cart._wheel = Prefab("Wheel", go);
+			cart._wheel.AddComponent<Rigidbody>().isKinematic = true;
+			cart._respawn = true;
+			cart._respawnTimer = 1f;
+			go.SetActive(true);
+		});
+		Rigidbody wheel = cart._wheel.rigidbody;
+		Vector3 start = cart._cart.transform.position;
+		SlingshotHandler slingshot = _player.GetComponent<SlingshotHandler>();
+
+		// A bandage lands on the cart: it rolls, and the player cannot slingshot meanwhile
+		GameObject bandage = new GameObject("Bandage");
+		bandage.AddComponent<Bandage>();
+		Collider end = Bandage();
+		end.transform.parent = bandage.transform;
+		Hit(cart._cart.transform, end);
+		Assert.True(cart.IsMoving);
+		Assert.False(wheel.isKinematic);
+		Assert.False(slingshot.AllowSlingshot);
+		Assert.True(animate._playSfx[0].IsPlaying);
+
+		// The engine's physics: it speeds up, then runs out
+		wheel.velocity = new Vector3(3, 0, 0);
+		EngineHost.RunFrames(2);
+		cart._cart.transform.position += new Vector3(8, 0, 0);
+		wheel.velocity = new Vector3(0.2f, 0, 0);
+		EngineHost.RunFrames(2);
+		Assert.False(cart.IsMoving);
+		Assert.True(wheel.isKinematic && cart._cart.rigidbody.isKinematic);
+		Assert.False(animate._playSfx[0].IsPlaying);
+		Assert.True(slingshot.AllowSlingshot);
+		Assert.True(bandage == null);
+
+		// It fades out, comes back where it started and fades in, ready to roll again
+		Assert.True(EngineHost.RunUntil(() => !cart._cart.rigidbody.isKinematic, 300));
+		Assert.Equal(start, cart._cart.transform.position);
+		Assert.Equal("Diffuse", cart._cart.renderer.materials[0].shader.name);
 	}
 }

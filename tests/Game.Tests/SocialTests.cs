@@ -114,6 +114,11 @@ public class SocialTests
 			DataManager.Instance.GameSettings.Set("ThreeDPrintingServiceUrl", "http://127.0.0.1:" + server.Port + "/orders");
 			DataManager.Instance.GameSettings.Set("PlayerEmailAddress", "player@example.com");
 			PlayGameServices.authenticate();
+			// All three snake tiers reached, the first two already claimed
+			foreach (string id in new[] { "CgkIrZng8aUNEAIQEg", "CgkIrZng8aUNEAIQEw", "CgkIrZng8aUNEAIQFA" })
+				PlayGameServices.unlockAchievement(id);
+			DataManager.Instance.PlayerData.SetAchievementClaimed(AchievementsManager.Achievement.SnakeSmash1);
+			DataManager.Instance.PlayerData.SetAchievementClaimed(AchievementsManager.Achievement.SnakeSmash2);
 			DataManager.Instance.PlayerData.Save(DataProcessType.Both);
 
 			// The main menu and the achievements screen with its item and grid prefabs
@@ -133,7 +138,8 @@ public class SocialTests
 			screen.gameObject.SetActive(true);
 			EngineHost.RunFrames(1);
 
-			UIAchievementsItem snake = screen.GetComponentsInChildren<UIAchievementsItem>().First(i => i._achievementTitle.text == "SNAKE_SMASH_3_ID");
+			// The set is listed once, at its third tier
+			UIAchievementsItem snake = Assert.Single(screen.GetComponentsInChildren<UIAchievementsItem>(), i => i._achievementTitle.text == "SNAKE_SMASH_");
 			snake.ClaimButton();
 			Assert.True(MenuScene.WaitUntil(() => MenuScene.Dialogs().Length > 0));
 

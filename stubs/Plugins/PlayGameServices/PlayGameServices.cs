@@ -56,7 +56,7 @@ public static class PlayGameServices
 	static List<GPGAchievementMetadata> _achievements;
 	static readonly Dictionary<int, string> _stateData = new Dictionary<int, string>();
 
-	// id, name, steps (0 = standard achievement)
+	// id, name (without "_ID": a tier's name ends in its number, as the achievements screen reads it), steps (0 = standard achievement)
 	static readonly object[] Table = {
 		"CgkIrZng8aUNEAIQAg", "GOLDRUSH_1_ID", 100, "CgkIrZng8aUNEAIQAw", "GOLDRUSH_2_ID", 1000, "CgkIrZng8aUNEAIQBA", "GOLDRUSH_3_ID", 10000,
 		"CgkIrZng8aUNEAIQBQ", "SPIKED_ID", 0,
@@ -91,10 +91,12 @@ public static class PlayGameServices
 			if (_achievements == null)
 			{
 				_achievements = new List<GPGAchievementMetadata>();
-				for (int i = 0; i < Table.Length; i += 3)
+				// Listed last first, so a set's higher tiers come before its lower ones: the achievements
+				// screen keeps the lowest unclaimed tier of a set that way.
+				for (int i = Table.Length - 3; i >= 0; i -= 3)
 				{
 					int steps = (int)Table[i + 2];
-					_achievements.Add(new GPGAchievementMetadata { achievementId = (string)Table[i], name = (string)Table[i + 1], achievementDescription = (string)Table[i + 1],
+					_achievements.Add(new GPGAchievementMetadata { achievementId = (string)Table[i], name = ((string)Table[i + 1]).Replace("_ID", ""), achievementDescription = (string)Table[i + 1],
 						type = steps > 0 ? 1 : 0, state = 1, numberOfSteps = steps });
 				}
 			}
