@@ -4,6 +4,7 @@ using System.Linq;
 using Parse;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Leaderboard = LeaderboardDataManager.Leaderboard;
 
 public class AccountTests
@@ -17,7 +18,7 @@ public class AccountTests
 	{
 		bool? result = null;
 		SignInManager.Instance.SignIn(() => result = true, error => result = false);
-		return MenuScene.WaitUntil(() => result != null) && result.Value;
+		return WaitUntil(() => result != null) && result.Value;
 	}
 
 	// A user with a leaderboard row, as sign-up leaves them on the server.
@@ -76,20 +77,18 @@ public class AccountTests
 		EngineHost.RunFrames(1);
 
 		// The leaderboard prefab, asleep under an inactive holder until the main menu opens it
-		GameObject prefabs = new GameObject("Prefabs");
-		prefabs.SetActive(false);
-		GameObject go = new GameObject("Leaderboard");
-		go.transform.parent = prefabs.transform;
-		MenuScene.Sound(go);
+		GameObject prefabs = Inactive("Prefabs");
+		GameObject go = Child(prefabs, "Leaderboard");
+		Sound(go);
 		UILeaderboardHandler screen = go.AddComponent<UILeaderboardHandler>();
-		screen._tab1Button = MenuScene.Child<UIButton>(go, "Tab1");
-		MenuScene.Child<UILabel>(screen._tab1Button.gameObject, "Label");
-		screen._tab2Button = MenuScene.Child<UIButton>(go, "Tab2");
-		screen._tab3Button = MenuScene.Child<UIButton>(go, "Tab3");
-		screen._tab4Button = MenuScene.Child<UIButton>(go, "Tab4");
+		screen._tab1Button = Child<UIButton>(go, "Tab1");
+		Child<UILabel>(screen._tab1Button.gameObject, "Label");
+		screen._tab2Button = Child<UIButton>(go, "Tab2");
+		screen._tab3Button = Child<UIButton>(go, "Tab3");
+		screen._tab4Button = Child<UIButton>(go, "Tab4");
 		screen._tab1Button.defaultColor = screen._disabledColor;
-		screen._tab1DivisionName = MenuScene.Child<UILabel>(go, "DivisionName");
-		screen._tab1DivisionIcon = MenuScene.Child<UISprite>(go, "DivisionIcon");
+		screen._tab1DivisionName = Child<UILabel>(go, "DivisionName");
+		screen._tab1DivisionIcon = Child<UISprite>(go, "DivisionIcon");
 		screen._tab1ScrollView = new GameObject("Tab1ScrollView").transform;
 		screen._tab2ScrollView = new GameObject("Tab2ScrollView").transform;
 		screen._loader = new GameObject("Loader");
@@ -98,13 +97,13 @@ public class AccountTests
 		screen._leaderboardGridPrefab.AddComponent<UIGrid>();
 		GameObject item = new GameObject("Item");
 		UILeaderboardItem labels = item.AddComponent<UILeaderboardItem>();
-		labels._rankIDLabel = MenuScene.Child<UILabel>(item, "Rank");
-		labels._nicknameLabel = MenuScene.Child<UILabel>(item, "Name");
-		labels._scoreLabel = MenuScene.Child<UILabel>(item, "Score");
+		labels._rankIDLabel = Child<UILabel>(item, "Rank");
+		labels._nicknameLabel = Child<UILabel>(item, "Name");
+		labels._scoreLabel = Child<UILabel>(item, "Score");
 		screen._leaderboardItemPrefab = item;
 		GameManager.Instance.UIContoller._leaderboardPrefab = go;
-		MainMenuUI menu = MenuScene.Inactive<MainMenuUI>("MainMenu");
-		menu._buttonClick = MenuScene.Sound(new GameObject("Click"));
+		MainMenuUI menu = Inactive<MainMenuUI>("MainMenu");
+		menu._buttonClick = Sound(new GameObject("Click"));
 		menu.ShowLeaderboard();
 		EngineHost.RunFrames(5);
 		screen = UnityEngine.Object.FindObjectOfType<UILeaderboardHandler>();

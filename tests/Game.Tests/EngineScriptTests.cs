@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Worlds = LevelSequence.Worlds;
 using Levels = LevelSequence.Levels;
 
@@ -106,7 +107,7 @@ public class EngineScriptTests
 	public void SteppedAnimationStepsSortedFramesAndLoopsOnlyWhenAsked()
 	{
 		TestWorld.Reset();
-		UIAtlas atlas = TestWorld.Add<UIAtlas>("Atlas");
+		UIAtlas atlas = Add<UIAtlas>("Atlas");
 		foreach (string name in new[] { "frame_b", "other", "frame_c", "frame_a" })
 		{
 			atlas.spriteList.Add(new UISpriteData { name = name });
@@ -137,12 +138,5 @@ public class EngineScriptTests
 		Assert.Equal("frame_c", sprite.spriteName);
 		anim.GoToFrame(1);
 		Assert.Equal("frame_b", sprite.spriteName);
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
 	}
 }

@@ -5,42 +5,20 @@ using System.Collections.Generic;
 using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Object = UnityEngine.Object;
 using Worlds = LevelSequence.Worlds;
 using Levels = LevelSequence.Levels;
 
 public class LevelFlowTests
 {
-	static GameObject _prefabs;
 	static GameObject _player;
 
 	#region Scene building
-	static GameObject Prefab(string name, GameObject parent = null)
+	// The level's sounds here do not play on awake.
+	static T Sound<T>(GameObject go, float length = 0.2f) where T : Component
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = (parent ?? _prefabs).transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static GameObject Inactive(string name)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		return go;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		return Prefab(name, parent).AddComponent<T>();
-	}
-
-	static T Sound<T>(GameObject go, float length = 0.2f) where T : SoundEffectsManager
-	{
-		AudioSource source = go.AddComponent<AudioSource>();
-		source.clip = new AudioClip("sfx", length);
-		source.playOnAwake = false;
-		return go.AddComponent<T>();
+		return TestWorld.Sound<T>(go, length, false);
 	}
 
 	static GameObject Button(GameObject parent, string name, MonoBehaviour target)
@@ -48,14 +26,6 @@ public class LevelFlowTests
 		UIButton button = Child<UIButton>(parent, name);
 		button.onClick.Add(new EventDelegate(target, name));
 		return button.gameObject;
-	}
-
-	static void Click(Component screen, string button)
-	{
-		foreach (UIButton b in screen.GetComponentsInChildren<UIButton>(true))
-		{
-			if (b.name == button) b.SendMessage("OnClick");
-		}
 	}
 
 	static void Touch(Component trigger, string message = "OnTriggerEnter")
@@ -66,11 +36,6 @@ public class LevelFlowTests
 	static void Hit(Component target, Collider by)
 	{
 		target.SendMessage("OnCollisionEnter", new Collision(by));
-	}
-
-	static LevelProperties Level
-	{
-		get { return GameManager.Instance.LevelProperties; }
 	}
 
 	/// <summary>The UI root with its controller and the prefabs of the message, loading, end-level and tutorial screens.</summary>
@@ -154,7 +119,7 @@ public class LevelFlowTests
 	static void BuildLevel(Action levelObjects, params Vector3[] scarabs)
 	{
 		new GameObject("GameManager").AddComponent<GameManager>();
-		_prefabs = Inactive("Prefabs");
+		Prefabs = Inactive("Prefabs");
 		GameObject audio = new GameObject("Audio");
 		audio.AddComponent<AudioSource>().clip = new AudioClip("theme", 30f);
 		audio.AddComponent<SceneAudioManager>();
@@ -209,7 +174,7 @@ public class LevelFlowTests
 		LevelSequence.WorldLevel worldLevel = new LevelSequence.WorldLevel(world, level);
 		EngineHost.RegisterScene(worldLevel.ToString(), build);
 		new GameObject("GameManager").AddComponent<GameManager>();
-		_prefabs = Inactive("Prefabs");
+		Prefabs = Inactive("Prefabs");
 		BuildUI();
 		DataManager.Instance.GameSettings.Set("ShowAdvertProbability", -100);
 		Assert.True(LevelSequence.Instance.LoadLevel(worldLevel, false));

@@ -5,49 +5,22 @@ using System.Collections.Generic;
 using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Object = UnityEngine.Object;
 using Items = InventoryDataManager.Items;
 
 public class LevelTests
 {
-	static GameObject _prefabs;
 	static GameObject _player;
 	static UIController _ui;
 
 	#region Scene building
-	static GameObject Prefab(string name, GameObject parent = null)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = (parent ?? _prefabs).transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		return Prefab(name, parent).AddComponent<T>();
-	}
-
-	static T Sound<T>(GameObject go) where T : SoundEffectManager
-	{
-		go.AddComponent<AudioSource>().clip = new AudioClip("sfx", 0.2f);
-		return go.AddComponent<T>();
-	}
-
 	static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method)
 	{
 		UIButton button = Child<UIButton>(parent, name);
 		button.onClick.Add(new EventDelegate(target, method));
 		Child<UILabel>(button.gameObject, "Label");
 		return button;
-	}
-
-	static void Click(GameObject screen, string button)
-	{
-		foreach (UIButton b in screen.GetComponentsInChildren<UIButton>(true))
-		{
-			if (b.name == button) b.SendMessage("OnClick");
-		}
 	}
 
 	static UISprite Sprites(GameObject go, int count)
@@ -57,11 +30,6 @@ public class LevelTests
 		UISprite sprite = go.AddComponent<UISprite>();
 		sprite.atlas = atlas;
 		return sprite;
-	}
-
-	static LevelProperties Level
-	{
-		get { return GameManager.Instance.LevelProperties; }
 	}
 
 	/// <summary>
@@ -78,11 +46,8 @@ public class LevelTests
 	static void BuildScene(int lives = 3, float targetTime = -1f, int hitPoints = 1, Action levelObjects = null)
 	{
 		new GameObject("GameManager").AddComponent<GameManager>();
-		GameObject audio = new GameObject("Audio");
-		audio.AddComponent<AudioSource>();
-		audio.AddComponent<SceneAudioManager>();
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
+		Add<AudioSource>("Audio").gameObject.AddComponent<SceneAudioManager>();
+		Prefabs = Inactive("Prefabs");
 		GameObject uiCamera = new GameObject("UICamera") { tag = "MainUICamera" };
 		uiCamera.AddComponent<Camera>();
 		uiCamera.AddComponent<UICamera>();
@@ -103,7 +68,7 @@ public class LevelTests
 		hp._startingHitPoints = hitPoints;
 		hp._killSound = Sound<SoundEffectPlayRandom>(Prefab("KillSound", _player));
 		hp._killSound._soundEffects = new List<AudioClip> { new AudioClip("argh", 0.5f) };
-		hp._playerDeathEffectPrefab = Child<ParticleSystem>(_prefabs, "DeathEffect");
+		hp._playerDeathEffectPrefab = Child<ParticleSystem>(Prefabs, "DeathEffect");
 		_player.AddComponent<BandageManager>();
 		_player.AddComponent<ShowPlayer>();
 		_player.AddComponent<ActionManager>();
@@ -125,16 +90,11 @@ public class LevelTests
 		GameObject root = new GameObject("UI Root");
 		root.SetActive(false);
 		_ui = root.AddComponent<UIController>();
-		_ui._dialogBoxPrefab = DialogPrefab();
+		_ui._dialogBoxPrefab = DialogPrefab(0.2f);
 		_ui._saveMeScreenPrefab = SaveMePrefab();
 		_ui._activityIndicatorPrefab = Prefab("ActivityIndicator");
 		_ui._settingsPrefab = Prefab("Settings");
-		_ui._messagePrefab = Prefab("Message");
-		_ui._messagePrefab.AddComponent<UIMessageHandler>();
-		TweenAlpha fade = Child<TweenAlpha>(_ui._messagePrefab, "Text");
-		fade.gameObject.AddComponent<UILabel>();
-		fade.duration = 0.5f;
-		fade.enabled = false;
+		_ui._messagePrefab = MessagePrefab();
 		GameObject livesHud = Prefab("Lives", root);
 		Child<UILabel>(livesHud, "Count");
 		livesHud.AddComponent<UILivesController>();
@@ -191,24 +151,9 @@ public class LevelTests
 	{
 		Func<UILoadingScreenHandler> loading = () => Object.FindObjectOfType<UILoadingScreenHandler>();
 		Assert.True(EngineHost.RunUntil(() => loading() != null && loading()._startLevelButton.activeSelf, 300));
-		Click(loading().gameObject, "StartButton");
+		Click(loading(), "StartButton");
 		EngineHost.RunFrames(2);
 		Assert.Equal("W01L03", Application.loadedLevelName);
-	}
-
-	static GameObject DialogPrefab()
-	{
-		GameObject dialog = Prefab("DialogBox");
-		Sound<SoundEffectManager>(dialog);
-		UIDialogBoxHandler handler = dialog.AddComponent<UIDialogBoxHandler>();
-		Child<UILabel>(dialog, "TitleText");
-		Child<UILabel>(dialog, "BodyText");
-		GameObject grid = Child<UIGrid>(dialog, "Buttons").gameObject;
-		foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-		{
-			Button(grid, name, handler, name == "Cancel" ? "OnCancelButtonPress" : "OnOkButtonPress");
-		}
-		return dialog;
 	}
 
 	static GameObject SaveMePrefab()
@@ -247,7 +192,7 @@ public class LevelTests
 		Child<ParticleSystem>(go, "SmokeEffect");
 		Child<Light>(go, "Light");
 		Checkpoint checkpoint = go.AddComponent<Checkpoint>();
-		checkpoint._respawnEffectPrefab = Child<ParticleSystem>(_prefabs, "RespawnEffect").gameObject;
+		checkpoint._respawnEffectPrefab = Child<ParticleSystem>(Prefabs, "RespawnEffect").gameObject;
 		checkpoint._respawnEffectPrefab.GetComponent<ParticleSystem>().duration = 1f;
 		go.SetActive(true);
 		return checkpoint;
@@ -297,11 +242,11 @@ public class LevelTests
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal("48", saveMe.GetComponent<UISaveMeDialogHandler>()._scarabReviveCostLabel.text);
 		DataManager.Instance.Inventory.SetItemUsed(Items.Scarab, 10);
-		Click(saveMe, "Scarabs");
+		Click(saveMe.transform, "Scarabs");
 		Assert.Equal("Not enough scarabs available.", DialogText());
-		Click(Object.FindObjectOfType<UIDialogBoxHandler>().gameObject, "OKOnly");
+		Click(Object.FindObjectOfType<UIDialogBoxHandler>(), "OKOnly");
 		DataManager.Instance.Inventory.SetItemGained(Items.Scarab, 10);
-		Click(saveMe, "Scarabs");
+		Click(saveMe.transform, "Scarabs");
 		Assert.Equal(2, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
 		Assert.False(GameManager.Instance.PauseGame.IsPaused);
 		Assert.True(EngineHost.RunUntil(Respawned, 400));
@@ -311,22 +256,22 @@ public class LevelTests
 		saveMe = die();
 		Assert.Equal("57", saveMe.GetComponent<UISaveMeDialogHandler>()._scarabReviveCostLabel.text);
 		DataManager.Instance.Inventory.SetItemGained(Items.ElixirOfLife, 1);
-		Click(saveMe, "Elixir");
+		Click(saveMe.transform, "Elixir");
 		Assert.Equal(0, DataManager.Instance.Inventory.GetItemAmount(Items.ElixirOfLife));
 		Assert.True(EngineHost.RunUntil(Respawned, 400));
 
 		// A watched advert, once per level
 		saveMe = die();
-		Click(saveMe, "WatchAdvert");
+		Click(saveMe.transform, "WatchAdvert");
 		Assert.True(EngineHost.RunUntil(Respawned, 400));
 		Assert.True(Level.SaveAdvertWatched);
 		saveMe = die();
 		Assert.False(saveMe.GetComponent<UISaveMeDialogHandler>()._saveMe.isEnabled);
 
 		// Restart, confirmed in a dialog, reloads the level
-		Click(saveMe, "Restart");
+		Click(saveMe.transform, "Restart");
 		Assert.Equal("Are you sure you want to restart this level?", DialogText());
-		Click(Object.FindObjectOfType<UIDialogBoxHandler>().gameObject, "OK");
+		Click(Object.FindObjectOfType<UIDialogBoxHandler>(), "OK");
 		EngineHost.RunFrames(2);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(_player == null);
@@ -872,7 +817,7 @@ public class LevelTests
 	public void J27_PauseBarOpensSettingsAndStoreRestartsAndQuitsToTheWorldMap()
 	{
 		EnterLevel(AddPauseUi);
-		GameObject bar = Object.FindObjectOfType<PauseBarUI>().gameObject;
+		PauseBarUI bar = Object.FindObjectOfType<PauseBarUI>();
 		Object.FindObjectOfType<PauseButton>().SendMessage("OnClick");
 
 		Click(bar, "Settings");
@@ -884,7 +829,7 @@ public class LevelTests
 		GameObject player = _player;
 		Click(bar, "Restart");
 		Assert.Equal("Are you sure you want to restart this level?", DialogText());
-		Click(Object.FindObjectOfType<UIDialogBoxHandler>().gameObject, "OK");
+		Click(Object.FindObjectOfType<UIDialogBoxHandler>(), "OK");
 		Assert.False(GameManager.Instance.PauseGame.IsPaused);
 		Assert.Equal("The Great Pyramid  -  Level  03", Object.FindObjectOfType<UILoadingScreenHandler>()._titleText.text);
 		StartLoadedLevel();
@@ -893,11 +838,11 @@ public class LevelTests
 
 		// Quit to the world map
 		GameManager manager = GameManager.Instance;
-		bar = Object.FindObjectOfType<PauseBarUI>().gameObject;
+		bar = Object.FindObjectOfType<PauseBarUI>();
 		Object.FindObjectOfType<PauseButton>().SendMessage("OnClick");
 		Click(bar, "WorldMap");
 		Assert.Equal("Quit level and go to world map?", DialogText());
-		Click(Object.FindObjectOfType<UIDialogBoxHandler>().gameObject, "OK");
+		Click(Object.FindObjectOfType<UIDialogBoxHandler>(), "OK");
 		Assert.Equal(GameManager.MenuLoader.WorldMap, manager.CurrentMenu);
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 60));
 		Assert.Equal(1f, Time.timeScale);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Object = UnityEngine.Object;
 using Worlds = LevelSequence.Worlds;
 using Levels = LevelSequence.Levels;
@@ -12,7 +13,6 @@ using Items = InventoryDataManager.Items;
 
 public class MenuTests
 {
-	static GameObject _prefabs;
 	static Light _torch;
 	static GameObject _pillar, _sky;
 
@@ -28,10 +28,8 @@ public class MenuTests
 	// What the menu scene holds (the kept GameManager comes from the boot scene).
 	static UIController BuildScene()
 	{
-		GameObject audio = new GameObject("Audio");
-		audio.AddComponent<AudioSource>();
-		audio.AddComponent<SceneAudioManager>();
-		new GameObject("UICamera") { tag = "MainUICamera" }.AddComponent<Camera>();
+		Add<AudioSource>("Audio").gameObject.AddComponent<SceneAudioManager>();
+		Add<Camera>("UICamera", "MainUICamera");
 		new GameObject("Ambient").AddComponent<LevelAmbient>()._sceneAmbientColor = Color.red;
 		_torch = new GameObject("Torch").AddComponent<Light>();
 		_pillar = new GameObject("Pillar");
@@ -39,66 +37,23 @@ public class MenuTests
 		// The sky reads its own instance of the shared "Background" material.
 		_sky = new GameObject("Sky");
 		_sky.AddComponent<SpriteRenderer>().material = new Material((Shader)null) { name = "Background (Instance)" };
-		_prefabs = new GameObject("Prefabs");
-		_prefabs.SetActive(false);
+		Prefabs = Inactive("Prefabs");
 
 		GameObject root = new GameObject("UI Root");
 		root.SetActive(false);
 		UIController ui = root.AddComponent<UIController>();
 		ui._dialogBoxPrefab = DialogPrefab();
 		ui._activityIndicatorPrefab = Prefab("ActivityIndicator");
-		ui._messagePrefab = Prefab("Message");
-		ui._messagePrefab.AddComponent<UIMessageHandler>();
-		TweenAlpha fade = Child<TweenAlpha>(ui._messagePrefab, "Text");
-		fade.gameObject.AddComponent<UILabel>();
-		fade.from = 1f;
-		fade.to = 0f;
-		fade.duration = 0.5f;
-		fade.enabled = false;
+		ui._messagePrefab = MessagePrefab(0f);
 		ui._loadingScreenPrefab = LoadingScreenPrefab();
 		ui._settingsPrefab = SettingsPrefab();
 		root.SetActive(true);
 		return ui;
 	}
 
-	static GameObject Prefab(string name, GameObject parent = null)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = (parent ?? _prefabs).transform;
-		return go;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		return Prefab(name, parent).AddComponent<T>();
-	}
-
-	static SoundEffectManager Sound(GameObject go)
-	{
-		go.AddComponent<AudioSource>().clip = new AudioClip("click", 0.1f);
-		return go.AddComponent<SoundEffectManager>();
-	}
-
 	static EventDelegate Call(MonoBehaviour target, string method)
 	{
 		return new EventDelegate(target, method);
-	}
-
-	static GameObject DialogPrefab()
-	{
-		GameObject dialog = Prefab("DialogBox");
-		Sound(dialog);
-		UIDialogBoxHandler handler = dialog.AddComponent<UIDialogBoxHandler>();
-		Child<UILabel>(dialog, "TitleText");
-		Child<UILabel>(dialog, "BodyText");
-		GameObject grid = Child<UIGrid>(dialog, "Buttons").gameObject;
-		foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-		{
-			UIButton button = Child<UIButton>(grid, name);
-			button.onClick.Add(Call(handler, name == "Cancel" ? "OnCancelButtonPress" : "OnOkButtonPress"));
-			Child<UILabel>(button.gameObject, "Label");
-		}
-		return dialog;
 	}
 
 	static GameObject LoadingScreenPrefab()
@@ -161,8 +116,7 @@ public class MenuTests
 		GameObject menu = new GameObject("MainMenu");
 		menu.SetActive(false);
 		MainMenuUI ui = menu.AddComponent<MainMenuUI>();
-		ui._worldMap = new GameObject("WorldMap");
-		ui._worldMap.transform.parent = menu.transform;
+		ui._worldMap = Child(menu, "WorldMap");
 		ui._buttonClick = Sound(Prefab("Click", menu));
 		ui._achievementsButton = Child<TweenColor>(menu, "AchievementsButton");
 		ui._achievementsButton.enabled = false;
@@ -175,8 +129,7 @@ public class MenuTests
 
 	static UIButton Button(GameObject parent, string name)
 	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
+		GameObject go = Child(parent, name);
 		Sound(go);
 		return go.AddComponent<UIButton>();
 	}
@@ -212,17 +165,6 @@ public class MenuTests
 			}
 		}
 		EngineHost.RunUntil(() => dialog == null, 60);
-	}
-
-	/// <summary>Parse answers from a worker thread (ContinueWith), so sign-ins get frames with a short real pause each.</summary>
-	static bool WaitFor(Func<bool> condition)
-	{
-		for (int i = 0; i < 300 && !condition(); i++)
-		{
-			EngineHost.RunFrames(1);
-			System.Threading.Thread.Sleep(1);
-		}
-		return condition();
 	}
 
 	static bool Busy()
@@ -280,7 +222,7 @@ public class MenuTests
 		Assert.False(menu._worldMap.activeSelf);
 
 		Press("OK");
-		Assert.True(WaitFor(() => menu._worldMap.activeSelf));
+		Assert.True(WaitUntil(() => menu._worldMap.activeSelf));
 		Assert.True(SignInManager.Instance.GoogleGameService.IsSignedIn);
 		Assert.True(DataManager.Instance.GameSettings.Get("GoogleGameAuthAccepted", false));
 		Assert.Equal(GameManager.MenuLoader.WorldMap, GameManager.Instance.CurrentMenu);
@@ -534,7 +476,7 @@ public class MenuTests
 
 		settings._gameServicesSlider.Value = true;
 		Press("OK");
-		Assert.True(WaitFor(() => SignInManager.Instance.GoogleGameService.IsSignedIn && !Busy()));
+		Assert.True(WaitUntil(() => SignInManager.Instance.GoogleGameService.IsSignedIn && !Busy()));
 		Assert.True(DataManager.Instance.GameSettings.Get("GoogleGameAuthAccepted", false));
 		settings._gameServicesSlider.Value = false;
 		Assert.StartsWith("Are you sure you want to Sign Out", DialogText());
@@ -611,7 +553,7 @@ public class MenuTests
 			Assert.True(GameManager._giveScarabs);
 			Assert.True(GameManager._unlockLevels);
 			Assert.Equal(10000, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
-			Assert.True(WaitFor(() => !SignInManager.Instance.IsProcessing));
+			Assert.True(WaitUntil(() => !SignInManager.Instance.IsProcessing));
 			Assert.True(SignInManager.Instance.GoogleGameService.IsSignedIn);
 			DataManager.Instance.Init(null);
 			foreach (string button in new[] { "Show Achievments", "Metadata", "Structured Metadata" })

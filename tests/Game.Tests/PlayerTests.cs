@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TouchScript.Gestures;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Items = InventoryDataManager.Items;
 
 public class PlayerTests
@@ -11,12 +12,9 @@ public class PlayerTests
 	static BandageManager _bandages;
 	static GameObject[] _poles;
 
-	static T Sound<T>(GameObject parent) where T : SoundEffectsManager
+	static T Sound<T>(GameObject parent) where T : Component
 	{
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.parent = parent.transform;
-		go.AddComponent<AudioSource>().clip = new AudioClip("sfx", 0.5f);
-		return go.AddComponent<T>();
+		return TestWorld.Sound<T>(Child(parent, typeof(T).Name), 0.5f);
 	}
 
 	static Vector2 ScreenPoint(Vector3 world)
@@ -32,9 +30,7 @@ public class PlayerTests
 		GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
 		cam.AddComponent<Camera>();
 		cam.transform.position = new Vector3(0, 0, -20);
-		GameObject audio = new GameObject("Audio");
-		audio.AddComponent<AudioSource>();
-		audio.AddComponent<SceneAudioManager>();
+		Add<AudioSource>("Audio").gameObject.AddComponent<SceneAudioManager>();
 		new GameObject("Level").AddComponent<LevelProperties>();
 		new GameObject("LevelAreas") { tag = "LevelAreas" }.AddComponent<TapGesture>();
 

@@ -2,10 +2,10 @@
 // the achievements screen (the order goes to the print service stand-in on this machine).
 using System;
 using System.Linq;
-using System.Threading;
 using HTTP.Server;
 using UnityEngine;
 using Xunit;
+using static TestWorld;
 using Items = InventoryDataManager.Items;
 
 /// <summary>What the menu scene and the UI prefabs hold, for the account and social tests.</summary>
@@ -17,7 +17,7 @@ static class MenuScene
 
 		new GameObject("GameManager").AddComponent<GameManager>();
 		new GameObject("Audio").AddComponent<SceneAudioManager>();
-		new GameObject("UICamera") { tag = "MainUICamera" }.AddComponent<Camera>();
+		Add<Camera>("UICamera", "MainUICamera");
 
 		GameObject dialog = new GameObject("Dialog");
 		Sound(dialog);
@@ -32,42 +32,6 @@ static class MenuScene
 		ui._dialogBoxPrefab = dialog;
 		ui._activityIndicatorPrefab = new GameObject("ActivityIndicator");
 		ui.gameObject.SetActive(true);
-	}
-
-	/// <summary>A component on a new inactive object, to be wired before it wakes; withSound puts a
-	/// click sound before it, as the UI prefabs do.</summary>
-	public static T Inactive<T>(string name, bool withSound = false) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		if (withSound)
-			Sound(go);
-		return go.AddComponent<T>();
-	}
-
-	public static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
-	}
-
-	public static SoundEffectManager Sound(GameObject go)
-	{
-		go.AddComponent<AudioSource>().clip = new AudioClip("click", 0.1f);
-		return go.AddComponent<SoundEffectManager>();
-	}
-
-	/// <summary>Runs frames until condition holds, giving worker threads (Parse tasks, HTTP) real time
-	/// between frames; false after about ten seconds.</summary>
-	public static bool WaitUntil(Func<bool> condition)
-	{
-		return EngineHost.RunUntil(() =>
-		{
-			if (condition()) return true;
-			Thread.Sleep(5);
-			return false;
-		}, 2000);
 	}
 
 	/// <summary>The body texts of the dialogs shown.</summary>
@@ -85,8 +49,8 @@ public class SocialTests
 	{
 		MenuScene.Build();
 		DataManager.Instance.GameSettings.Set("StoreShareDone", DateTime.MinValue);
-		UIStoreEarnHandler earn = MenuScene.Inactive<UIStoreEarnHandler>("Free");
-		earn._wathchedAdvertsLabel = MenuScene.Child<UILabel>(earn.gameObject, "Watched");
+		UIStoreEarnHandler earn = Inactive<UIStoreEarnHandler>("Free");
+		earn._wathchedAdvertsLabel = Child<UILabel>(earn.gameObject, "Watched");
 		earn.gameObject.SetActive(true);
 		int scarabs = DataManager.Instance.Inventory.GetItemAmount(Items.Scarab);
 
@@ -122,14 +86,14 @@ public class SocialTests
 			DataManager.Instance.PlayerData.Save(DataProcessType.Both);
 
 			// The main menu and the achievements screen with its item and grid prefabs
-			MainMenuUI menu = MenuScene.Inactive<MainMenuUI>("MainMenu");
+			MainMenuUI menu = Inactive<MainMenuUI>("MainMenu");
 			menu._worldMap = new GameObject("WorldMap");
-			menu._buttonClick = MenuScene.Sound(new GameObject("Click"));
-			menu._achievementsButton = MenuScene.Child<TweenColor>(menu.gameObject, "Achievements");
-			MenuScene.Child<UILabel>(menu._achievementsButton.gameObject, "Count");
+			menu._buttonClick = Sound(new GameObject("Click"));
+			menu._achievementsButton = Child<TweenColor>(menu.gameObject, "Achievements");
+			Child<UILabel>(menu._achievementsButton.gameObject, "Count");
 			menu.gameObject.SetActive(true);
 
-			UIAchievementsHandler screen = MenuScene.Inactive<UIAchievementsHandler>("Achievements", true);
+			UIAchievementsHandler screen = Inactive<UIAchievementsHandler>("Achievements", true);
 			screen._achievementsScrollView = new GameObject("ScrollView");
 			screen._achievementsScrollView.transform.parent = screen.transform;
 			screen._achievementsGridPrefab = new GameObject("Grid");
@@ -141,7 +105,7 @@ public class SocialTests
 			// The set is listed once, at its third tier
 			UIAchievementsItem snake = Assert.Single(screen.GetComponentsInChildren<UIAchievementsItem>(), i => i._achievementTitle.text == "SNAKE_SMASH_");
 			snake.ClaimButton();
-			Assert.True(MenuScene.WaitUntil(() => MenuScene.Dialogs().Length > 0));
+			Assert.True(WaitUntil(() => MenuScene.Dialogs().Length > 0));
 
 			ThreeDPrintService.Order order = Assert.Single(service.Orders);
 			Assert.Equal("549209b541d176f440a0ee76", order.productCode);
@@ -159,16 +123,15 @@ public class SocialTests
 	{
 		GameObject prefab = new GameObject("Item");
 		UIAchievementsItem item = prefab.AddComponent<UIAchievementsItem>();
-		item._achievementTitle = MenuScene.Child<UILabel>(prefab, "Title");
-		item._achievementDescription = MenuScene.Child<UILabel>(prefab, "Description");
-		item._achievementSlider = MenuScene.Child<UISlider>(prefab, "Slider");
-		item._achievementProgress = MenuScene.Child<UILabel>(prefab, "Progress");
-		item._prizeIcon = MenuScene.Child<UISprite>(prefab, "Prize");
-		item._achievementPrizeCount = MenuScene.Child<UILabel>(prefab, "PrizeCount");
-		item._achievementIcon = MenuScene.Child<UISprite>(prefab, "Icon");
-		item._lock = MenuScene.Child<UISprite>(prefab, "Lock");
-		item._claimButton = new GameObject("Claim");
-		item._claimButton.transform.parent = prefab.transform;
+		item._achievementTitle = Child<UILabel>(prefab, "Title");
+		item._achievementDescription = Child<UILabel>(prefab, "Description");
+		item._achievementSlider = Child<UISlider>(prefab, "Slider");
+		item._achievementProgress = Child<UILabel>(prefab, "Progress");
+		item._prizeIcon = Child<UISprite>(prefab, "Prize");
+		item._achievementPrizeCount = Child<UILabel>(prefab, "PrizeCount");
+		item._achievementIcon = Child<UISprite>(prefab, "Icon");
+		item._lock = Child<UISprite>(prefab, "Lock");
+		item._claimButton = Child(prefab, "Claim");
 		item._pyramidLeft = item._pyramidRight = item._pyramidMiddle = item._claimButton;
 		return prefab;
 	}

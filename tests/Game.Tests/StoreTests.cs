@@ -7,76 +7,28 @@ using ChartboostSDK;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
+using static TestWorld;
 using Items = InventoryDataManager.Items;
 using Achievement = AchievementsManager.Achievement;
 using Bundle = BillingManager.PurchasableItems;
 
 public class StoreTests
 {
-	static GameObject _prefabs;
-
 	#region Scene building
-	static GameObject Child(GameObject parent, string name, string tag = null)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		if (tag != null)
-		{
-			go.tag = tag;
-		}
-		return go;
-	}
-
-	// A prefab asset: held under an inactive kept object, so its scripts sleep until instantiated.
-	static GameObject Prefab(string name)
-	{
-		if (_prefabs == null)
-		{
-			_prefabs = new GameObject("Prefabs");
-			_prefabs.SetActive(false);
-			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
-		}
-		return Child(_prefabs, name);
-	}
-
-	static SoundEffectManager Sound(GameObject go)
-	{
-		go.AddComponent<AudioSource>().clip = new AudioClip("sfx", 0.1f);
-		return go.AddComponent<SoundEffectManager>();
-	}
-
-	// A child object holding one component.
-	static T Part<T>(GameObject parent, string name) where T : Component
-	{
-		return Child(parent, name).AddComponent<T>();
-	}
-
 	// The menu scene's managers: GameManager (with SkinsHandler), audio, the UI camera and the
 	// UIController holding the dialog and activity prefabs.
 	static UIController BuildUI()
 	{
-		_prefabs = null;
 		GameObject gm = new GameObject("GameManager");
 		gm.AddComponent<GameManager>();
 		gm.AddComponent<SkinsHandler>();
-		GameObject audio = new GameObject("Audio");
-		audio.AddComponent<AudioSource>();
-		audio.AddComponent<SceneAudioManager>();
-		new GameObject("UICamera") { tag = "MainUICamera" }.AddComponent<Camera>();
+		Add<AudioSource>("Audio").gameObject.AddComponent<SceneAudioManager>();
+		Add<Camera>("UICamera", "MainUICamera");
 
-		GameObject dialog = Prefab("Dialog");
-		Sound(dialog);
-		UIDialogBoxHandler handler = dialog.AddComponent<UIDialogBoxHandler>();
-		Part<UILabel>(dialog, "TitleText");
-		Part<UILabel>(dialog, "BodyText");
-		GameObject grid = Child(dialog, "Buttons");
-		grid.AddComponent<UIGrid>();
-		foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
-		{
-			GameObject button = Child(grid, name);
-			button.AddComponent<UIButton>().onClick.Add(new EventDelegate(handler, name == "Cancel" ? "OnCancelButtonPress" : "OnOkButtonPress"));
-			Part<UILabel>(button, "Label");
-		}
+		// The prefabs are kept, as the scene is built again when it loads.
+		Prefabs = Inactive("Prefabs");
+		UnityEngine.Object.DontDestroyOnLoad(Prefabs);
+		GameObject dialog = DialogPrefab();
 
 		GameObject uiGo = new GameObject("UI");
 		uiGo.SetActive(false);
@@ -93,10 +45,10 @@ public class StoreTests
 		GameObject store = Prefab("Store");
 		Sound(store);
 		UIStoreHandler handler = store.AddComponent<UIStoreHandler>();
-		handler._powerupsTab = Part<UIButton>(store, "PowerupsTab");
-		handler._skinsTab = Part<UIButton>(store, "SkinsTab");
-		handler._bundlesTab = Part<UIButton>(store, "BundlesTab");
-		handler._freeTab = Part<UIButton>(store, "FreeTab");
+		handler._powerupsTab = Child<UIButton>(store, "PowerupsTab");
+		handler._skinsTab = Child<UIButton>(store, "SkinsTab");
+		handler._bundlesTab = Child<UIButton>(store, "BundlesTab");
+		handler._freeTab = Child<UIButton>(store, "FreeTab");
 		handler._skinsTab.defaultColor = handler._bundlesTab.defaultColor = handler._freeTab.defaultColor = handler._disabledColor;
 		ui._storePrefab = store;
 		return store;
@@ -106,10 +58,10 @@ public class StoreTests
 	static GameObject Figures(GameObject parent, out GameObject madu)
 	{
 		GameObject phero = Child(parent, "Phero");
-		Part<SkinnedMeshRenderer>(phero, "Body");
-		Child(phero, "Back", "ItemEquipmentLocationBack");
+		Child<SkinnedMeshRenderer>(phero, "Body");
+		Child(phero, "Back").tag = "ItemEquipmentLocationBack";
 		madu = Child(parent, "Madu");
-		Part<MeshRenderer>(madu, "MaduBody");
+		Child<MeshRenderer>(madu, "MaduBody");
 		return phero;
 	}
 
@@ -160,12 +112,6 @@ public class StoreTests
 		return UnityEngine.Object.FindObjectOfType<UIDialogBoxHandler>();
 	}
 
-	// Frames run until a dialog opens; the game server answers on another thread.
-	static void AwaitDialog()
-	{
-		Assert.True(EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return OpenDialog() != null; }, 2000));
-	}
-
 	// Reads the open dialog's text, presses one of its buttons and waits until it is gone.
 	static string Press(string button)
 	{
@@ -185,17 +131,17 @@ public class StoreTests
 		UIController ui = BuildUI();
 		GameObject panel = Child(StorePrefab(ui), "Powerups");
 		UIStorePowerupHandler powerups = panel.AddComponent<UIStorePowerupHandler>();
-		Part<UISpriteAnimation>(panel, "Preview");
+		Child<UISpriteAnimation>(panel, "Preview");
 		powerups._buyingSound = Sound(Child(panel, "BuySound"));
 		powerups._grid = Child(panel, "Grid");
 		powerups._grid.AddComponent<UICenterOnChild>();
-		UILabel title = Part<UILabel>(panel, "Title"), amount = Part<UILabel>(panel, "Amount"), other = Part<UILabel>(panel, "Other");
+		UILabel title = Child<UILabel>(panel, "Title"), amount = Child<UILabel>(panel, "Amount"), other = Child<UILabel>(panel, "Other");
 		foreach (Items kind in new[] { Items.Armour, Items.FeatherFall })
 		{
 			GameObject go = Child(powerups._grid, kind.ToString());
 			go.transform.localPosition = new Vector3(kind == Items.Armour ? 0 : 200, 0, 0);
 			go.AddComponent<UISprite>();
-			Part<UILabel>(go, "Pack");
+			Child<UILabel>(go, "Pack", atWorldOrigin: true);
 			StorePowerupItem item = go.AddComponent<StorePowerupItem>();
 			item._item = kind;
 			item._title = kind.ToString();
@@ -212,8 +158,8 @@ public class StoreTests
 		MainMenuUI menu = menuGo.AddComponent<MainMenuUI>();
 		menu._worldMap = Child(menuGo, "WorldMap");
 		menu._buttonClick = Sound(Child(menuGo, "Click"));
-		menu._achievementsButton = Part<TweenColor>(menuGo, "Achievements");
-		Part<UILabel>(menu._achievementsButton.gameObject, "Count");
+		menu._achievementsButton = Child<TweenColor>(menuGo, "Achievements");
+		Child<UILabel>(menu._achievementsButton.gameObject, "Count");
 		menuGo.SetActive(true);
 		DataManager.Instance.Inventory.SetItemGained(Items.Scarab, 100);
 
@@ -259,7 +205,7 @@ public class StoreTests
 			skins._phero.AddComponent<StoreCharactersRotate>();
 			skins._grid = Child(panel, "Grid");
 			skins._grid.AddComponent<UICenterOnChild>();
-			UILabel text = Part<UILabel>(panel, "Text");
+			UILabel text = Child<UILabel>(panel, "Text");
 			foreach (SkinsHandler.AvailableSkins kind in new[] { SkinsHandler.AvailableSkins.DefaultSkin, SkinsHandler.AvailableSkins.NinjaSkin })
 			{
 				GameObject go = Child(skins._grid, kind.ToString());
@@ -270,9 +216,9 @@ public class StoreTests
 				item._item = (Items)Enum.Parse(typeof(Items), kind.ToString());
 				item._price = 300;
 				item._titleLabel = item._descrptionLabel = item._priceLabel = text;
-				item._selectButton = Child(go, "Select");
-				item._buyButton = Child(go, "Buy");
-				item._selectedIcon = Child(go, "Selected");
+				item._selectButton = Child(go, "Select", atWorldOrigin: true);
+				item._buyButton = Child(go, "Buy", atWorldOrigin: true);
+				item._selectedIcon = Child(go, "Selected", atWorldOrigin: true);
 				item._selectedIcon.SetActive(false);
 			}
 		});
@@ -346,11 +292,11 @@ public class StoreTests
 		go.SetActive(false);
 		StoreBundleItem item = go.AddComponent<StoreBundleItem>();
 		item._sellingItem = sold;
-		item._name = Part<UILabel>(go, "Name");
-		item._scarabAmountLabel = Part<UILabel>(go, "Amount");
-		item._priceLabel = Part<UILabel>(go, "Price");
-		item._itemIcon = Part<UISprite>(go, "Icon");
-		Part<UIButton>(go, "Buy");
+		item._name = Child<UILabel>(go, "Name");
+		item._scarabAmountLabel = Child<UILabel>(go, "Amount");
+		item._priceLabel = Child<UILabel>(go, "Price");
+		item._itemIcon = Child<UISprite>(go, "Icon");
+		Child<UIButton>(go, "Buy");
 		go.SetActive(true);
 		return item;
 	}
@@ -533,8 +479,17 @@ public class StoreTests
 		{
 			Assert.Equal(AchievementsManager.AchievementState.Unclaimed, achievements.AchievementsDataList.Find(a => a.Achievement == unlocked).State);
 		}
+		// A snake killed counts towards Punisher and SnakeSmash
+		GameObject snake = Inactive("Snake");
+		snake.AddComponent<SphereCollider>();
+		EnemyHitPoints snakeHitPoints = snake.AddComponent<EnemyHitPoints>();
+		snake.AddComponent<EnemyAchievementsHandler>()._enemy = EnemyAchievementsHandler.Enemies.Snake;
+		snake.SetActive(true);
+		snakeHitPoints.HitFor(5);
+
 		achievements.ConvertToAchievementData(null);
-		Assert.Equal(1, achievements.AchievementsDataList.Find(a => a.Achievement == Achievement.Punisher1).CompletedSteps);
+		Assert.Equal(2, achievements.AchievementsDataList.Find(a => a.Achievement == Achievement.Punisher1).CompletedSteps);
+		Assert.Equal(1, achievements.AchievementsDataList.Find(a => a.Achievement == Achievement.SnakeSmash1).CompletedSteps);
 	}
 
 	[Fact]
@@ -547,8 +502,8 @@ public class StoreTests
 		GameObject go = new GameObject("SignUp");
 		go.SetActive(false);
 		UISignUpHandler signUp = go.AddComponent<UISignUpHandler>();
-		signUp._username = Part<UIInput>(go, "Name");
-		signUp._email = Part<UIInput>(go, "Email");
+		signUp._username = Child<UIInput>(go, "Name");
+		signUp._email = Child<UIInput>(go, "Email");
 		go.SetActive(true);
 
 		signUp.SignUpPressed();
@@ -560,14 +515,14 @@ public class StoreTests
 
 		signUp._email.value = "phero@tomb.eg";
 		signUp.SignUpPressed();
-		AwaitDialog();
+		Assert.True(WaitUntil(() => OpenDialog() != null));
 		Assert.Equal("Username already exists. Please try again.", Press("OKOnly"));
 		Assert.True(signUp._username.gameObject.activeSelf);
 
 		signUp._username.value = "Phero";
 		signUp._email.value = "Taken@Tomb.eg";
 		signUp.SignUpPressed();
-		AwaitDialog();
+		Assert.True(WaitUntil(() => OpenDialog() != null));
 		Assert.Equal("This Email is already being used. Please try again.", Press("OKOnly"));
 	}
 }

@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
 /// Shared setup of the tests: a fresh engine world, a fresh save folder, empty service stand-ins and
-/// fresh game singletons (every static `_instance` field of the game is cleared), no old service listeners.
+/// fresh game singletons (every static `_instance` field of the game is cleared), no old service listeners;
+/// and the scene-building helpers the test files share.
 /// </summary>
 static class TestWorld
 {
@@ -52,5 +54,128 @@ static class TestWorld
 			go.tag = tag;
 		}
 		return go.AddComponent<T>();
+	}
+
+	/// <summary>The level properties of the scene.</summary>
+	public static LevelProperties Level
+	{
+		get { return GameManager.Instance.LevelProperties; }
+	}
+
+	/// <summary>The inactive holder of the prefabs: what it holds sleeps until instantiated.</summary>
+	public static GameObject Prefabs;
+
+	/// <summary>A new inactive GameObject, to be wired before it wakes.</summary>
+	public static GameObject Inactive(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>A component on a new inactive object; withSound puts a click sound before it, as the UI prefabs do.</summary>
+	public static T Inactive<T>(string name, bool withSound = false) where T : Component
+	{
+		GameObject go = Inactive(name);
+		if (withSound)
+		{
+			Sound(go);
+		}
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>A new GameObject under parent, at the parent's origin (or left at the world origin).</summary>
+	public static GameObject Child(GameObject parent, string name, bool atWorldOrigin = false)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		if (!atWorldOrigin)
+		{
+			go.transform.localPosition = Vector3.zero;
+		}
+		return go;
+	}
+
+	public static T Child<T>(GameObject parent, string name, bool atWorldOrigin = false) where T : Component
+	{
+		return Child(parent, name, atWorldOrigin).AddComponent<T>();
+	}
+
+	/// <summary>A new object under parent, or else under the prefab holder (made when missing).</summary>
+	public static GameObject Prefab(string name, GameObject parent = null)
+	{
+		if (parent == null && !Prefabs)
+		{
+			Prefabs = Inactive("Prefabs");
+		}
+		return Child(parent ?? Prefabs, name);
+	}
+
+	/// <summary>An AudioSource with a clip of the given length, then the sound script T.</summary>
+	public static T Sound<T>(GameObject go, float length = 0.2f, bool playOnAwake = true) where T : Component
+	{
+		AudioSource source = go.AddComponent<AudioSource>();
+		source.clip = new AudioClip("click", length);
+		source.playOnAwake = playOnAwake;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>The click sound of the UI prefabs.</summary>
+	public static SoundEffectManager Sound(GameObject go)
+	{
+		return Sound<SoundEffectManager>(go, 0.1f);
+	}
+
+	/// <summary>The dialog box prefab: a click sound, TitleText and BodyText, and a grid of the OK, OKOnly
+	/// and Cancel buttons (each with a label) calling its UIDialogBoxHandler.</summary>
+	public static GameObject DialogPrefab(float soundLength = 0.1f)
+	{
+		GameObject dialog = Prefab("DialogBox");
+		Sound<SoundEffectManager>(dialog, soundLength);
+		UIDialogBoxHandler handler = dialog.AddComponent<UIDialogBoxHandler>();
+		Child<UILabel>(dialog, "TitleText");
+		Child<UILabel>(dialog, "BodyText");
+		GameObject grid = Child<UIGrid>(dialog, "Buttons").gameObject;
+		foreach (string name in new[] { "OK", "OKOnly", "Cancel" })
+		{
+			UIButton button = Child<UIButton>(grid, name);
+			button.onClick.Add(new EventDelegate(handler, name == "Cancel" ? "OnCancelButtonPress" : "OnOkButtonPress"));
+			Child<UILabel>(button.gameObject, "Label");
+		}
+		return dialog;
+	}
+
+	/// <summary>The message prefab: a UIMessageHandler with a Text label whose alpha tween (from 1 to fadeTo) waits disabled.</summary>
+	public static GameObject MessagePrefab(float fadeTo = 1f)
+	{
+		GameObject message = Prefab("Message");
+		message.AddComponent<UIMessageHandler>();
+		TweenAlpha fade = Child<TweenAlpha>(message, "Text");
+		fade.gameObject.AddComponent<UILabel>();
+		fade.to = fadeTo;
+		fade.duration = 0.5f;
+		fade.enabled = false;
+		return message;
+	}
+
+	/// <summary>Clicks the buttons of that name under screen, inactive ones too.</summary>
+	public static void Click(Component screen, string button)
+	{
+		foreach (UIButton candidate in screen.GetComponentsInChildren<UIButton>(true))
+		{
+			if (candidate.name == button) candidate.SendMessage("OnClick");
+		}
+	}
+
+	/// <summary>Runs frames until condition holds, giving worker threads (Parse tasks, HTTP) real time
+	/// between frames; false after about ten seconds.</summary>
+	public static bool WaitUntil(Func<bool> condition)
+	{
+		return EngineHost.RunUntil(() =>
+		{
+			if (condition()) return true;
+			Thread.Sleep(5);
+			return false;
+		}, 2000);
 	}
 }
