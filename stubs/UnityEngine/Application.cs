@@ -56,8 +56,6 @@ namespace UnityEngine
 		/// <summary>Loaded (progress 0.9) at the start of the next frame; activated then, or in the first frame after allowSceneActivation is set.</summary>
 		public static AsyncOperation LoadLevelAsync(string name) { return Queue(SceneIndex(name), name); }
 
-		public static AsyncOperation LoadLevelAsync(int index) { return Queue(index, index < _sceneNames.Count ? _sceneNames[index] : ""); }
-
 		static AsyncOperation Queue(int index, string name)
 		{
 			AsyncOperation op = new AsyncOperation { _index = index, _name = name, _frame = Time.frameCount };

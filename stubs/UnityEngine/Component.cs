@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Component and Behaviour, the parts attached to a
 // GameObject; they hand GetComponent, tag, name and SendMessage on to their GameObject.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -25,12 +23,8 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return gameObject.renderer; } }
 
-		public Light light { get { return gameObject.light; } }
-
 		public AudioSource audio { get { return gameObject.audio; } }
 		#endregion
-
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
@@ -47,11 +41,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			gameObject.SendMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			gameObject.BroadcastMessage(methodName, value, options);
 		}
 	}
 

@@ -30,8 +30,6 @@ namespace UnityEngine
 		public float progress { get; internal set; }
 
 		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction

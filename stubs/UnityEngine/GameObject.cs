@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): GameObject, its components, activation, tags, layers,
-// lookups by name and tag, and SendMessage/BroadcastMessage (messages found by name, private too).
+// lookups by name and tag, and SendMessage (messages found by name, private too).
 using System;
 using System.Collections.Generic;
 
@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal readonly List<Component> _components = new List<Component>();
 		internal bool _activeSelf = true;
 		internal bool _keepOnLoad;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -68,8 +66,6 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		public Light light { get { return GetComponent<Light>(); } }
-
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -80,7 +76,7 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (Type required in new[] { rc.m_Type0, rc.m_Type1 })
 					if (required != null && !required.IsAbstract && required != typeof(Collider) && GetComponent(required) == null) AddComponent(required);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
@@ -152,11 +148,6 @@ namespace UnityEngine
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject go in Subtree()) go.SendMessage(methodName, value, go == this ? options : SendMessageOptions.DontRequireReceiver);
-		}
 		#endregion
 
 		#region Find
@@ -178,8 +169,6 @@ namespace UnityEngine
 			GameObject[] all = FindGameObjectsWithTag(tag);
 			return all.Length > 0 ? all[0] : null;
 		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{

@@ -10,8 +10,6 @@ namespace UnityEngine
 
 		int _mask;
 
-		public int value { get { return _mask; } set { _mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask._mask; }
 
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { _mask = intVal }; }
@@ -27,8 +25,6 @@ namespace UnityEngine
 			}
 			return layer;
 		}
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] ?? "" : ""; }
 
 		public static int GetMask(params string[] layerNames)
 		{

@@ -64,13 +64,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Kill(); }
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in EngineHost._coroutines.ToArray()) if (c._owner == this && c._routine == routine) c.Kill();
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in EngineHost._coroutines.ToArray()) if (c._owner == this) c.Kill();

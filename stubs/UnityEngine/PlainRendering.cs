@@ -196,12 +196,6 @@ namespace UnityEngine
 			return new Ray(t.position, t.rotation * ToCameraSpace(position, 1f));
 		}
 
-		// position.z is the distance in front of the camera.
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return transform.position + transform.rotation * ToCameraSpace(position, position.z);
-		}
-
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);

@@ -27,8 +27,6 @@ public static class FB
 {
 	public static bool IsInitialized { get; private set; }
 	public static bool IsLoggedIn { get; private set; }
-	public static string UserId { get { return IsLoggedIn ? "local-user" : ""; } }
-	public static string AccessToken { get { return IsLoggedIn ? "local-token" : ""; } }
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
 	{

@@ -3,27 +3,18 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-// A call set in the inspector: a method (no arguments) of a target script, or a callback.
+// A call set in the inspector: a method (no arguments) of a target script.
 [System.Serializable]
 public class EventDelegate
 {
-	public delegate void Callback();
-
 	public MonoBehaviour target;
 	public string methodName;
-	[System.NonSerialized] Callback _callback;
 
-	public EventDelegate() { }
-	public EventDelegate(Callback call) { _callback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
 	public void Execute()
 	{
-		if (_callback != null)
-		{
-			_callback();
-		}
-		else if (target != null && !string.IsNullOrEmpty(methodName))
+		if (target != null && !string.IsNullOrEmpty(methodName))
 		{
 			MethodInfo m = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
 			if (m != null) m.Invoke(target, null);
@@ -35,13 +26,6 @@ public class EventDelegate
 		if (list == null) return;
 		foreach (EventDelegate d in list.ToArray())
 			if (d != null) d.Execute();
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-	{
-		EventDelegate d = new EventDelegate(callback);
-		list.Add(d);
-		return d;
 	}
 }
 

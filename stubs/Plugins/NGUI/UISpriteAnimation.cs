@@ -78,10 +78,6 @@ public class UISpriteAnimation : MonoBehaviour
 		if (sprite != null && _index < _names.Count) sprite.spriteName = _names[_index];
 	}
 
-	public void Play() { _active = true; }
-
-	public void Pause() { _active = false; }
-
 	public void ResetToBeginning()
 	{
 		_active = true;

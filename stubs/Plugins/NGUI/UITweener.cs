@@ -18,12 +18,6 @@ public abstract class UITweener : MonoBehaviour
 	bool _started;
 	float _delayLeft;
 
-	public float tweenFactor
-	{
-		get { return _factor; }
-		set { _factor = Mathf.Clamp01(value); }
-	}
-
 	protected void Update()
 	{
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
@@ -88,16 +82,9 @@ public abstract class UITweener : MonoBehaviour
 	{
 		Play(_factor <= 0f);
 	}
-
-	public void ResetToBeginning()
-	{
-		_started = false;
-		_factor = _forward ? 0f : 1f;
-		Sample(_factor, false);
-	}
 }
 
-// Tweens the alpha of the UIRect (widget or panel) on its object.
+// Tweens the alpha of the UIRect (a widget) on its object.
 public class TweenAlpha : UITweener
 {
 	public float from = 1f;

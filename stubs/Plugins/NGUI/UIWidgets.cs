@@ -1,4 +1,4 @@
-// Stand-in for NGUI (the UI library): widgets, panel, root, atlas, camera and input.
+// Stand-in for NGUI (the UI library): widgets, root, atlas, camera and input.
 // Widgets only hold their values; nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,7 +23,6 @@ public class UIWidget : UIRect
 	public Color color = Color.white;
 	public int width = 100;
 	public int height = 100;
-	public int depth;
 
 	public override float alpha
 	{
@@ -42,18 +41,6 @@ public class UISprite : UIWidget
 {
 	public UIAtlas atlas;
 	public string spriteName;
-}
-
-public class UIPanel : UIRect
-{
-	public int depth;
-	float _alpha = 1f;
-
-	public override float alpha
-	{
-		get { return _alpha; }
-		set { _alpha = Mathf.Clamp01(value); }
-	}
 }
 
 public class UIRoot : MonoBehaviour

@@ -45,14 +45,6 @@ namespace Parse
 		readonly Dictionary<string, bool> _read = new Dictionary<string, bool>();
 		readonly Dictionary<string, bool> _write = new Dictionary<string, bool>();
 
-		public ParseACL() { }
-
-		public ParseACL(ParseUser owner)
-		{
-			SetReadAccess(owner, true);
-			SetWriteAccess(owner, true);
-		}
-
 		public bool PublicReadAccess { get; set; }
 		public bool PublicWriteAccess { get; set; }
 
@@ -74,8 +66,6 @@ namespace Parse
 			if (obj.ObjectId == null) throw new InvalidOperationException("Save the object before adding it to a relation.");
 			Ids.Add(obj.ObjectId);
 		}
-
-		public void Remove(T obj) { Ids.Remove(obj.ObjectId); }
 
 		public ParseQuery<T> Query
 		{
@@ -117,16 +107,6 @@ namespace Parse
 			get { object v; return _fields.TryGetValue("ACL", out v) ? (ParseACL)v : null; }
 			set { _fields["ACL"] = value; }
 		}
-
-		public object this[string key]
-		{
-			get { return _fields[key]; }
-			set { _fields[key] = value; }
-		}
-
-		public bool ContainsKey(string key) { return _fields.ContainsKey(key); }
-
-		public T Get<T>(string key) { return Convert<T>(_fields[key]); }
 
 		protected T GetProperty<T>([CallerMemberName] string propertyName = null)
 		{
@@ -193,8 +173,6 @@ namespace Parse
 			lock (Lock)
 				Subclasses[new T().ClassName] = typeof(T);
 		}
-
-		public static ParseQuery<ParseObject> GetQuery(string className) { return new ParseQuery<ParseObject>(className); }
 
 		/// <summary>Host/test hook: empties the store and logs the current user out.</summary>
 		public static void ClearStore()

@@ -13,7 +13,6 @@ namespace Parse
 		readonly string _className;
 		List<Func<IDictionary<string, object>, bool>> _where = new List<Func<IDictionary<string, object>, bool>>();
 		List<KeyValuePair<string, bool>> _order = new List<KeyValuePair<string, bool>>();	// field, descending
-		int _skip;
 		int _limit = -1;
 
 		public ParseQuery() : this(ClassNameOf()) { }
@@ -29,7 +28,7 @@ namespace Parse
 		ParseQuery<T> With(Action<ParseQuery<T>> change)
 		{
 			ParseQuery<T> q = new ParseQuery<T>(_className) { _where = new List<Func<IDictionary<string, object>, bool>>(_where),
-				_order = new List<KeyValuePair<string, bool>>(_order), _skip = _skip, _limit = _limit };
+				_order = new List<KeyValuePair<string, bool>>(_order), _limit = _limit };
 			change(q);
 			return q;
 		}
@@ -44,11 +43,8 @@ namespace Parse
 
 		#region Conditions
 
-		public ParseQuery<T> WhereEqualTo(string key, object value) { return Where(r => Same(Value(r, key), value)); }
-		public ParseQuery<T> WhereGreaterThan(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) > 0); }
 		public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) >= 0); }
 		public ParseQuery<T> WhereLessThan(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) < 0); }
-		public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) <= 0); }
 
 		public ParseQuery<T> WhereContains(string key, string substring)
 		{
@@ -60,11 +56,7 @@ namespace Parse
 
 		#region Order and paging
 
-		public ParseQuery<T> OrderBy(string key) { return With(q => { q._order.Clear(); q._order.Add(new KeyValuePair<string, bool>(key, false)); }); }
 		public ParseQuery<T> OrderByDescending(string key) { return With(q => { q._order.Clear(); q._order.Add(new KeyValuePair<string, bool>(key, true)); }); }
-		public ParseQuery<T> ThenBy(string key) { return With(q => q._order.Add(new KeyValuePair<string, bool>(key, false))); }
-		public ParseQuery<T> ThenByDescending(string key) { return With(q => q._order.Add(new KeyValuePair<string, bool>(key, true))); }
-		public ParseQuery<T> Skip(int count) { return With(q => q._skip = count); }
 		public ParseQuery<T> Limit(int count) { return With(q => q._limit = count); }
 
 		#endregion
@@ -90,11 +82,7 @@ namespace Parse
 					});
 					rows = sorted;
 				}
-				if (page)
-				{
-					rows = rows.Skip(_skip);
-					if (_limit >= 0) rows = rows.Take(_limit);
-				}
+				if (page && _limit >= 0) rows = rows.Take(_limit);
 				return rows.Select(r => (T)ParseObject.FromRow(_className, typeof(T), r)).ToList();
 			}
 		}
@@ -111,8 +99,6 @@ namespace Parse
 			return first != null ? Task.FromResult(first) : Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "No results matched the query."));
 		}
 
-		public Task<T> GetAsync(string objectId) { return WhereEqualTo("objectId", objectId).FirstAsync(); }
-
 		#endregion
 
 		#region Comparison
@@ -120,15 +106,6 @@ namespace Parse
 		static bool IsNumber(object v)
 		{
 			return v is int || v is long || v is float || v is double || v is short || v is byte || v is decimal || v is uint || v is ulong;
-		}
-
-		static bool Same(object a, object b)
-		{
-			if (a is ParseObject && b is ParseObject) return ((ParseObject)a).ObjectId == ((ParseObject)b).ObjectId;
-			if (a is Enum) a = System.Convert.ToInt64(a);
-			if (b is Enum) b = System.Convert.ToInt64(b);
-			if (IsNumber(a) && IsNumber(b)) return System.Convert.ToDouble(a) == System.Convert.ToDouble(b);
-			return Equals(a, b);
 		}
 
 		// Missing values sort first.

@@ -8,13 +8,11 @@ namespace TouchScript
 {
 	public interface ITouch
 	{
-		int Id { get; }
 		Vector2 Position { get; }
 	}
 
 	internal class TouchPoint : ITouch
 	{
-		public int Id { get; set; }
 		public Vector2 Position { get; set; }
 	}
 }
@@ -33,7 +31,7 @@ namespace TouchScript.Gestures
 			Vector2 sum = Vector2.zero;
 			for (int i = 0; i < positions.Length; i++)
 			{
-				touches.Add(new TouchPoint { Id = i, Position = positions[i] });
+				touches.Add(new TouchPoint { Position = positions[i] });
 				sum += positions[i];
 			}
 			ActiveTouches = touches;
