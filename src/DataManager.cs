@@ -107,21 +107,11 @@ public class DataManager
 	}
 
 	/// <summary>
-	/// Calls exactly one of the two on the next frame, through the GameManager's coroutines; with no
-	/// GameManager in the scene it answers at once.
+	/// Calls exactly one of the two on the next frame, through the GameManager's coroutines.
 	/// </summary>
 	public void CheckConnection(Action onAvailable, Action onUnavailable)
 	{
-		IEnumerator check = DoCheckConnection(onAvailable, onUnavailable);
-
-		if (GameManager.Instance != null)
-		{
-			GameManager.Instance.CoroutineProvider(check);
-		}
-		else
-		{
-			while (check.MoveNext()) { }
-		}
+		GameManager.Instance.CoroutineProvider(DoCheckConnection(onAvailable, onUnavailable));
 	}
 	#endregion
 

@@ -51,20 +51,11 @@ public class ParseDataHandler
 
 	/// <summary>
 	/// Calls onDone on the main thread once the task has finished, through the GameManager's
-	/// coroutines; with no GameManager in the scene it waits for the task here.
+	/// coroutines.
 	/// </summary>
 	public static void OnMainThread(Task task, Action onDone)
 	{
-		IEnumerator wait = WaitForTask(task, onDone);
-
-		if (GameManager.Instance != null)
-		{
-			GameManager.Instance.CoroutineProvider(wait);
-		}
-		else
-		{
-			while (wait.MoveNext()) { }
-		}
+		GameManager.Instance.CoroutineProvider(WaitForTask(task, onDone));
 	}
 	#endregion
 
