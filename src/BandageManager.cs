@@ -116,7 +116,7 @@ public class BandageManager : MonoBehaviour
 		}
 		else
 		{
-			if (GetAttachedBandages().Length >= _maxBandages)
+			if (MaxBandagesAttached)
 			{
 				Detach(_attachedBandages[0]);
 			}

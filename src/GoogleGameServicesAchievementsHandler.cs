@@ -20,7 +20,7 @@ public class GoogleGameServicesAchievementsHandler
 
 	public List<GPGAchievementMetadata> GetAllAchievementMetadata()
 	{
-		return PlayGameServices.getAllAchievementMetadata() ?? new List<GPGAchievementMetadata>();
+		return PlayGameServices.getAllAchievementMetadata();
 	}
 
 	public void UnlockAchievement(string achievementID, Action<string> onSuccess, Action<string> onFailed)

@@ -1,6 +1,6 @@
 /*
  * Plays a particle effect where the object collides with an object whose layer is in
- * _effectWith; ~0 accepts every layer. The effect removes itself once played.
+ * _effectWith (by default every layer). The effect removes itself once played.
  */
 using UnityEngine;
 
@@ -12,7 +12,7 @@ public class ParticleEffectPlayOnCollide : MonoBehaviour
 	protected void OnCollisionEnter(Collision collision)
 	{
 		int collisionLayermask = 1 << collision.gameObject.layer;
-		if (_collisionEffectPrefab == null || (_effectWith != ~0 && (collisionLayermask & _effectWith) == 0))
+		if (_collisionEffectPrefab == null || (collisionLayermask & _effectWith) == 0)
 		{
 			return;
 		}
