@@ -206,8 +206,7 @@ public class GameManager : MonoBehaviour
 	{
 		get 
 		{
-			// Without a player (the menus) this stays null, as PauseGame expects.
-			if (_actionManager == null && Player != null)
+			if (_actionManager == null)
 			{
 				// Read from the `Player` object, so it follows that getter's re-search when the
 				// player is replaced.

@@ -30,6 +30,9 @@ public class MenuTests
 	{
 		Add<AudioSource>("Audio").gameObject.AddComponent<SceneAudioManager>();
 		Add<Camera>("UICamera", "MainUICamera");
+		// The player and Madu stand in the menu as in the game's MainMenu scene.
+		new GameObject("Phero").tag = "Player";
+		new GameObject("Madu").tag = "Madu";
 		new GameObject("Ambient").AddComponent<LevelAmbient>()._sceneAmbientColor = Color.red;
 		_torch = new GameObject("Torch").AddComponent<Light>();
 		_pillar = new GameObject("Pillar");
