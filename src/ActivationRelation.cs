@@ -196,7 +196,7 @@ public class ActivationRelation : MonoBehaviour {
             }
 
             int count = _actions.FindAll(actionObj => actionObj.IsActivated).Count;
-            if (count == _requiresNumberAmount) {
+            if (count >= _requiresNumberAmount) {
                 // Actions complete.
                 if (!_isActivationComplete) {
                     // Activate reactions.

@@ -450,8 +450,21 @@ public class LevelTests
 		Assert.True(camera.IsZoomingEnabled);
 	}
 
+	static void Relation(ActivationRelation.ActionRequirements requirements, int amount, List<ActivatableObject> actions, ActivatableObject reaction)
+	{
+		GameObject relationObject = new GameObject("Relation");
+		relationObject.SetActive(false);
+		ActivationRelation relation = relationObject.AddComponent<ActivationRelation>();
+		relation._requirements = requirements;
+		relation._requiresNumberAmount = amount;
+		relation._activationShow = amount == 0;
+		relation._actions = actions;
+		relation._reactions = new List<ActivatableObject> { reaction };
+		relationObject.SetActive(true);
+	}
+
 	[Fact]
-	public void J24_LeversOpenTheDoorOnlyWhenAllAreOnAndTheCameraShowsIt()
+	public void J24_LeversOpenTheDoorWhenAllAreOnAndTheGateFromTwoOfThree()
 	{
 		BuildLevel();
 		CameraController camera = Camera.main.GetComponent<CameraController>();
@@ -459,16 +472,13 @@ public class LevelTests
 		int playerLayer = 1 << LayerMask.NameToLayer("Player");
 		AnimatedActivatableObject left = Triggered<AnimatedActivatableObject>("LeverL", new Vector3(-5, 1, 0), false);
 		AnimatedActivatableObject right = Triggered<AnimatedActivatableObject>("LeverR", new Vector3(5, 1, 0), false);
+		AnimatedActivatableObject third = Triggered<AnimatedActivatableObject>("LeverM", new Vector3(0, 1, 0), false);
 		left.GetComponent<ActivateByTrigger>()._activatedBy = right.GetComponent<ActivateByTrigger>()._activatedBy = playerLayer;
 		AnimatedActivatableObject door = new GameObject("Door").AddComponent<AnimatedActivatableObject>();
 		door.transform.position = new Vector3(40, 1, 0);
-		GameObject relationObject = new GameObject("Relation");
-		relationObject.SetActive(false);
-		ActivationRelation relation = relationObject.AddComponent<ActivationRelation>();
-		relation._requirements = ActivationRelation.ActionRequirements.RequiresAll;
-		relation._actions = new List<ActivatableObject> { left, right };
-		relation._reactions = new List<ActivatableObject> { door };
-		relationObject.SetActive(true);
+		AnimatedActivatableObject gate = new GameObject("Gate").AddComponent<AnimatedActivatableObject>();
+		Relation(ActivationRelation.ActionRequirements.RequiresAll, 0, new List<ActivatableObject> { left, right }, door);
+		Relation(ActivationRelation.ActionRequirements.RequiresNumber, 2, new List<ActivatableObject> { left, right, third }, gate);
 
 		// A bandage (another layer) does not pull a lever
 		GameObject bandage = new GameObject("Bandage") { layer = LayerMask.NameToLayer("Bandages") };
@@ -478,12 +488,18 @@ public class LevelTests
 		Assert.True(left.GetComponent<Animator>().GetBool("Activate"));
 		EngineHost.RunFrames(60);
 		Assert.False(door.IsActivated);
+		Assert.False(gate.IsActivated);
 
 		Touch(right);
-		Assert.True(EngineHost.RunUntil(() => door.IsActivated, 120));
+		Assert.True(EngineHost.RunUntil(() => door.IsActivated && gate.IsActivated, 120));
 		Assert.True(door.GetComponent<Animator>().GetBool("Activate"));
 		Assert.True(EngineHost.RunUntil(() => camera.transform.position.x > 30f, 120));
 		Assert.True(EngineHost.RunUntil(() => camera.transform.position.x < 7f, 300));
+
+		// A third lever on top of the two needed keeps the gate open
+		Touch(third);
+		EngineHost.RunFrames(120);
+		Assert.True(gate.IsActivated);
 	}
 
 	[Fact]
