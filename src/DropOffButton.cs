@@ -33,6 +33,8 @@ public class DropOffButton : MonoBehaviour
 	protected void OnClick()
 	{
 		_buttonClickSound.Play();
+		BandageManager bandageManager = GameManager.Instance.ActionManager.BandageManager;
+		bandageManager.Detach(bandageManager.PickupBandage);
 		
 		// always disable this button
 		_dropOffButton.gameObject.SetActive(false);

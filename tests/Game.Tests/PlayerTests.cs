@@ -136,6 +136,39 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void J21_DropOffButtonLetsGoOfTheCarriedObjectAndKeepsTheAnchor()
+	{
+		BuildLevel();
+		TapOn(_poles[0]);
+		GameObject jar = new GameObject("Jar") { layer = LayerMask.NameToLayer("PickUpObjects") };
+		jar.transform.position = new Vector3(2, -3, 0);
+		jar.AddComponent<BoxCollider>();
+		jar.AddComponent<Rigidbody>();
+		GameObject pickUp = new GameObject("PickUpButton");
+		GameObject dropOff = new GameObject("DropOffButton");
+		dropOff.SetActive(false);
+		PickUpButton pickUpButton = pickUp.AddComponent<PickUpButton>();
+		pickUpButton._dropOffButton = dropOff;
+		pickUpButton._buttonClickSound = Sound<SoundEffectManager>(pickUp);
+		DropOffButton dropOffButton = dropOff.AddComponent<DropOffButton>();
+		dropOffButton._pickUpButton = pickUp;
+		dropOffButton._buttonClickSound = Sound<SoundEffectManager>(dropOff);
+
+		TapOn(jar);
+		Assert.Same(jar, _bandages.PickupBandage.AttachedTo);
+		Assert.NotNull(jar.GetComponent<SpringJoint>());
+		Assert.True(dropOff.activeSelf);
+
+		dropOff.SendMessage("OnClick");
+		EngineHost.RunFrames(1);
+
+		Assert.Null(_bandages.PickupBandage);
+		Assert.Null(jar.GetComponent<SpringJoint>());
+		Assert.Same(_poles[0], Assert.Single(_bandages.GetAttachedBandages()).AttachedTo);
+		Assert.True(pickUp.activeSelf);
+	}
+
+	[Fact]
 	public void J26_PowerupStartedTwiceIsRefusedAndUsesOneItem()
 	{
 		EngineHost.Reset();
