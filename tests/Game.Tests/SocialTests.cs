@@ -65,6 +65,54 @@ public class SocialTests
 		Assert.Matches(@"^You can share your next post in (6:00:00|5:59:\d\d)\.$", Assert.Single(MenuScene.Dialogs()));
 	}
 
+	// The main menu and the achievements screen with its item and grid prefabs, shown
+	static UIAchievementsHandler AchievementsScreen()
+	{
+		MainMenuUI menu = Inactive<MainMenuUI>("MainMenu");
+		menu._worldMap = new GameObject("WorldMap");
+		menu._buttonClick = Sound(new GameObject("Click"));
+		menu._achievementsButton = Child<TweenColor>(menu.gameObject, "Achievements");
+		Child<UILabel>(menu._achievementsButton.gameObject, "Count");
+		menu.gameObject.SetActive(true);
+
+		UIAchievementsHandler screen = Inactive<UIAchievementsHandler>("Achievements", true);
+		screen._achievementsScrollView = new GameObject("ScrollView");
+		screen._achievementsScrollView.transform.parent = screen.transform;
+		screen._achievementsGridPrefab = new GameObject("Grid");
+		screen._achievementsGridPrefab.AddComponent<UIGrid>();
+		screen._achievementsItemPrefab = ItemPrefab();
+		screen.gameObject.SetActive(true);
+		EngineHost.RunFrames(1);
+		return screen;
+	}
+
+	static UIAchievementsItem Entry(UIAchievementsHandler screen, string set)
+	{
+		return Assert.Single(screen.GetComponentsInChildren<UIAchievementsItem>(), i => i._achievementTitle.text == set);
+	}
+
+	[Fact]
+	public void J15_AReachedFirstTierIsClaimedWhileTheHigherTiersAreLocked()
+	{
+		MenuScene.Build();
+		PlayGameServices.authenticate();
+		// Ten kills: the first Punisher tier reached, the two others not
+		foreach (string id in new[] { "CgkIrZng8aUNEAIQCg", "CgkIrZng8aUNEAIQCw", "CgkIrZng8aUNEAIQDA" })
+			PlayGameServices.incrementAchievement(id, 10);
+		DataManager.Instance.PlayerData.Save(DataProcessType.Both);
+		int scarabs = DataManager.Instance.Inventory.GetItemAmount(Items.Scarab);
+		UIAchievementsHandler screen = AchievementsScreen();
+
+		UIAchievementsItem punisher = Entry(screen, "PUNISHER_");
+		Assert.Equal("10/10", punisher._achievementProgress.text);
+		punisher.ClaimButton();
+		Assert.True(WaitUntil(() => MenuScene.Dialogs().Length > 0));
+
+		Assert.Equal("Congratulations! You have been awarded with 10 scarabs.", Assert.Single(MenuScene.Dialogs()));
+		Assert.Equal(scarabs + 10, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
+		Assert.True(DataManager.Instance.PlayerData.IsAchievementClaimed(AchievementsManager.Achievement.Punisher1));
+	}
+
 	[Fact]
 	public void J15_ClaimingAPrintPrizePlacesOneOrderForItsProduct()
 	{
@@ -85,25 +133,10 @@ public class SocialTests
 			DataManager.Instance.PlayerData.SetAchievementClaimed(AchievementsManager.Achievement.SnakeSmash2);
 			DataManager.Instance.PlayerData.Save(DataProcessType.Both);
 
-			// The main menu and the achievements screen with its item and grid prefabs
-			MainMenuUI menu = Inactive<MainMenuUI>("MainMenu");
-			menu._worldMap = new GameObject("WorldMap");
-			menu._buttonClick = Sound(new GameObject("Click"));
-			menu._achievementsButton = Child<TweenColor>(menu.gameObject, "Achievements");
-			Child<UILabel>(menu._achievementsButton.gameObject, "Count");
-			menu.gameObject.SetActive(true);
-
-			UIAchievementsHandler screen = Inactive<UIAchievementsHandler>("Achievements", true);
-			screen._achievementsScrollView = new GameObject("ScrollView");
-			screen._achievementsScrollView.transform.parent = screen.transform;
-			screen._achievementsGridPrefab = new GameObject("Grid");
-			screen._achievementsGridPrefab.AddComponent<UIGrid>();
-			screen._achievementsItemPrefab = ItemPrefab();
-			screen.gameObject.SetActive(true);
-			EngineHost.RunFrames(1);
+			UIAchievementsHandler screen = AchievementsScreen();
 
 			// The set is listed once, at its third tier
-			UIAchievementsItem snake = Assert.Single(screen.GetComponentsInChildren<UIAchievementsItem>(), i => i._achievementTitle.text == "SNAKE_SMASH_");
+			UIAchievementsItem snake = Entry(screen, "SNAKE_SMASH_");
 			snake.ClaimButton();
 			Assert.True(WaitUntil(() => MenuScene.Dialogs().Length > 0));
 

@@ -91,8 +91,7 @@ public static class PlayGameServices
 			if (_achievements == null)
 			{
 				_achievements = new List<GPGAchievementMetadata>();
-				// Listed last first, so a set's higher tiers come before its lower ones: the achievements
-				// screen keeps the lowest unclaimed tier of a set that way.
+				// Kept last first, so a set's higher tiers come before its lower ones (see getAllAchievementMetadata).
 				for (int i = Table.Length - 3; i >= 0; i -= 3)
 				{
 					int steps = (int)Table[i + 2];
@@ -145,9 +144,13 @@ public static class PlayGameServices
 		Debug.Log("PlayGameServices: showAchievements");
 	}
 
+	/// <summary>The unlocked achievements first, then the others, last first within each group: the achievements
+	/// screen then offers a set's lowest unclaimed reached tier, or shows the progress of its next tier.</summary>
 	public static List<GPGAchievementMetadata> getAllAchievementMetadata()
 	{
-		return Achievements.ConvertAll(a => a.Copy());
+		List<GPGAchievementMetadata> listed = Achievements.FindAll(a => a.state == 0);
+		listed.AddRange(Achievements.FindAll(a => a.state != 0));
+		return listed.ConvertAll(a => a.Copy());
 	}
 
 	public static void reloadAchievementAndLeaderboardData()
