@@ -338,36 +338,43 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void J37_BillingInitPurchaseResultsAndRestore()
+	public void J37_RestoreAtBootKeepsTheSavedDataAndFindsTheAdFreePurchase()
 	{
 		TestWorld.Reset();
-		BillingManager billing = BillingManager.Instance;
-		billing.Init();
-		Assert.True(billing.IsBillerEnabled);
-		Assert.False(new GameSettingsDataManager().Get("BillingRestoreTransactions", true));
-
-		int adFree = 0, scarabs = 0;
-		billing.OnRemoveAdvertsBought += () => adFree++;
-		billing.OnScarabsBought += () => scarabs++;
-		billing.BuyItem(Bundle.RemoveAdverts);
-		Assert.False(billing.HasRemovedAdverts);
-
+		// Saved on this device, with a restore that did not finish on the last launch
+		LevelSequence.WorldLevel templeOne = new LevelSequence.WorldLevel(LevelSequence.Worlds.Temple, LevelSequence.Levels.LevelOne);
+		InventoryDataManager inventory = new InventoryDataManager();
+		inventory.SetItemGained(Items.Scarab, 2080);
+		inventory.Save(DataProcessType.LocalOnly);
+		WorldsDataManager worlds = new WorldsDataManager();
+		worlds.UnlockWorldLevel(templeOne, 500);
+		worlds.Save(DataProcessType.LocalOnly);
+		GameSettingsDataManager settings = new GameSettingsDataManager();
+		settings.Set("BillingRestoreTransactions", true);
+		settings.Save();
+		// The ad-free version, bought on an earlier install
 		Unibiller.TestPurchaseSucceeds = true;
-		billing.BuyItem(Bundle.RemoveAdverts);
-		billing.BuyItem(Bundle.SarcophagusOfScarabs);
-		Assert.True(billing.HasRemovedAdverts);
-		Assert.True(new GameSettingsDataManager().Get("StoreRemoveAdvertsPurchased", false));
-		Assert.Equal(66300, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
-		Assert.Equal(1, adFree);
-		Assert.Equal(1, scarabs);
+		Unibiller.initiatePurchase(Unibiller.GetPurchasableItemById("bungeemummy.adfreeversion"));
 
-		// A new install: the restore finds the ad-free purchase
-		DataManager.Instance.GameSettings.Set("StoreRemoveAdvertsPurchased", false);
-		DataManager.Instance.GameSettings.Set("BillingRestoreTransactions", true);
-		typeof(BillingManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		BillingManager.Instance.Init();
+		GameObject boot = new GameObject("Boot");
+		boot.SetActive(false);
+		boot.AddComponent<GameManager>()._keepManager = true;
+		boot.AddComponent<SkinsHandler>();
+		boot.SetActive(true);
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 600));
+		EngineHost.RunFrames(3);
+
+		Assert.True(BillingManager.Instance.IsBillerEnabled);
 		Assert.True(BillingManager.Instance.HasRemovedAdverts);
-		Assert.True(DataManager.Instance.GameSettings.Get("StoreRemoveAdvertsPurchased", false));
+		GameSettingsDataManager restarted = new GameSettingsDataManager();
+		Assert.False(restarted.Get("BillingRestoreTransactions", true));
+		Assert.True(restarted.Get("StoreRemoveAdvertsPurchased", false));
+		inventory = new InventoryDataManager();
+		inventory.Load(DataProcessType.LocalOnly, null, null);
+		Assert.Equal(2080, inventory.GetItemAmount(Items.Scarab));
+		worlds = new WorldsDataManager();
+		worlds.LoadFromLocal();
+		Assert.Equal(500, worlds.GetHighscore(templeOne));
 	}
 
 	// Sets each network's switch; the SDK events of earlier tests' managers are dropped.

@@ -1,6 +1,8 @@
 // Stand-in for the Unibill in-app billing library: a biller that answers unpaid. It is ready with
 // the product ids the scripts name, a purchase ends in onPurchaseFailed, purchase counts stay 0 and
 // a restore restores nothing. Only tests may set TestPurchaseSucceeds to make purchases complete.
+// As the real library answers only once the store has replied, the ready and restore answers come
+// on a later frame (the next Update of an object kept across scene loads), never inside the call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -74,8 +76,11 @@ public static class Unibiller {
 	}
 
 	public static void Initialise(object runtimeProducts = null) {
-		Debug.Log("Unibiller: ready");
-		if (onBillerReady != null) onBillerReady(UnibillState.SUCCESS);
+		AnswerLater(() =>
+		{
+			Debug.Log("Unibiller: ready");
+			if (onBillerReady != null) onBillerReady(UnibillState.SUCCESS);
+		});
 	}
 
 	public static PurchasableItem GetPurchasableItemById(string id) {
@@ -99,7 +104,27 @@ public static class Unibiller {
 	}
 
 	public static void restoreTransactions() {
-		Debug.Log("Unibiller: nothing to restore");
-		if (onTransactionsRestored != null) onTransactionsRestored(true);
+		AnswerLater(() =>
+		{
+			Debug.Log("Unibiller: nothing to restore");
+			if (onTransactionsRestored != null) onTransactionsRestored(true);
+		});
+	}
+
+	static void AnswerLater(Action answer)
+	{
+		GameObject answering = new GameObject("Unibiller");
+		UnityEngine.Object.DontDestroyOnLoad(answering);
+		answering.AddComponent<UnibillerAnswer>()._answer = answer;
+	}
+}
+
+/// <summary>Gives one answer of the biller in its first Update, then goes.</summary>
+sealed class UnibillerAnswer : MonoBehaviour {
+	internal Action _answer;
+
+	void Update() {
+		Destroy(gameObject);
+		_answer();
 	}
 }
