@@ -11,14 +11,7 @@ public class DataTests
 	public void J01_BootReachesMainMenuOnceDataIsReady()
 	{
 		TestWorld.Reset();
-		GameObject boot = new GameObject("Boot");
-		boot.SetActive(false);
-		boot.AddComponent<GameManager>()._keepManager = true;
-		boot.AddComponent<SkinsHandler>();
-		boot.AddComponent<GraphicsQuality>();
-		boot.SetActive(true);
-
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 600));
+		Assert.True(TestWorld.Boot());
 		// Init saved the settings, so a restart is no longer the first run.
 		Assert.False(new GameSettingsDataManager().Get("ApplicationFirstRun", true));
 	}

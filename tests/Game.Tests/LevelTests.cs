@@ -450,14 +450,14 @@ public class LevelTests
 		Assert.True(camera.IsZoomingEnabled);
 	}
 
-	static void Relation(ActivationRelation.ActionRequirements requirements, int amount, List<ActivatableObject> actions, ActivatableObject reaction)
+	static void Relation(ActivationRelation.ActionRequirements requirements, int amount, bool show, List<ActivatableObject> actions, ActivatableObject reaction)
 	{
 		GameObject relationObject = new GameObject("Relation");
 		relationObject.SetActive(false);
 		ActivationRelation relation = relationObject.AddComponent<ActivationRelation>();
 		relation._requirements = requirements;
 		relation._requiresNumberAmount = amount;
-		relation._activationShow = amount == 0;
+		relation._activationShow = show;
 		relation._actions = actions;
 		relation._reactions = new List<ActivatableObject> { reaction };
 		relationObject.SetActive(true);
@@ -477,8 +477,8 @@ public class LevelTests
 		AnimatedActivatableObject door = new GameObject("Door").AddComponent<AnimatedActivatableObject>();
 		door.transform.position = new Vector3(40, 1, 0);
 		AnimatedActivatableObject gate = new GameObject("Gate").AddComponent<AnimatedActivatableObject>();
-		Relation(ActivationRelation.ActionRequirements.RequiresAll, 0, new List<ActivatableObject> { left, right }, door);
-		Relation(ActivationRelation.ActionRequirements.RequiresNumber, 2, new List<ActivatableObject> { left, right, third }, gate);
+		Relation(ActivationRelation.ActionRequirements.RequiresAll, 0, true, new List<ActivatableObject> { left, right }, door);
+		Relation(ActivationRelation.ActionRequirements.RequiresNumber, 2, false, new List<ActivatableObject> { left, right, third }, gate);
 
 		// A bandage (another layer) does not pull a lever
 		GameObject bandage = new GameObject("Bandage") { layer = LayerMask.NameToLayer("Bandages") };

@@ -356,12 +356,7 @@ public class StoreTests
 		Unibiller.TestPurchaseSucceeds = true;
 		Unibiller.initiatePurchase(Unibiller.GetPurchasableItemById("bungeemummy.adfreeversion"));
 
-		GameObject boot = new GameObject("Boot");
-		boot.SetActive(false);
-		boot.AddComponent<GameManager>()._keepManager = true;
-		boot.AddComponent<SkinsHandler>();
-		boot.SetActive(true);
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 600));
+		Assert.True(Boot());
 		EngineHost.RunFrames(3);
 
 		Assert.True(BillingManager.Instance.IsBillerEnabled);

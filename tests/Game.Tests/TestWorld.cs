@@ -45,6 +45,19 @@ static class TestWorld
 		return dir;
 	}
 
+	/// <summary>Boots as the start does (the kept GameManager with SkinsHandler and GraphicsQuality);
+	/// false when the MainMenu scene was not activated within 600 frames.</summary>
+	public static bool Boot()
+	{
+		GameObject boot = new GameObject("Boot");
+		boot.SetActive(false);
+		boot.AddComponent<GameManager>()._keepManager = true;
+		boot.AddComponent<SkinsHandler>();
+		boot.AddComponent<GraphicsQuality>();
+		boot.SetActive(true);
+		return EngineHost.RunUntil(() => Application.loadedLevelName == "MainMenu", 600);
+	}
+
 	/// <summary>A new active GameObject with the given component added (Awake/OnEnable run at once).</summary>
 	public static T Add<T>(string name, string tag = null) where T : Component
 	{
