@@ -170,6 +170,7 @@ public class AchievementsManager
 
 	// private variables
 	System.Action<Achievement, AchievementState> _onAchievementDone;
+	int _numSteps;
 	System.Action _onDone;
 
 	// google play achievements handler
@@ -370,14 +371,15 @@ public class AchievementsManager
 		}
 
 		_onAchievementDone = onDone;
+		_numSteps = numSteps;
 
 		if (data.Type == AchievementType.Unlock)
 		{
-			_googleHandler.UnlockAchievement(data.AchievementID, OnAchievementUnlockDone, OnAchievementUnlockDone);
+			_googleHandler.UnlockAchievement(data.AchievementID, OnAchievementUnlockDone, null);
 		}
 		else
 		{
-			_googleHandler.IncrementAchievement(data.AchievementID, numSteps, OnAchievementIncrementDone, OnAchievementIncrementDone);
+			_googleHandler.IncrementAchievement(data.AchievementID, numSteps, OnAchievementIncrementDone, null);
 		}
 	}
 
@@ -644,6 +646,7 @@ public class AchievementsManager
 		Achievement achievement = ConvertToAchievement(achievementID);
 		AchievementData data = SearchAchievement(achievement);
 
+		data.CompletedSteps = Math.Min(data.CompletedSteps + _numSteps, data.NumberOfSteps);
 		if (data.CompletedSteps == data.NumberOfSteps)
 		{
 			data.State = AchievementState.Unclaimed;

@@ -453,6 +453,11 @@ public class StoreTests
 
 		Place<AchievementTrigger>(t => t._achievement = Achievement.Whoopsy).SendMessage("OnTriggerEnter", player.collider);
 		Place<AchievementTrigger>(t => t._achievement = Achievement.Punisher1).SendMessage("OnTriggerEnter", player.collider);
+		Place<AchievementTrigger>(t => t._achievement = Achievement.SuitUp1).SendMessage("OnTriggerEnter", player.collider);
+		// An unlock that the service refuses (as offline) stays locked
+		((List<GPGAchievementMetadata>)typeof(PlayGameServices).GetField("_achievements", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).RemoveAll(a => a.name == "SPIKED");
+		Place<AchievementTrigger>(t => t._achievement = Achievement.Spiked).SendMessage("OnTriggerEnter", player.collider);
+		Assert.Equal(AchievementsManager.AchievementState.Locked, achievements.AchievementsDataList.Find(a => a.Achievement == Achievement.Spiked).State);
 
 		// A fire trap hit that the player survives
 		GameObject trap = new GameObject("FireTrap") { layer = LayerMask.NameToLayer("Traps") };
@@ -476,8 +481,8 @@ public class StoreTests
 		Assert.Equal(11, new GameSettingsDataManager().Get(BungeeMummyAchievement.ACHIEVEMENT_COUNTER, 0));
 		Assert.True(new GameSettingsDataManager().Get(AchievementModel.ACHIEVEMENT_PHERO_COIN, false));
 
-		Assert.Equal(5, achievements.UnclaimedAchievementsCount);
-		foreach (Achievement unlocked in new[] { Achievement.Whoopsy, Achievement.HolySmokes, Achievement.FlamingPhero, Achievement.BungeeMummy, Achievement.Phero3DPrintCoin })
+		Assert.Equal(6, achievements.UnclaimedAchievementsCount);
+		foreach (Achievement unlocked in new[] { Achievement.SuitUp1, Achievement.Whoopsy, Achievement.HolySmokes, Achievement.FlamingPhero, Achievement.BungeeMummy, Achievement.Phero3DPrintCoin })
 		{
 			Assert.Equal(AchievementsManager.AchievementState.Unclaimed, achievements.AchievementsDataList.Find(a => a.Achievement == unlocked).State);
 		}
