@@ -68,7 +68,7 @@ public class ParseSignIn
         try
         {
             UnityEngine.Debug.Log("Assigning Query");
-            query = new ParseQuery<LeaderboardDataManager.Leaderboard>().WhereContains("Username", username);
+            query = new ParseQuery<LeaderboardDataManager.Leaderboard>().WhereEqualTo("Username", username);
 
         } catch (ArgumentNullException)
         {
@@ -93,7 +93,7 @@ public class ParseSignIn
         try
         {
             UnityEngine.Debug.Log("Assigning Query");
-            query = new ParseQuery<GameUser>().WhereContains("email", email);
+            query = new ParseQuery<GameUser>().WhereEqualTo("email", email);
 
         }
         catch (ArgumentNullException)

@@ -526,7 +526,8 @@ public class StoreTests
 		Assert.Equal("Username already exists. Please try again.", Press("OKOnly"));
 		Assert.True(signUp._username.gameObject.activeSelf);
 
-		signUp._username.value = "Phero";
+		// A name inside a taken one is free
+		signUp._username.value = "Mum";
 		signUp._email.value = "Taken@Tomb.eg";
 		signUp.SignUpPressed();
 		Assert.True(WaitUntil(() => OpenDialog() != null));

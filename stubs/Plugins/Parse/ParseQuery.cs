@@ -46,11 +46,7 @@ namespace Parse
 		public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) >= 0); }
 		public ParseQuery<T> WhereLessThan(string key, object value) { return Where(r => Value(r, key) != null && Compare(Value(r, key), value) < 0); }
 
-		public ParseQuery<T> WhereContains(string key, string substring)
-		{
-			if (substring == null) throw new ArgumentNullException("substring");
-			return Where(r => Value(r, key) is string && ((string)Value(r, key)).Contains(substring));
-		}
+		public ParseQuery<T> WhereEqualTo(string key, object value) { return Where(r => Equals(Value(r, key), value)); }
 
 		#endregion
 
