@@ -276,6 +276,11 @@ public class UIAchievementsItem : MonoBehaviour
 	private void OnCancelPressed()
 	{
 		_isClaiming = false;
+
+		// no email, no print: take back the prize, and the claim by rereading the player data that the cloud load saved before it
+		AchievementsManager.AchievementPrize achievementPrize = DataManager.Instance.Achievements.GetAchievementPrize(_currentAchievement);
+		DataManager.Instance.Inventory.SetItemUsed(achievementPrize.Item, achievementPrize.PrizeCount);
+		DataManager.Instance.PlayerData.Load(DataProcessType.LocalOnly, null, null);
 	}
 
 	private string GetSTLProductCode(InventoryDataManager.Items items)

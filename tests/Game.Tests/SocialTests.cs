@@ -152,6 +152,49 @@ public class SocialTests
 		}
 	}
 
+	[Fact]
+	public void J15_APrintPrizeWaitsForAnEmailAndACancelledPromptLeavesItUnclaimed()
+	{
+		MenuScene.Build();
+		HttpServer server = new HttpServer();
+		ThreeDPrintService service = new ThreeDPrintService();
+		server.Register("/orders", service);
+		server.Start();
+		try
+		{
+			DataManager.Instance.GameSettings.Set("ThreeDPrintingServiceUrl", "http://127.0.0.1:" + server.Port + "/orders");
+			// Another player's address holds this player's
+			new ParseSignIn.GameUser { Username = "other", Email = "theplayer@example.com" }.SaveAsync().Wait();
+			PlayGameServices.authenticate();
+			PlayGameServices.unlockAchievement("CgkIrZng8aUNEAIQMA");
+			DataManager.Instance.PlayerData.Save(DataProcessType.Both);
+			GameObject prompt = Prefab("Email");
+			prompt.AddComponent<UIEmailSubmit>()._email = Child<UIInput>(prompt, "Address");
+			GameManager.Instance.UIContoller._emailScreenPrefab = prompt;
+			UIAchievementsItem bungee = Entry(AchievementsScreen(), "BUNGEE_MUMMY");
+			UIEmailSubmit email = null;
+
+			bungee.ClaimButton();
+			Assert.True(WaitUntil(() => (email = UnityEngine.Object.FindObjectOfType<UIEmailSubmit>()) != null));
+			email.CancelButtonPressed();
+			EngineHost.RunFrames(1);
+			Assert.False(DataManager.Instance.PlayerData.IsAchievementClaimed(AchievementsManager.Achievement.BungeeMummy));
+			Assert.Equal(0, DataManager.Instance.Inventory.GetItemAmount(Items.BungeeMummySTL));
+
+			bungee.ClaimButton();
+			Assert.True(WaitUntil(() => (email = UnityEngine.Object.FindObjectOfType<UIEmailSubmit>()) != null));
+			email._email.value = "player@example.com";
+			email.SubmitButtonPressed();
+			Assert.True(WaitUntil(() => MenuScene.Dialogs().Length > 0));
+			Assert.Equal("player@example.com", Assert.Single(service.Orders).email);
+			Assert.True(DataManager.Instance.PlayerData.IsAchievementClaimed(AchievementsManager.Achievement.BungeeMummy));
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
 	static GameObject ItemPrefab()
 	{
 		GameObject prefab = new GameObject("Item");
