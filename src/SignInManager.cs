@@ -29,6 +29,7 @@ public class SignInManager : IDisposable
 	private string _username;
 	private ParseHelpers.ParseError _errorType;
 	private string _error;
+	private bool _hasRetried;
 
     public SignInManager()
 	{
@@ -103,6 +104,7 @@ public class SignInManager : IDisposable
 		}
 
 		IsProcessing = true;
+		_hasRetried = false;
 		_onSignInSuccess = onSignInSuccess;
 		_onSignInFailed = onSignInFailed;
 
@@ -145,8 +147,9 @@ public class SignInManager : IDisposable
 			case ParseState.SignInFailed:
 				Debug.LogError(string.Format("Parse failed to Sign in! {0}, {1}", _errorType.ToString(), _error));
 
-                if (_errorType == ParseHelpers.ParseError.UserInvalidCredentials)
+                if (_errorType == ParseHelpers.ParseError.UserInvalidCredentials && !_hasRetried)
                 {
+					_hasRetried = true;
 					_parseState = ParseState.Waiting;
 					GameManager.Instance.CoroutineProvider(WaitForParse());
 
@@ -187,8 +190,9 @@ public class SignInManager : IDisposable
 			case ParseState.SignUpFailed:
 				Debug.Log("Parse Sign Up Failed");
 
-				if (_errorType == ParseHelpers.ParseError.UserAlreadyExists)
+				if (_errorType == ParseHelpers.ParseError.UserAlreadyExists && !_hasRetried)
 				{
+					_hasRetried = true;
 					Debug.Log("Trying Parse Sign In...");
 					_parseState = ParseState.Waiting;
 					GameManager.Instance.CoroutineProvider(WaitForParse());

@@ -62,6 +62,23 @@ public class AccountTests
 	}
 
 	[Fact]
+	public void J18_AnAccountWithAnotherPasswordFailsTheSignInAndEndsIt()
+	{
+		MenuScene.Build();
+		try
+		{
+			new ParseSignIn.GameUser { Username = PlayGameServices.LocalPlayerId, Password = "other" }.SignUpAsync().Wait();
+			ParseUser.LogOut();
+			Assert.False(SignIn());
+			Assert.False(SignInManager.Instance.IsProcessing);
+		}
+		finally
+		{
+			SignInManager.Instance.Dispose();
+		}
+	}
+
+	[Fact]
 	public void J17_DivisionListAndRankComeFromStoredRowsOrderedByScore()
 	{
 		MenuScene.Build();
