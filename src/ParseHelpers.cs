@@ -28,8 +28,8 @@ public class ParseHelpers
 			if (onFailed != null)
 			{
 				onFailed(ParseError.UserCancelled, "ERROR: User Cancelled!");
-				return true;
 			}
+			return true;
 		}
 		
 		return false;
@@ -43,8 +43,8 @@ public class ParseHelpers
 			if (onFailed != null)
 			{
 				onFailed(ParseError.FaultedProcess, string.Format("ERROR: {0}", task.Exception.ToString()));
-				return true;
 			}
+			return true;
 		}
 		
 		return false;

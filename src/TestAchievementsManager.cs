@@ -69,9 +69,10 @@ public class TestAchievementsManager : MonoBehaviour
 			}
 		}
 
-		if (GUILayout.Button("Delete Data from Slot: (input slot number in Textfield Above)", GUILayout.Height(40)))
+		int slot;
+		if (GUILayout.Button("Delete Data from Slot: (input slot number in Textfield Above)", GUILayout.Height(40)) && int.TryParse(_achievementTextBox, out slot))
 		{
-			PlayGameServices.deleteCloudDataForKey(int.Parse(_achievementTextBox), true);
+			PlayGameServices.deleteCloudDataForKey(slot, true);
 		}
 
 		if (GUILayout.Button("Add Money", GUILayout.Height(40)))
