@@ -109,7 +109,7 @@ public class EnemyHitPoints : MonoBehaviour
 			rend.enabled = true;
 		}
 		
-		Collider[] cols = GetComponents<Collider>();
+		Collider[] cols = GetComponentsInChildren<Collider>();
 		foreach(Collider col in cols)
 		{
 			col.enabled = true;
@@ -118,6 +118,7 @@ public class EnemyHitPoints : MonoBehaviour
 		rigidbody.isKinematic = true;
 		EnemyActions(true);
 		IsAlive = true;
+		CurrentHitPoints = _startingHitPoints;
 	}
     
     public void SetHitPoints(int amount)

@@ -82,7 +82,7 @@ public class EnemyShoot : MonoBehaviour
 				yield return new WaitForSeconds(_shotRateSeconds);
 			}
 			
-			if(!movementEnabled)
+			if(!movementEnabled && AutoShootAllowed)
 			{
 				movementEnabled = true;
 				EnableEnemyMovement(movementEnabled);
@@ -184,6 +184,11 @@ public class EnemyShoot : MonoBehaviour
 		}
 		
 		AutomaticShoot(AutoShootAllowed);
+	}
+	
+	protected void OnDisable()
+	{
+		_autoShotRunning = false;
 	}
 	
 	protected void OnTriggerEnter(Collider collider)

@@ -221,8 +221,11 @@ public class HitObject : MonoBehaviour {
 		} else if (gameObject.layer == LayerMask.NameToLayer("Enemies")) {
 			CheckPlayerHit(obj);
 		} else if (gameObject.layer == LayerMask.NameToLayer("Traps")) {
-			CheckEnemyHit(obj);
-			CheckPlayerHit(obj);
+			if (obj.layer == LayerMask.NameToLayer("Player")) {
+				CheckPlayerHit(obj);
+			} else {
+				CheckEnemyHit(obj);
+			}
 		}
 	}
 

@@ -386,6 +386,52 @@ public class LevelTests
 		Assert.Equal(count, shots().Length);
 	}
 
+	[Fact]
+	public void J23_ShooterShootsAgainWhenReactivatedStaysStillWhenKilledAndRespawnsWhole()
+	{
+		BuildLevel(hitPoints: 9);
+		GameObject shot = Prefab("Shot");
+		shot.AddComponent<SphereCollider>();
+		shot.AddComponent<HitObject>()._destroyOnHit = false;
+		GameObject archer = Enemy("Archer", new Vector3(20, 1, 0));
+		EnemyHitPoints enemyHp = archer.AddComponent<EnemyHitPoints>();
+		enemyHp._startingHitPoints = 2;
+		enemyHp._killEffect = Child<ParticleSystem>(archer, "Poof");
+		BoxCollider head = Child<BoxCollider>(archer, "Head");
+		EnemyShoot shooter = archer.AddComponent<EnemyShoot>();
+		shooter._shotPrefab = shot;
+		shooter._shootPoint = Prefab("ShootPoint", archer).transform;
+		EnemyFollowPath patrol = archer.AddComponent<EnemyFollowPath>();
+		patrol._pathPoints = new List<Transform> { new GameObject("A").transform };
+		archer.SetActive(true);
+		Func<int> shots = () => Array.FindAll(Object.FindObjectsOfType<HitObject>(), h => h.name.StartsWith("Shot")).Length;
+		_player.transform.position = new Vector3(14, 1, 0);
+
+		// Switched off and on while shooting, he shoots again
+		Touch(archer.transform);
+		EngineHost.RunFrames(10);
+		archer.SetActive(false);
+		archer.SetActive(true);
+		Touch(archer.transform);
+		int count = shots();
+		EngineHost.RunFrames(40);
+		Assert.True(shots() > count);
+
+		// Killed while shooting, he moves no more
+		enemyHp.HitFor(2);
+		EngineHost.RunFrames(60);
+		Assert.False(patrol.IsMoving);
+
+		// Respawned with his hit points and colliders; a trap hit costs one and sparks once
+		enemyHp.Respawn();
+		Assert.True(head.enabled);
+		GameObject trap = Spikes().gameObject;
+		trap.GetComponent<HitObject>()._onHitEffect = Child<ParticleSystem>(Prefabs, "Sparks").gameObject;
+		trap.SendMessage("OnTriggerEnter", archer.GetComponent<BoxCollider>());
+		Assert.True(enemyHp.IsAlive);
+		Assert.Single(Array.FindAll(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("Sparks")));
+	}
+
 	/// <summary>An object switched by the player walking through its trigger (ActivateByTrigger on every layer).</summary>
 	static T Triggered<T>(string name, Vector3 position, bool deactivateOnExit, Action<T> setup = null) where T : ActivatableObject
 	{
