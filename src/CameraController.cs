@@ -36,6 +36,7 @@ public class CameraController : MonoBehaviour
     private float _previousRealTimeSinceStartup;
 
     private SphereCollider _sphereCollider;
+    private ScaleGesture _scaleGesture;
 
     private float _zoomDistanceMin = 50f;
     private float _zoomDistanceMax = 100f;
@@ -128,7 +129,8 @@ public class CameraController : MonoBehaviour
         _trans.position = _target.position + Vector3.back * ZoomDistance;
 
         //"Global Pinch Gesture" must be attached to an object that always exists through the game and though all levels. For that purpose, I have created "TouchScript" which is always loaded if there is a game.
-        GameManager.Instance.GlobalScaleGesture.Scaled += OnScale;
+        _scaleGesture = GameManager.Instance.GlobalScaleGesture;
+        _scaleGesture.Scaled += OnScale;
 
         GameManager.Instance.PauseGame.OnPaused += OnPaused;
 
@@ -142,6 +144,7 @@ public class CameraController : MonoBehaviour
 
     protected void OnDisable()
     {
+        _scaleGesture.Scaled -= OnScale;
         GameManager.Instance.PauseGame.OnPaused -= OnPaused;
         GameManager.Instance.PauseGame.OnUnPaused -= OnUnpaused;
     }

@@ -942,6 +942,11 @@ public class LevelTests
 		Assert.InRange(camera.transform.position.z, -100.1f, -99.5f);
 		SphereCollider reach = Array.Find(_player.GetComponents<SphereCollider>(), c => c.isTrigger);
 		Assert.Equal(1.5f * Mathf.Pow(2f, 1.5f), reach.radius, 3);
+
+		// Switched off, it takes no pinch
+		camera.enabled = false;
+		pinch.RaiseScaled(new Vector2(500, 300), new Vector2(600, 300));
+		Assert.Equal(100f, camera.ZoomDistance);
 	}
 
 	[Fact]
