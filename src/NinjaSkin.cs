@@ -56,6 +56,9 @@ public class NinjaSkin : SkinBase
             StrongBandagePowerup powerup = GameManager.Instance.Player.GetComponent<StrongBandagePowerup>();
             if (powerup != null) powerup.DestroyPowerup();
 
+            PlayerHitPoints hitPoints = GameManager.Instance.Player.GetComponent<PlayerHitPoints>();
+            if (hitPoints != null) hitPoints.OnRespawn -= OnPlayerRespawn;
+
             if (_ninjaSwordInstance != null) Destroy(_ninjaSwordInstance.gameObject);
         }
         else
@@ -87,6 +90,7 @@ public class NinjaSkin : SkinBase
 
     private void OnPlayerRespawn()
     {
-        AddStrongBandagePowerup();
+        // The skin's powerup outlives the player's death, so it is only added again when gone
+        if (GameManager.Instance.Player.GetComponent<StrongBandagePowerup>() == null) AddStrongBandagePowerup();
     }
 }

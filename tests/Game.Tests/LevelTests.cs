@@ -596,6 +596,34 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void J22_J35_NinjaSkinKeepsOneStrongPowerupThroughRespawnsAndTakesItAlong()
+	{
+		Checkpoint checkpoint = null;
+		BuildLevel(levelObjects: () => checkpoint = AddCheckpoint(Vector3.zero));
+		Child(_player, "Back").tag = "ItemEquipmentLocationBack";
+		SkinsHandler skins = GameManager.Instance.gameObject.AddComponent<SkinsHandler>();
+		skins._defaultSkinPrefab = Prefab("Default").AddComponent<PirateSkin>().gameObject;
+		NinjaSkin ninja = Prefab("Ninja").AddComponent<NinjaSkin>();
+		ninja._ninjaSwordsPrefab = Prefab("Swords");
+		skins._ninjaSkinPrefab = ninja.gameObject;
+		skins.ActivateSkin(SkinsHandler.AvailableSkins.NinjaSkin);
+		Touch(checkpoint);
+		Action dieAndRespawn = () =>
+		{
+			Touch(Spikes());
+			Assert.True(EngineHost.RunUntil(() => !Respawned(), 10));
+			Assert.True(EngineHost.RunUntil(Respawned, 400));
+		};
+
+		dieAndRespawn();
+		Assert.Single(_player.GetComponents<StrongBandagePowerup>());
+		skins.ActivateSkin(SkinsHandler.AvailableSkins.DefaultSkin);
+		EngineHost.RunFrames(1);
+		dieAndRespawn();
+		Assert.Null(_player.GetComponent<StrongBandagePowerup>());
+	}
+
+	[Fact]
 	public void J24_GravityWellSwingingTrapAndArrowActWhileTheyAreOn()
 	{
 		BuildLevel();
