@@ -116,10 +116,11 @@ public class EndPlatform : ActivatableObject
 	/// <returns>The coroutine.</returns>
 	private IEnumerator MovePlayerToEndPosition()
 	{
-		if (!IsActivated)
+		if (!IsActivated || _isEndingLevel)
 		{
 			yield break;
 		}
+		_isEndingLevel = true;
 
 		// Track information requested by honeytracks
 		int world = (int)GameManager.Instance.LevelSequence.CurrentLevel.World;
@@ -147,12 +148,6 @@ public class EndPlatform : ActivatableObject
 
 		this.GetComponent<SoundEffectManager>().Play();
 
-		if (_isEndingLevel)
-		{
-			yield break;
-		}
-		_isEndingLevel = true;
-
 		GameManager.Instance.MaduChat.MaduSayRandomFromList(50, _maduRandomQuotes); 
 
 		// Achievement Handling.
@@ -174,14 +169,15 @@ public class EndPlatform : ActivatableObject
 		//							Silver: 3 Days
 		//							Gold: 5 Days
 		//							Platinum: 10 Days
-		int dayCurrent = DateTime.Now.Day;
+		int dayCurrent = (DateTime.Today - DateTime.MinValue).Days;
+		int dayLast = DataManager.Instance.GameSettings.Get<int>("AchievementFamiliarFaceDate", DateTime.MinValue.Day);
 		
 		// Was the last level completed yesterday?
-		if (dayCurrent - 1 == DataManager.Instance.GameSettings.Get<int>("AchievementFamiliarFaceDate", DateTime.MinValue.Day))
+		if (dayCurrent - 1 == dayLast)
 		{
 			int daysCount = DataManager.Instance.GameSettings.Get<int>("AchievementFamiliarFaceCount", 0);
 			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceCount", ++daysCount);
-			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", DateTime.Now.Day);
+			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", dayCurrent);
 			if (daysCount == 10)
 			{
 				DataManager.Instance.Achievements.IncrementAchievement(AchievementsManager.Achievement.AFamiliarFace3);
@@ -195,10 +191,10 @@ public class EndPlatform : ActivatableObject
 				DataManager.Instance.Achievements.IncrementAchievement(AchievementsManager.Achievement.AFamiliarFace1);
 			}
 		}
-		else // if not then reset the counter and store this date
+		else if (dayCurrent != dayLast) // if not yesterday nor today then reset the counter and store this date
 		{
 			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceCount", 0);
-			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", DateTime.Now.Day);
+			DataManager.Instance.GameSettings.Set<int>("AchievementFamiliarFaceDate", dayCurrent);
 		}
 		
 		GameManager.Instance.ActionManager.EnableActions(false);

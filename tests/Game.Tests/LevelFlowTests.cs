@@ -109,6 +109,7 @@ public class LevelFlowTests
 		buttons.SetActive(true);
 		Button(buttons, "FacebookShare", handler);
 		Button(buttons, "GoToNextLevel", handler);
+		Button(buttons, "RestartLevel", handler);
 		return screen;
 	}
 
@@ -373,9 +374,22 @@ public class LevelFlowTests
 		DataManager.Instance.Worlds.UnlockWorldLevel(new LevelSequence.WorldLevel(Worlds.RockyCaves, Levels.LevelFifteen));
 		PlayLevel(Worlds.RockyCaves, Levels.LevelFifteen, () => BuildLevel(AddEndPlatform));
 		EngineHost.RegisterScene("MainMenu", () => new GameObject("Menu"));
-		Touch(Object.FindObjectOfType<EndPlatform>());
+		// Finished yesterday too, then twice today: the streak grows once and is kept
+		GameSettingsDataManager settings = DataManager.Instance.GameSettings;
+		settings.Set("AchievementFamiliarFaceDate", (DateTime.Today - DateTime.MinValue).Days - 1);
+		settings.Set("AchievementFamiliarFaceCount", 2);
 		UIEndLevelHandler screen = null;
-		Assert.True(EngineHost.RunUntil(() => (screen = Object.FindObjectOfType<UIEndLevelHandler>()) != null, 1000, 0.05f));
+		for (int i = 0; i < 2; i++)
+		{
+			if (i > 0)
+			{
+				Click(screen, "RestartLevel");
+				StartLoadedLevel();
+			}
+			Touch(Object.FindObjectOfType<EndPlatform>());
+			Assert.True(EngineHost.RunUntil(() => (screen = Object.FindObjectOfType<UIEndLevelHandler>()) != null, 1000, 0.05f));
+			Assert.Equal(3, settings.Get("AchievementFamiliarFaceCount", 0));
+		}
 		Click(screen, "GoToNextLevel");
 		Assert.True(EngineHost.RunUntil(() => GameObject.Find("Menu") != null, 100));
 	}
