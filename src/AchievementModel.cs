@@ -17,6 +17,7 @@ public class AchievementModel : MonoBehaviour
 
 		MeshRenderer meshRend = GetComponentInChildren<MeshRenderer>();
 		meshRend.enabled = false;
+		collider.enabled = false;
 
 		switch (_achievement)
 		{

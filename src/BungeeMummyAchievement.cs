@@ -45,6 +45,7 @@ public class BungeeMummyAchievement : MonoBehaviour
 
 		MeshRenderer meshRend = GetComponentInChildren<MeshRenderer>();
 		meshRend.enabled = false;
+		collider.enabled = false;
 
         int counter = DataManager.Instance.GameSettings.Get<int>(ACHIEVEMENT_COUNTER, 0);
 
