@@ -131,7 +131,7 @@ public class C04ChallengeManager : MonoBehaviour
 		_snakesKilled++;
 		_snakesKilledUI.UpdateKilledSnakesUI();
 		UpdateTime(timeIncrease);
-		C04UIContoller.ShowIncreaseTime(2);
+		C04UIContoller.ShowIncreaseTime(timeIncrease);
 	}
 
 	public void KilledScorpion(int timeDecrease)
