@@ -118,6 +118,14 @@ public class EnemyFollowPlayer : MonoBehaviour
 		_hitObject.OnHitPlayer += OnHitPlayer;
 	}
 	
+	protected void OnDisable()
+	{
+		if(_hitObject != null)
+		{
+			_hitObject.OnHitPlayer -= OnHitPlayer;
+		}
+	}
+	
 	protected void FixedUpdate()
 	{
 		if(!_triggerCollider.bounds.Intersects(_playerTrans.collider.bounds))

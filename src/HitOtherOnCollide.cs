@@ -19,6 +19,12 @@ public class HitOtherOnCollide : MonoBehaviour
 		collider.OnEnter += OnColliderEnter;
 	}
 
+	protected void OnDisable () 
+	{
+		OnCollider collider = GetComponent<OnCollider>();
+		collider.OnEnter -= OnColliderEnter;
+	}
+
 	#endregion // UNITY
 
 	private void OnColliderEnter (Collision collision) 

@@ -9,6 +9,10 @@ public class L15ChameleonDropLampOnDeath : MonoBehaviour {
         _enemyHitPoints.OnEnemyDeath += OnBossDeath;
     }
 
+    void OnDisable() {
+        _enemyHitPoints.OnEnemyDeath -= OnBossDeath;
+    }
+
     private void OnBossDeath() {
         Destroy(GetComponent<SphereCollider>());
         Destroy(GetComponent<HitOtherOnCollide>());
