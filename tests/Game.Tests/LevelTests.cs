@@ -386,6 +386,52 @@ public class LevelTests
 		Assert.Equal(count, shots().Length);
 	}
 
+	[Fact]
+	public void J23_ShooterShootsAgainWhenReactivatedStaysStillWhenKilledAndRespawnsWhole()
+	{
+		BuildLevel(hitPoints: 9);
+		GameObject shot = Prefab("Shot");
+		shot.AddComponent<SphereCollider>();
+		shot.AddComponent<HitObject>()._destroyOnHit = false;
+		GameObject archer = Enemy("Archer", new Vector3(20, 1, 0));
+		EnemyHitPoints enemyHp = archer.AddComponent<EnemyHitPoints>();
+		enemyHp._startingHitPoints = 2;
+		enemyHp._killEffect = Child<ParticleSystem>(archer, "Poof");
+		BoxCollider head = Child<BoxCollider>(archer, "Head");
+		EnemyShoot shooter = archer.AddComponent<EnemyShoot>();
+		shooter._shotPrefab = shot;
+		shooter._shootPoint = Prefab("ShootPoint", archer).transform;
+		EnemyFollowPath patrol = archer.AddComponent<EnemyFollowPath>();
+		patrol._pathPoints = new List<Transform> { new GameObject("A").transform };
+		archer.SetActive(true);
+		Func<int> shots = () => Array.FindAll(Object.FindObjectsOfType<HitObject>(), h => h.name.StartsWith("Shot")).Length;
+		_player.transform.position = new Vector3(14, 1, 0);
+
+		// Switched off and on while shooting, he shoots again
+		Touch(archer.transform);
+		EngineHost.RunFrames(10);
+		archer.SetActive(false);
+		archer.SetActive(true);
+		Touch(archer.transform);
+		int count = shots();
+		EngineHost.RunFrames(40);
+		Assert.True(shots() > count);
+
+		// Killed while shooting, he moves no more
+		enemyHp.HitFor(2);
+		EngineHost.RunFrames(60);
+		Assert.False(patrol.IsMoving);
+
+		// Respawned with his hit points and colliders; a trap hit costs one and sparks once
+		enemyHp.Respawn();
+		Assert.True(head.enabled);
+		GameObject trap = Spikes().gameObject;
+		trap.GetComponent<HitObject>()._onHitEffect = Child<ParticleSystem>(Prefabs, "Sparks").gameObject;
+		trap.SendMessage("OnTriggerEnter", archer.GetComponent<BoxCollider>());
+		Assert.True(enemyHp.IsAlive);
+		Assert.Single(Array.FindAll(Object.FindObjectsOfType<ParticleSystem>(), p => p.name.StartsWith("Sparks")));
+	}
+
 	/// <summary>An object switched by the player walking through its trigger (ActivateByTrigger on every layer).</summary>
 	static T Triggered<T>(string name, Vector3 position, bool deactivateOnExit, Action<T> setup = null) where T : ActivatableObject
 	{
@@ -547,6 +593,34 @@ public class LevelTests
 		Assert.False(crate.rigidbody.isKinematic);
 		EngineHost.RunFrames(1);
 		Assert.False(lever.IsActivated);
+	}
+
+	[Fact]
+	public void J22_J35_NinjaSkinKeepsOneStrongPowerupThroughRespawnsAndTakesItAlong()
+	{
+		Checkpoint checkpoint = null;
+		BuildLevel(levelObjects: () => checkpoint = AddCheckpoint(Vector3.zero));
+		Child(_player, "Back").tag = "ItemEquipmentLocationBack";
+		SkinsHandler skins = GameManager.Instance.gameObject.AddComponent<SkinsHandler>();
+		skins._defaultSkinPrefab = Prefab("Default").AddComponent<PirateSkin>().gameObject;
+		NinjaSkin ninja = Prefab("Ninja").AddComponent<NinjaSkin>();
+		ninja._ninjaSwordsPrefab = Prefab("Swords");
+		skins._ninjaSkinPrefab = ninja.gameObject;
+		skins.ActivateSkin(SkinsHandler.AvailableSkins.NinjaSkin);
+		Touch(checkpoint);
+		Action dieAndRespawn = () =>
+		{
+			Touch(Spikes());
+			Assert.True(EngineHost.RunUntil(() => !Respawned(), 10));
+			Assert.True(EngineHost.RunUntil(Respawned, 400));
+		};
+
+		dieAndRespawn();
+		Assert.Single(_player.GetComponents<StrongBandagePowerup>());
+		skins.ActivateSkin(SkinsHandler.AvailableSkins.DefaultSkin);
+		EngineHost.RunFrames(1);
+		dieAndRespawn();
+		Assert.Null(_player.GetComponent<StrongBandagePowerup>());
 	}
 
 	[Fact]
@@ -896,6 +970,11 @@ public class LevelTests
 		Assert.InRange(camera.transform.position.z, -100.1f, -99.5f);
 		SphereCollider reach = Array.Find(_player.GetComponents<SphereCollider>(), c => c.isTrigger);
 		Assert.Equal(1.5f * Mathf.Pow(2f, 1.5f), reach.radius, 3);
+
+		// Switched off, it takes no pinch
+		camera.enabled = false;
+		pinch.RaiseScaled(new Vector2(500, 300), new Vector2(600, 300));
+		Assert.Equal(100f, camera.ZoomDistance);
 	}
 
 	[Fact]
