@@ -84,6 +84,8 @@ public class WorldsDataManager {
         if (IsProcessing)
             return;
 
+        IsProcessing = true;
+
         // The result arrives later through the load callbacks, which do the merging and saving.
         _googleHandler.LoadSlot(OnGoogleHandlerLoadSuccess, OnGoogleHandlerLoadFailed);
     }
@@ -408,16 +410,15 @@ public class WorldsDataManager {
     }
 
     /// <summary>
-    /// Logs the error and writes an empty list to the cloud slot. No merge runs, so the local list
-    /// stays as it was read from the file when onDone is called.
+    /// Logs the error and clears the cloud list, leaving the cloud slot as it is: the load may have
+    /// failed for a passing reason, and an empty list written then would erase the progress kept in
+    /// the cloud. No merge runs, so the local list stays as it was read from the file when onDone is
+    /// called.
     /// </summary>
     private void OnInitLoadFailed(string error) {
         UnityEngine.Debug.Log(string.Format("Worlds data failed to load: {0}", error));
 
-        //Force it to create a new game saves when it cannot find one.
         _cloudData = new System.Collections.Generic.List<WorldLevelData>();
-
-        SaveToCloud();
 
         if (_onDone != null) { 
             _onDone();

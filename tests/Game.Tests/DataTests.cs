@@ -78,6 +78,22 @@ public class DataTests
 	}
 
 	[Fact]
+	public void J03_AFailedFirstCloudLoadLeavesTheCloudProgressForTheNextSave()
+	{
+		TestWorld.Reset();
+		PlayGameServices.authenticate();
+		LevelSequence.WorldLevel elsewhere = new LevelSequence.WorldLevel(LevelSequence.Worlds.Temple, LevelSequence.Levels.LevelNine);
+		new GoogleGameServicesDataHandler(GoogleGameServicesDataHandler.Slots.WorldSettings).SaveSlot(JsonFx.Json.JsonWriter.Serialize(new[] { new WorldLevelData(elsewhere, 700) }));
+
+		PlayGameServices.LoadError = "network error";
+		DataManager.Instance.Init(null);
+		PlayGameServices.LoadError = null;
+		Assert.False(DataManager.Instance.Worlds.IsLevelUnlocked(elsewhere));
+		DataManager.Instance.SaveAll();
+		Assert.Equal(700, DataManager.Instance.Worlds.GetHighscore(elsewhere));
+	}
+
+	[Fact]
 	public void J04_ItemUsedBeyondItsCountIsRefused()
 	{
 		TestWorld.Reset();

@@ -76,10 +76,14 @@ public static class PlayGameServices
 		"CgkIrZng8aUNEAIQNA", "BANDIT_BASH_ID", 0, "CgkIrZng8aUNEAIQNg", "PRINT_IT_PHERO_ID", 0, "CgkIrZng8aUNEAIQNQ", "PRINT_IT_MADU_ID", 0,
 	};
 
+	/// <summary>Host/test hook: while set, cloud loads fail with this error, as on a lost connection.</summary>
+	public static string LoadError;
+
 	/// <summary>Host/test hook: signs out, forgets pending cloud data and relocks every achievement.</summary>
 	public static void Reset()
 	{
 		_signedIn = false;
+		LoadError = null;
 		_achievements = null;
 		_stateData.Clear();
 	}
@@ -218,8 +222,8 @@ public static class PlayGameServices
 	{
 		string file = CloudFile(key);
 		string data = File.Exists(file) ? File.ReadAllText(file) : null;
-		if (string.IsNullOrEmpty(data))
-			GPGManager.LoadFailed("no data for key " + key);
+		if (LoadError != null || string.IsNullOrEmpty(data))
+			GPGManager.LoadFailed(LoadError ?? "no data for key " + key);
 		else
 			GPGManager.LoadSucceeded(key, data);
 	}
