@@ -59,8 +59,10 @@ public class GraphicsQuality : MonoBehaviour
 	private bool _askSettings;
 	
 	/// <summary>
-	/// Undoes `SetLowGraphics`: turns lights back on, reactivates every collected sprite, triples
-	/// particle caps and removes the extra directional light.
+	/// Undoes `SetLowGraphics`: turns lights back on, triples particle caps, reactivates every
+	/// collected sprite and removes the extra directional light. The caps are tripled while the
+	/// hidden sprites are still inactive, so the particle systems under them, which the lowering
+	/// skipped, keep their caps.
 	/// </summary>
 	public void SetHighGraphics()
 	{
@@ -71,16 +73,16 @@ public class GraphicsQuality : MonoBehaviour
 			l.enabled = true;
 		}
 		
-		foreach(SpriteRenderer sp in _sprites)
-		{
-			sp.gameObject.SetActive(true);
-		}
-		
 		ParticleSystem[] particleSystems = FindObjectsOfType<ParticleSystem>();
 		foreach(ParticleSystem ps in particleSystems)
 		{
 			ps.maxParticles = ps.maxParticles * 3;
 		} 
+		
+		foreach(SpriteRenderer sp in _sprites)
+		{
+			sp.gameObject.SetActive(true);
+		}
 		
 		Destroy(_directionalLightInstance);
 	}

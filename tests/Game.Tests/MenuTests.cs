@@ -37,6 +37,7 @@ public class MenuTests
 		_torch = new GameObject("Torch").AddComponent<Light>();
 		_pillar = new GameObject("Pillar");
 		_pillar.AddComponent<SpriteRenderer>();
+		Child<ParticleSystem>(_pillar, "Dust");
 		// The sky reads its own instance of the shared "Background" material.
 		_sky = new GameObject("Sky");
 		_sky.AddComponent<SpriteRenderer>().material = new Material((Shader)null) { name = "Background (Instance)" };
@@ -523,6 +524,8 @@ public class MenuTests
 		// Back to high, then two slow five-second windows bring the offer to lower it again.
 		graphics.HighGraphics = true;
 		Assert.True(_torch.enabled);
+		// The pillar's dust, hidden with it, kept its cap and keeps it
+		Assert.Equal(1000, _pillar.GetComponentInChildren<ParticleSystem>().maxParticles);
 		Assert.True(EngineHost.RunUntil(() => OpenDialog() != null, 80, 0.2f));
 		Assert.Null(GameObject.Find("DirectionalLight(Clone)"));
 		Assert.StartsWith("Bungee Mummy is running slow?", DialogText());
