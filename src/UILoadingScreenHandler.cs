@@ -54,7 +54,8 @@ public class UILoadingScreenHandler : MonoBehaviour
 		// Create a predicate to search for the hints appropriate for this level
 		List<Hints> relevantHints = _hints.FindAll((Hints hint) =>
 		{
-			if (level.World >= hint.fromWorld && level.Level >= hint.fromLevel && level.World <= hint.toWorld && level.Level <= hint.toLevel)
+			// World and level compare as a pair, so a range may run from one world into the next
+			if ((level.World > hint.fromWorld || level.World == hint.fromWorld && level.Level >= hint.fromLevel) && (level.World < hint.toWorld || level.World == hint.toWorld && level.Level <= hint.toLevel))
 			{
 				return true;
 			}
@@ -109,7 +110,10 @@ public class UILoadingScreenHandler : MonoBehaviour
 
 		_showStartButton = showHint;
 
-		levelSequence.OnSceneLoaded += OnSceneLoaded;
+		if (levelSequence != null)
+		{
+			levelSequence.OnSceneLoaded += OnSceneLoaded;
+		}
 
 		_levelSequence = levelSequence;
 

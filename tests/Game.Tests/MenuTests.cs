@@ -424,6 +424,14 @@ public class MenuTests
 		Assert.Equal(20, DataManager.Instance.GameSettings.Get("ShowAdvertProbability", 0));
 	}
 
+	[Fact]
+	public void J09_LoadingScreenWithoutALevelSequenceStillShowsItsHint()
+	{
+		BuildMenu();
+		GameManager.Instance.UIContoller.ShowLoadingScreen(true, false, true, null);
+		Assert.Equal("Swing on!", Object.FindObjectOfType<UILoadingScreenHandler>()._hintText.text);
+	}
+
 	/// <summary>Boots through the kept GameManager into the menu scene, as the game starts.</summary>
 	static GraphicsQuality BootToMenu(bool highGraphics = true)
 	{
