@@ -34,9 +34,10 @@ public class UIDialogBoxHandler : MonoBehaviour
 
 	public void SetPause(bool pause)
 	{
-		_isPaused = pause;
+		// Only a dialog that paused the game itself unpauses it when it closes.
+		_isPaused = pause && !GameManager.Instance.PauseGame.IsPaused;
 
-		if (pause && !GameManager.Instance.PauseGame.IsPaused)
+		if (_isPaused)
 		{
 			GameManager.Instance.PauseGame.Pause(false);
 		}

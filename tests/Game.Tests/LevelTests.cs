@@ -820,6 +820,12 @@ public class LevelTests
 		Assert.True(EngineHost.RunUntil(() => camera.position.x > 25f, 400));
 		Assert.Equal(new Vector3(0, 1, 0), _player.transform.position);
 
+		// A dialog that asks for a pause finds the game paused, so closing it leaves it paused
+		GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", "Sure?", "Yes", "No", true, null, null);
+		Click(Object.FindObjectOfType<UIDialogBoxHandler>(), "Cancel");
+		Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<UIDialogBoxHandler>() == null, 60));
+		Assert.True(GameManager.Instance.PauseGame.IsPaused);
+
 		resume.SendMessage("OnClick");
 		Assert.False(GameManager.Instance.PauseGame.IsPaused);
 		Assert.Equal(1f, Time.timeScale);
