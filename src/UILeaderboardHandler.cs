@@ -232,6 +232,13 @@ public class UILeaderboardHandler : MonoBehaviour
             }
         }
 
+        // A grid built for an earlier request, as when the tab was left and opened again while
+        // loading, gives way to this one.
+        foreach (Transform oldGrid in _tab1ScrollView)
+        {
+            Destroy(oldGrid.gameObject);
+        }
+
         gridObject.transform.parent = _tab1ScrollView;
         gridObject.localScale = new Vector3(1.0f, 1.0f, 1.0f);
         gridObject.localPosition = Vector3.zero;
@@ -279,6 +286,11 @@ public class UILeaderboardHandler : MonoBehaviour
 			leaderboardObject.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		} 
 		
+		foreach (Transform oldGrid in _tab2ScrollView)
+		{
+			Destroy(oldGrid.gameObject);
+		}
+
 		gridObject.transform.parent = _tab2ScrollView;
 		gridObject.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		gridObject.localPosition = new Vector3(0, 30, 0);
@@ -362,6 +374,7 @@ public class UILeaderboardHandler : MonoBehaviour
 	private void OnTopPlayersLoadFailed()
 	{
 		Debug.Log ("Top Player Data loaded failed");
+		_topLeaderboardList = DataManager.Instance.Leaderboard.LeaderboardTopPlayersList;
         _waitingForTopPlayersData = true;
         _loader.SetActive(false);
     }

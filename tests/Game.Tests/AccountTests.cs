@@ -105,8 +105,11 @@ public class AccountTests
 		MainMenuUI menu = Inactive<MainMenuUI>("MainMenu");
 		menu._buttonClick = Sound(new GameObject("Click"));
 		menu.ShowLeaderboard();
-		EngineHost.RunFrames(5);
 		screen = UnityEngine.Object.FindObjectOfType<UILeaderboardHandler>();
+		// Over to another tab and back while the division loads: it is listed once
+		screen.EnableTab3();
+		screen.EnableTab1();
+		EngineHost.RunFrames(5);
 
 		Assert.Equal("Division 2", screen._tab1DivisionName.text);
 		Assert.Equal("LeaderboardDivisionDivision2", screen._tab1DivisionIcon.spriteName);
@@ -114,6 +117,15 @@ public class AccountTests
 		UILeaderboardItem[] rows = screen._tab1ScrollView.GetComponentsInChildren<UILeaderboardItem>();
 		Assert.Equal(new[] { "1 p15000 15000", "2 me 13000", "3 p11000 11000" },
 			rows.Select(r => r._rankIDLabel.text + " " + r._nicknameLabel.text + " " + r._scoreLabel.text));
+
+		// The top players, never loaded before, fail to load: nothing to list, and no fault
+		ParseObject.Unreachable = true;
+		Assert.DoesNotContain("Exception:", Logged(() =>
+		{
+			screen.EnableTab2();
+			EngineHost.RunFrames(5);
+		}));
+		Assert.False(screen._loader.activeSelf);
 	}
 
 	[Fact]

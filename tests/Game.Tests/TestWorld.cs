@@ -180,6 +180,24 @@ static class TestWorld
 		}
 	}
 
+	/// <summary>What the engine logged while action ran (Debug writes to standard output; a script's
+	/// fault in a message or coroutine is logged there as an "Exception:").</summary>
+	public static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try
+		{
+			action();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
 	/// <summary>Runs frames until condition holds, giving worker threads (Parse tasks, HTTP) real time
 	/// between frames; false after about ten seconds.</summary>
 	public static bool WaitUntil(Func<bool> condition)

@@ -174,11 +174,15 @@ namespace Parse
 				Subclasses[new T().ClassName] = typeof(T);
 		}
 
-		/// <summary>Host/test hook: empties the store and logs the current user out.</summary>
+		/// <summary>Host/test hook: while set, queries fail as with no connection to the server.</summary>
+		public static bool Unreachable;
+
+		/// <summary>Host/test hook: empties the store, logs the current user out and reaches the server again.</summary>
 		public static void ClearStore()
 		{
 			lock (Lock)
 			{
+				Unreachable = false;
 				Store.Clear();
 				ParseUser.LogOut();
 			}

@@ -87,7 +87,11 @@ namespace Parse
 			}
 		}
 
-		public Task<IEnumerable<T>> FindAsync() { return Task.FromResult<IEnumerable<T>>(Run(true)); }
+		public Task<IEnumerable<T>> FindAsync()
+		{
+			if (ParseObject.Unreachable) return Task.FromException<IEnumerable<T>>(new ParseException(ParseException.ErrorCode.ConnectionFailed, "The server cannot be reached."));
+			return Task.FromResult<IEnumerable<T>>(Run(true));
+		}
 
 		public Task<int> CountAsync() { return Task.FromResult(Run(false).Count); }
 
