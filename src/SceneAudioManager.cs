@@ -3,7 +3,7 @@
  * random pause, and switches tracks with a fade out and fade in. It also keeps the list of
  * sound-effect sources that SoundEffectsManager components register, so a change of effects volume
  * reaches every one. The change coroutine waits for a flag set by FadeOut before swapping the
- * clip, then starts a new play loop and FadeIn.
+ * clip, then replaces the play loop with a new one and starts FadeIn.
  */
 using UnityEngine;
 using System.Collections;
@@ -99,8 +99,9 @@ public class SceneAudioManager : MonoBehaviour {
 		// Set the audio clip.
 		_backgroundMusicSource.clip = newAudioClip;
 
-		// Start the background music manage for this backround music.
-		StartCoroutine(BeckgroundMusic());
+		// Start the background music manage for this backround music, in place of the old clip's.
+		StopCoroutine("BeckgroundMusic");
+		StartCoroutine("BeckgroundMusic");
 		
 		// Fade in.
 		StartCoroutine(FadeIn());
@@ -157,7 +158,7 @@ public class SceneAudioManager : MonoBehaviour {
 
 		// Setup and start the background music
 		audio.Play();
-		StartCoroutine(BeckgroundMusic());
+		StartCoroutine("BeckgroundMusic");
 	}
 	#endregion
 }

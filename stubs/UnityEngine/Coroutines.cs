@@ -39,6 +39,7 @@ namespace UnityEngine
 		internal readonly MonoBehaviour _owner;
 		internal readonly IEnumerator _routine;
 		internal bool _done;
+		internal string _name;
 		Wait _wait;
 		int _frame;
 		double _resumeAt;

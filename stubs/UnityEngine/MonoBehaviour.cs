@@ -64,6 +64,19 @@ namespace UnityEngine
 			return c;
 		}
 
+		/// <summary>Starts the coroutine method of that name, which StopCoroutine(name) can stop.</summary>
+		public Coroutine StartCoroutine(string methodName)
+		{
+			Coroutine c = StartCoroutine((IEnumerator)FindMethod(GetType(), methodName).Invoke(this, null));
+			if (c != null) c._name = methodName;
+			return c;
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			foreach (Coroutine c in EngineHost._coroutines.ToArray()) if (c._owner == this && c._name == methodName) c.Kill();
+		}
+
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in EngineHost._coroutines.ToArray()) if (c._owner == this) c.Kill();

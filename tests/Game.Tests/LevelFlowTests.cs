@@ -678,6 +678,8 @@ public class LevelFlowTests
 		Assert.True(cave == null);
 		Assert.True(music.isPlaying);
 		Assert.InRange(music.volume, 0.4f, 0.45f);
+		// Only the cave theme's loop goes on: it plays out, then rests before it plays again
+		Assert.True(EngineHost.RunUntil(() => !music.isPlaying, 500, 0.1f));
 	}
 
 	[Fact]
