@@ -136,10 +136,12 @@ public class TutorialSequenceHandler : MonoBehaviour
 			yield return new WaitForFixedUpdate();
 		}
 
-		// Stop tutorial
-		_tutorialSteps[_count].DeactivateStep(false);
-		_count = 0;
-		Step();
+		// Stop tutorial, unless all its steps are done
+		if (_count < _tutorialSteps.Count) {
+			_tutorialSteps[_count].DeactivateStep(false);
+			_count = 0;
+			Step();
+		}
 
 		_isCheckBoxInitialized = false;
 	}

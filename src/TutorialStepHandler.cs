@@ -222,6 +222,14 @@ public class TutorialStepHandler : MonoBehaviour
 			uiMarker.gameObject.GetComponent<TutorialMarker>().Deactivate();
 		}
 
+		// Unregister slinging start and shot events, before the next step registers its own
+		if (_slingingStart) {
+			GameManager.Instance.ActionManager.SlingshotHandler.OnSlingingStart = null;
+		}
+		if (_slingingShot) {
+			GameManager.Instance.ActionManager.SlingshotHandler.OnSlingingShot = null;
+		}
+
 		if (completeStep) {
 			CompleteStep();
 		}

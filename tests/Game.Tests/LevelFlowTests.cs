@@ -250,7 +250,7 @@ public class LevelFlowTests
 		return enemy;
 	}
 
-	static TutorialSequenceHandler Sequence(params TutorialStepHandler[] steps)
+	internal static TutorialSequenceHandler Sequence(params TutorialStepHandler[] steps)
 	{
 		GameObject go = Inactive("Tutorial");
 		go.AddComponent<BoxCollider>().isTrigger = true;
@@ -261,7 +261,7 @@ public class LevelFlowTests
 		return sequence;
 	}
 
-	static TutorialStepHandler Step(GameObject trigger = null, GameObject glowing = null, GameObject uiMarker = null, UIButton button = null)
+	internal static TutorialStepHandler Step(GameObject trigger = null, GameObject glowing = null, GameObject uiMarker = null, UIButton button = null)
 	{
 		Func<GameObject, List<GameObject>> list = go => new List<GameObject>(go != null ? new[] { go } : new GameObject[0]);
 		TutorialStepHandler step = new GameObject("Step").AddComponent<TutorialStepHandler>();

@@ -1,4 +1,5 @@
-// Jobs J21 and J26: the player's bandages and slingshot, the detach button, and starting powerups.
+// Jobs J21, J26 and J31: the player's bandages and slingshot, the detach button, starting powerups,
+// and a tutorial that ends on a sling.
 using System.Collections.Generic;
 using TouchScript.Gestures;
 using UnityEngine;
@@ -166,6 +167,48 @@ public class PlayerTests
 		Assert.Null(jar.GetComponent<SpringJoint>());
 		Assert.Same(_poles[0], Assert.Single(_bandages.GetAttachedBandages()).AttachedTo);
 		Assert.True(pickUp.activeSelf);
+	}
+
+	[Fact]
+	public void J31_AFinishedLandBoxTutorialStaysDoneThroughLaterSlingsAndTheButtonGoingOff()
+	{
+		TestWorld.Reset();
+		BuildLevel();
+		// Four steps that the shown powerup bar completes at once, then a sling from the box
+		DataManager.Instance.GameSettings.Set("AlwaysShowPowerupBar", true);
+		List<TutorialStepHandler> steps = new List<TutorialStepHandler>();
+		for (int i = 0; i < 4; i++)
+		{
+			steps.Add(LevelFlowTests.Step());
+			steps[i]._powerupButton = true;
+		}
+		GameObject spot = new GameObject("Spot");
+		steps.Add(LevelFlowTests.Step(trigger: spot));
+		steps[4]._slingingStart = true;
+		TutorialSequenceHandler tutorial = LevelFlowTests.Sequence(steps.ToArray());
+		tutorial._landBox = true;
+		tutorial._button = new GameObject("Button").AddComponent<Animator>().gameObject.AddComponent<AnimatedActivatableObject>();
+		tutorial._button.Activate();
+		bool finished = false;
+		tutorial._onTutorialFinished = () => finished = true;
+		tutorial.SendMessage("OnTriggerEnter", _player.collider);
+
+		TapOn(_poles[0]);
+		TapOn(_poles[1]);
+		PanGesture pan = _player.GetComponent<PanGesture>();
+		Vector2 onPlayer = ScreenPoint(_player.transform.position);
+		pan.RaisePanStarted(onPlayer);
+		EngineHost.RunFrames(1);
+		Assert.True(finished && spot == null);
+
+		// A later sling, and the box leaving the button, leave the finished tutorial alone
+		pan.RaisePanCompleted(onPlayer);
+		Assert.DoesNotContain("Exception:", Logged(() =>
+		{
+			pan.RaisePanStarted(onPlayer);
+			tutorial._button.Deactivate();
+			EngineHost.RunFrames(3);
+		}));
 	}
 
 	[Fact]
