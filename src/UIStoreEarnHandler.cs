@@ -114,6 +114,7 @@ public class UIStoreEarnHandler : MonoBehaviour
         }
         else
         {
+            GameManager.Instance.UIContoller.HideActivityIndicator();
             GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can share your next post in {0}.", ConvertSecondsToMinutes(TOTAL_TIME_BEFORE_RE_EARNING_ITEMS - (float)secondsSinceLastShare)), "Ok", string.Empty, false, null, null);
         }
     }
@@ -163,6 +164,7 @@ public class UIStoreEarnHandler : MonoBehaviour
         }
         else
         {
+            GameManager.Instance.UIContoller.HideActivityIndicator();
             GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", string.Format("You can invite friends in {0}.", ConvertSecondsToMinutes(TOTAL_TIME_BEFORE_RE_EARNING_ITEMS - (float)secondsSinceLastInvite)), "Ok", string.Empty, false, null, null);
         }
 	}

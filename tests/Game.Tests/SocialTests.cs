@@ -63,6 +63,15 @@ public class SocialTests
 		EngineHost.RunFrames(3);
 		Assert.Equal(scarabs + 20, DataManager.Instance.Inventory.GetItemAmount(Items.Scarab));
 		Assert.Matches(@"^You can share your next post in (6:00:00|5:59:\d\d)\.$", Assert.Single(MenuScene.Dialogs()));
+		Assert.Null(GameObject.Find("ActivityIndicator(Clone)"));
+
+		// Friends invited once, then the same cooldown, with no busy indicator left on screen
+		earn.InviteFacebookFriends();
+		EngineHost.RunFrames(3);
+		earn.InviteFacebookFriends();
+		EngineHost.RunFrames(3);
+		Assert.Contains(MenuScene.Dialogs(), d => d.StartsWith("You can invite friends in"));
+		Assert.Null(GameObject.Find("ActivityIndicator(Clone)"));
 	}
 
 	// The main menu and the achievements screen with its item and grid prefabs, shown
