@@ -181,14 +181,20 @@ public class LevelSequence
 	}
 	
 	/// <summary>
-	/// A None world or level is refused with no state change. `PreviousLevel` is only replaced by a
-	/// real level.
+	/// A None world or level, or a load while another scene loads or waits to be shown, is refused
+	/// with no state change. `PreviousLevel` is only replaced by a real level.
 	/// </summary>
 	public bool LoadLevel (WorldLevel worldLevel, bool forceAdvert)
 	{
 		if(worldLevel.IsNone())
 		{
 			Debug.LogError("Invalid World or level specified!");
+			return false;
+		}
+		
+		if (IsLoadingScene || (LoadingSceneDone && !_loadedSceneShowRequested))
+		{
+			Debug.LogWarning("A scene is still loading or waiting to be shown... Exiting...");
 			return false;
 		}
 		
