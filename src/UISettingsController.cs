@@ -82,6 +82,7 @@ public class UISettingsController : MonoBehaviour
         //User does not have internet connection
         GameManager.Instance.UIContoller.HideActivityIndicator();
         GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", "Internet connection is unavailable.", "Ok", string.Empty, false, null, null);
+        _gameServicesSlider.Value = false;
     }
 
     private void OnSignInFailed(string error)
@@ -108,7 +109,7 @@ public class UISettingsController : MonoBehaviour
     private void OnSignOutAccepted()
     {
         DataManager.Instance.GameSettings.Set<bool>("GoogleGameAuthDeclined", true);
-        DataManager.Instance.GameSettings.Get<bool>("GoogleGameAuthAccepted", false);
+        DataManager.Instance.GameSettings.Set<bool>("GoogleGameAuthAccepted", false);
         DataManager.Instance.GameSettings.Save();
         SignInManager.Instance.SignOut();
     }
