@@ -13,6 +13,7 @@ public class UIStoreHandler : MonoBehaviour
 	public Color _disabledColor = new Color (0.73f, 0.73f, 0.73f, 1.0f);
 
 	private SoundEffectManager _buttonClickSound;
+	private bool _isClosing;
 
 	public void EnablePowerupsTab()
 	{
@@ -64,6 +65,11 @@ public class UIStoreHandler : MonoBehaviour
 
 	public void Close()
 	{
+		// A second press while the click sound plays closes nothing more.
+		if (_isClosing)
+			return;
+
+		_isClosing = true;
 		DataManager.Instance.Inventory.Save (DataProcessType.Both);
 		StartCoroutine (DestroyStore ());
 	}
