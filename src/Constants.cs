@@ -151,7 +151,7 @@ public class Constants {
 	public const string POWERUP_NAME_FEATHERFALL					= "Feather Fall";
 	public const string POWERUP_NAME_STUNBANDAGE 					= "Stun Bandage";
 	public const string POWERUP_NAME_STRONG_BANDAGE					= "Strong Bandage";
-	public const string POWERUP_NAME_MADU_FLY						= "Mady Fly";
+	public const string POWERUP_NAME_MADU_FLY						= "Madu Fly";
 	public const string POWERUP_NAME_FLOATING_BANDAGE				= "Floating Bandage";
 
 	public const string ITEM_NAME_SCARAB							= "Scarab";
