@@ -3,7 +3,7 @@
  * distance, priority and Doppler settings from the chosen range, and finds the scene's
  * SceneAudioManager. Playing goes through PlaySfx, which applies the manager's effects volume and
  * adds the source to its PlayingAudioSources list; StopSfx removes it. Without a
- * SceneAudioManager, the component disables itself in OnEnable.
+ * SceneAudioManager, the component disables itself in OnEnable and plays nothing.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -56,8 +56,8 @@ public class SoundEffectsManager : MonoBehaviour {
 	protected void PlaySfx(AudioSource audio) {
 		
 		// Already-playing sources are skipped, so a repeated Play neither restarts the sound nor
-		// adds it to the list again.
-		if (audio.isPlaying) { return; }
+		// adds it to the list again; without a SceneAudioManager no SFX is played.
+		if (audio.isPlaying || SceneAudioManager == null) { return; }
 
 		// if randomizePitch is set, vary the pitch
 		if (_randomizePitch) {
@@ -73,7 +73,7 @@ public class SoundEffectsManager : MonoBehaviour {
 
 	protected void PlaySfx(AudioSource audio, float startDelay) {
 		
-		if (audio.isPlaying) { return; }
+		if (audio.isPlaying || SceneAudioManager == null) { return; }
 
 		audio.volume = SceneAudioManager.SoundEffectsVolume;
 		audio.PlayDelayed(startDelay);
