@@ -251,7 +251,7 @@ public class LevelFlowTests
 		return enemy;
 	}
 
-	static TutorialSequenceHandler Sequence(params TutorialStepHandler[] steps)
+	internal static TutorialSequenceHandler Sequence(params TutorialStepHandler[] steps)
 	{
 		GameObject go = Inactive("Tutorial");
 		go.AddComponent<BoxCollider>().isTrigger = true;
@@ -262,7 +262,7 @@ public class LevelFlowTests
 		return sequence;
 	}
 
-	static TutorialStepHandler Step(GameObject trigger = null, GameObject glowing = null, GameObject uiMarker = null, UIButton button = null)
+	internal static TutorialStepHandler Step(GameObject trigger = null, GameObject glowing = null, GameObject uiMarker = null, UIButton button = null)
 	{
 		Func<GameObject, List<GameObject>> list = go => new List<GameObject>(go != null ? new[] { go } : new GameObject[0]);
 		TutorialStepHandler step = new GameObject("Step").AddComponent<TutorialStepHandler>();
@@ -692,6 +692,8 @@ public class LevelFlowTests
 		Assert.True(cave == null);
 		Assert.True(music.isPlaying);
 		Assert.InRange(music.volume, 0.4f, 0.45f);
+		// Only the cave theme's loop goes on: it plays out, then rests before it plays again
+		Assert.True(EngineHost.RunUntil(() => !music.isPlaying, 500, 0.1f));
 	}
 
 	[Fact]
