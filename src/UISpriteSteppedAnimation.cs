@@ -21,6 +21,7 @@ public class UISpriteSteppedAnimation : MonoBehaviour
 	{
 		if(_spriteNames.Count > 1)
 		{
+			_index = 0;
 			_sprite.spriteName = _spriteNames[0];
 		}
 	}

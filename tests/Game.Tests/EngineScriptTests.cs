@@ -133,9 +133,12 @@ public class EngineScriptTests
 
 		anim._loop = true;
 		anim.GoToNextFrame();
-		Assert.Equal("frame_a", sprite.spriteName);
+		Assert.Equal("frame_b", sprite.spriteName);
+		anim.GoToPreviousFrame();
 		anim.GoToPreviousFrame();
 		Assert.Equal("frame_c", sprite.spriteName);
+		anim.GoToNextFrame();
+		Assert.Equal("frame_a", sprite.spriteName);
 		anim.GoToFrame(1);
 		Assert.Equal("frame_b", sprite.spriteName);
 	}
