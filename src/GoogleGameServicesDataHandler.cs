@@ -21,6 +21,11 @@ public class GoogleGameServicesDataHandler
 	private Action<string> _onLoadSuccess;
 	private Action<string> _onLoadFailed;
 
+	/// <summary>
+	/// True when the last load found the slot empty, as it is before its first save.
+	/// </summary>
+	public bool IsSlotEmpty { get; private set; }
+
 	public GoogleGameServicesDataHandler(Slots slot)
 	{
 		_slot = slot;
@@ -29,6 +34,7 @@ public class GoogleGameServicesDataHandler
 	public void LoadSlot(Action<string> onSuccess, Action<string> onFailed)
 	{
 		EndLoad();
+		IsSlotEmpty = false;
 
 		if (!PlayGameServices.isSignedIn())
 		{
@@ -63,6 +69,7 @@ public class GoogleGameServicesDataHandler
 
 		if (string.IsNullOrEmpty(data))
 		{
+			IsSlotEmpty = true;
 			OnLoadFailed(string.Format("Cloud slot {0} is empty", _slot));
 			return;
 		}

@@ -410,15 +410,18 @@ public class WorldsDataManager {
     }
 
     /// <summary>
-    /// Logs the error and clears the cloud list, leaving the cloud slot as it is: the load may have
-    /// failed for a passing reason, and an empty list written then would erase the progress kept in
-    /// the cloud. No merge runs, so the local list stays as it was read from the file when onDone is
-    /// called.
+    /// Logs the error and, when the slot was found empty, writes an empty list to it; a load that
+    /// failed for another reason, such as a network error, leaves the cloud slot as it is. No merge
+    /// runs, so the local list stays as it was read from the file when onDone is called.
     /// </summary>
     private void OnInitLoadFailed(string error) {
         UnityEngine.Debug.Log(string.Format("Worlds data failed to load: {0}", error));
 
+        //Force it to create a new game saves when it cannot find one.
         _cloudData = new System.Collections.Generic.List<WorldLevelData>();
+
+        if (_googleHandler.IsSlotEmpty)
+            SaveToCloud();
 
         if (_onDone != null) { 
             _onDone();

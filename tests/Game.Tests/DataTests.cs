@@ -78,13 +78,18 @@ public class DataTests
 	}
 
 	[Fact]
-	public void J03_AFailedFirstCloudLoadLeavesTheCloudProgressForTheNextSave()
+	public void J03_AFirstCloudLoadCreatesAMissingSlotAndAFailedOneLeavesTheCloudProgress()
 	{
 		TestWorld.Reset();
 		PlayGameServices.authenticate();
-		LevelSequence.WorldLevel elsewhere = new LevelSequence.WorldLevel(LevelSequence.Worlds.Temple, LevelSequence.Levels.LevelNine);
-		new GoogleGameServicesDataHandler(GoogleGameServicesDataHandler.Slots.WorldSettings).SaveSlot(JsonFx.Json.JsonWriter.Serialize(new[] { new WorldLevelData(elsewhere, 700) }));
+		GoogleGameServicesDataHandler slot = new GoogleGameServicesDataHandler(GoogleGameServicesDataHandler.Slots.WorldSettings);
+		DataManager.Instance.Init(null);
+		string cloud = null;
+		slot.LoadSlot(data => cloud = data, null);
+		Assert.Equal("[]", cloud);
 
+		LevelSequence.WorldLevel elsewhere = new LevelSequence.WorldLevel(LevelSequence.Worlds.Temple, LevelSequence.Levels.LevelNine);
+		slot.SaveSlot(JsonFx.Json.JsonWriter.Serialize(new[] { new WorldLevelData(elsewhere, 700) }));
 		PlayGameServices.LoadError = "network error";
 		DataManager.Instance.Init(null);
 		PlayGameServices.LoadError = null;

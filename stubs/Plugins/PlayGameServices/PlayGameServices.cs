@@ -222,8 +222,8 @@ public static class PlayGameServices
 	{
 		string file = CloudFile(key);
 		string data = File.Exists(file) ? File.ReadAllText(file) : null;
-		if (LoadError != null || string.IsNullOrEmpty(data))
-			GPGManager.LoadFailed(LoadError ?? "no data for key " + key);
+		if (LoadError != null)
+			GPGManager.LoadFailed(LoadError);
 		else
 			GPGManager.LoadSucceeded(key, data);
 	}
