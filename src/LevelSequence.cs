@@ -276,6 +276,11 @@ public class LevelSequence
 	
 	public bool LoadMainMenu ()
 	{
+		if (IsLoadingScene || (LoadingSceneDone && !_loadedSceneShowRequested))
+		{
+			return false;
+		}
+		
 		CurrentLevel = new WorldLevel(Worlds.None, Levels.None);
 		PreviousLevel = new WorldLevel(Worlds.None, Levels.None);
 		NextLevel = GetNextLevel(CurrentLevel);
