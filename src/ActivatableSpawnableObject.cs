@@ -120,6 +120,9 @@ public class ActivatableSpawnableObject : ActivatableObject {
             Debug.LogError(ErrorChecks());
         }
 
+        // Disabling stopped any running sequence before it could reset the flag.
+        _isSpawning = false;
+
         if (IsActivated) {
             Activate();
         }

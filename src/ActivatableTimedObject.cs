@@ -90,7 +90,7 @@ public class ActivatableTimedObject : ActivatableObject {
     /// Updates all connected timer labels.
     /// </summary>
     private IEnumerator UpdateTimerCoroutine() {
-        while (IsActivated) {
+        while (IsActivated && _time > 0) {
             yield return new WaitForSeconds(1f);
             _time -= 1;
 

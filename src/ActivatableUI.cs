@@ -29,6 +29,8 @@ public class ActivatableUI : ActivatableObject
 	/// </summary>
 	public override void Activate()
 	{
+		IsActivated = true;
+
 		switch(_uiElementToActivate)
 		{
 		case UIElement.Dialog:

@@ -38,7 +38,7 @@ public class ActivateByTrigger : MonoBehaviour {
         // By default all trigger items will deactivate on exit, this is however a bad choice when dealing with
         // event based activation object (see Use() and Break()). So by default we turn off this behaviour and trust
         // in the user to turn it on.
-        _deactivateOnExit = _activatableObject._autoDeactivate;
+        _deactivateOnExit = _deactivateOnExit || _activatableObject._autoDeactivate;
         _activatableObject._autoDeactivate = false;
     }
 

@@ -430,13 +430,16 @@ public class LevelTests
 		Assert.True(EngineHost.RunUntil(() => supply == null, 500));
 		Assert.False(timer.gameObject.activeSelf);
 
-		// UI pop-up
-		Triggered<ActivatableUI>("Hint", new Vector3(8, 1, 0), false, u =>
+		// UI pop-up, shown once while the player stays
+		ActivatableUI hint = Triggered<ActivatableUI>("Hint", new Vector3(8, 1, 0), false, u =>
 		{
 			u._uiElementToActivate = ActivatableUI.UIElement.Message;
 			u._message = "Mind the gap!";
-		}).SendMessage("OnTriggerEnter", _player.collider);
+		});
+		Touch(hint);
+		Touch(hint, "OnTriggerStay");
 		Assert.Equal("Mind the gap!", MessageText());
+		Assert.Single(Object.FindObjectsOfType<UIMessageHandler>());
 
 		// Camera lock: fixed zoom inside, the old zoom back outside
 		Assert.Equal(80f, camera.ZoomDistance);
@@ -476,6 +479,7 @@ public class LevelTests
 		left.GetComponent<ActivateByTrigger>()._activatedBy = right.GetComponent<ActivateByTrigger>()._activatedBy = playerLayer;
 		AnimatedActivatableObject door = new GameObject("Door").AddComponent<AnimatedActivatableObject>();
 		door.transform.position = new Vector3(40, 1, 0);
+		door._deactivationDelay = 3f;
 		AnimatedActivatableObject gate = new GameObject("Gate").AddComponent<AnimatedActivatableObject>();
 		Relation(ActivationRelation.ActionRequirements.RequiresAll, 0, true, new List<ActivatableObject> { left, right }, door);
 		Relation(ActivationRelation.ActionRequirements.RequiresNumber, 2, false, new List<ActivatableObject> { left, right, third }, gate);
@@ -500,6 +504,13 @@ public class LevelTests
 		Touch(third);
 		EngineHost.RunFrames(120);
 		Assert.True(gate.IsActivated);
+
+		// A lever off and on again before the door's delayed close: the door stays open
+		left.Deactivate();
+		EngineHost.RunFrames(60);
+		left.Activate();
+		EngineHost.RunFrames(240);
+		Assert.True(door.IsActivated);
 	}
 
 	[Fact]
@@ -661,11 +672,11 @@ public class LevelTests
 		Assert.True(slab.rigidbody.isKinematic);
 		Assert.True(EngineHost.RunUntil(() => alpha.GetFloat("_Alpha") == 1f, 400));
 
-		// Spawner: one timed object a second while on; each spawned one goes off after its timer
+		// Spawner: one timed object a second while on, and at once when switched on again; each spawned one goes off when its timer runs out
 		GameObject crate = Prefab("TimedCrate");
 		crate.AddComponent<Rigidbody>();
 		ActivatableTimedObject timed = crate.AddComponent<ActivatableTimedObject>();
-		timed._autoDeactivate = true;
+		timed._autoDeactivate = false;
 		timed._timerLabels = new List<UILabel>();
 		timed._destroyEffectPrefab = Child<ParticleSystem>(crate, "Boom").transform;
 		ActivatableSpawnableObject spawner = Triggered<ActivatableSpawnableObject>("Spawner", new Vector3(10, 8, 0), true, sp =>
@@ -676,11 +687,14 @@ public class LevelTests
 		Func<int> crates = () => Array.FindAll(Object.FindObjectsOfType<ActivatableTimedObject>(), t => t.gameObject.activeInHierarchy).Length;
 		Touch(spawner);
 		Assert.Equal(1, crates());
-		EngineHost.RunFrames(62);
+		spawner.gameObject.SetActive(false);
+		spawner.gameObject.SetActive(true);
 		Assert.Equal(2, crates());
+		EngineHost.RunFrames(62);
+		Assert.Equal(3, crates());
 		Touch(spawner, "OnTriggerExit");
 		EngineHost.RunFrames(60);
-		Assert.Equal(2, crates());
+		Assert.Equal(3, crates());
 		Assert.True(EngineHost.RunUntil(() => crates() == 0, 200));
 
 		// Torch: lights and turns to its colour when on, fades to black and goes out when off
