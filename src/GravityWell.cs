@@ -171,7 +171,7 @@ public class GravityWell : ActivatableObject
 	protected void OnTriggerEnter(Collider other)
 	{
 		int layerMask = 1 << other.gameObject.layer;
-		if (_activeOn == -1 || ((layerMask & _activeOn) != 0 && other.rigidbody != null && !other.isTrigger))
+		if ((_activeOn == -1 || (layerMask & _activeOn) != 0) && other.rigidbody != null && !other.isTrigger)
 		{
 			if (_objectsInGravityWell.Find(rb => rb == other.rigidbody) != null)
 			{
@@ -193,7 +193,7 @@ public class GravityWell : ActivatableObject
 	protected void OnTriggerExit(Collider other)
 	{
 		int layerMask = 1 << other.gameObject.layer;
-		if (_activeOn == -1 || ((layerMask & _activeOn) != 0 && other.rigidbody != null && !other.isTrigger))
+		if ((_activeOn == -1 || (layerMask & _activeOn) != 0) && other.rigidbody != null && !other.isTrigger)
 		{
 			if (_objectsInGravityWell.Find(rb => rb == other.rigidbody) == null)
 			{

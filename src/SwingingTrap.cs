@@ -42,6 +42,10 @@ public class SwingingTrap : ActivatableObject {
 		}
 		
 		IsActivated = true;
+		// A return to the stop position still under way would freeze the trap again.
+		StopAllCoroutines();
+		// A kinematic body ignores the joint motor; a deactivation froze it.
+		_trapRigidbody.isKinematic = false;
 
 		if(_upperLimit < 360) 
 			SetHingeJointLimits();
@@ -104,6 +108,9 @@ public class SwingingTrap : ActivatableObject {
 		switch(_stopPosition) {
 			case StopPosition.UpperLimit:
 				angleToRotateTo = _upperLimit;
+				// The motor starts toward the lower limit; turn it toward the upper one.
+				_motor.targetVelocity = _targetVelocity;
+				_trapHingeJoint.motor = _motor;
 				break;
 			case StopPosition.LowerLimit:
 				angleToRotateTo = _lowerLimit;

@@ -574,6 +574,9 @@ public class LevelTests
 			Child<ParticleSystem>(w.gameObject, "Swirl");
 			Sound<SoundEffectManager>(w.gameObject);
 		});
+		// The player switches it on; a collider without its own body in the well is left alone
+		well.GetComponent<ActivateByTrigger>()._activatedBy = 1 << LayerMask.NameToLayer("Player");
+		well.SendMessage("OnTriggerEnter", new GameObject("Rock").AddComponent<SphereCollider>());
 		Touch(well);
 		Assert.False(body.useGravity);
 		Assert.Equal(5f, body.drag);
@@ -584,35 +587,41 @@ public class LevelTests
 		Assert.True(body.useGravity);
 		Assert.Equal(0f, body.drag);
 
-		// Swinging trap: frozen at its stop angle until switched on, then swings between its limits
-		SwingingTrap trap = Triggered<SwingingTrap>("Trap", new Vector3(20, 5, 0), false, t =>
+		// Swinging trap: heads for its upper stop until switched on, then swings between its limits;
+		// frozen at the stop once off, and swings again when switched on anew
+		SwingingTrap trap = Triggered<SwingingTrap>("Trap", new Vector3(20, 5, 0), true, t =>
 		{
 			t._trapRigidbody = t.gameObject.AddComponent<Rigidbody>();
 			t._trapHingeJoint = t.gameObject.AddComponent<HingeJoint>();
-			t._stopPosition = SwingingTrap.StopPosition.LowerLimit;
+			t._stopPosition = SwingingTrap.StopPosition.UpperLimit;
 			Child<OnCollider>(t.gameObject, "Blade").gameObject.AddComponent<BoxCollider>();
 		});
 		HingeJoint hinge = trap._trapHingeJoint;
 		EngineHost.RunFrames(2);
 		Assert.True(hinge.useMotor);
-		hinge.angle = -68f;
-		EngineHost.RunFrames(2);
-		Assert.False(hinge.useMotor);
-		Assert.True(trap._trapRigidbody.isKinematic);
+		Assert.Equal(150f, hinge.motor.targetVelocity);
 		Touch(trap);
 		Assert.True(hinge.useMotor);
 		Assert.Equal(-70f, hinge.limits.min);
 		Assert.Equal(70f, hinge.limits.max);
+		hinge.angle = -68f;
 		EngineHost.RunFrames(2);
 		Assert.Equal(150f, hinge.motor.targetVelocity);
 		hinge.angle = 67f;
 		EngineHost.RunFrames(2);
 		Assert.Equal(-150f, hinge.motor.targetVelocity);
+		Assert.True(hinge.useMotor);
 		GameObject blade = trap.GetComponentInChildren<OnCollider>().gameObject;
 		blade.SendMessage("OnCollisionEnter", Hit(_player.collider));
 		Assert.False(hinge.useMotor);
 		blade.SendMessage("OnCollisionExit", Hit(_player.collider));
 		Assert.True(hinge.useMotor);
+		Touch(trap, "OnTriggerExit");
+		EngineHost.RunFrames(2);
+		Assert.False(hinge.useMotor);
+		Assert.True(trap._trapRigidbody.isKinematic);
+		Touch(trap);
+		Assert.False(trap._trapRigidbody.isKinematic);
 
 		// Arrow change: points the helping arrow elsewhere while the player is in the zone
 		GameObject arrowObject = new GameObject("HelpingArrow");
