@@ -31,7 +31,7 @@ public class AnimateObject : MonoBehaviour {
 
 	public float _waitBeforeFadeStart = 0.5f;
 	/// <summary>
-	/// This is the alpha change per second. At 0.1, a single material goes from 1 to 0 in about ten
+	/// This is the alpha change per second. At 0.1, the materials go from 1 to 0 in about ten
 	/// seconds, since each frame subtracts 0.1 × Time.deltaTime.
 	/// </summary>
 	public float _fadeSpeed = 0.1f;
@@ -144,7 +144,7 @@ public class AnimateObject : MonoBehaviour {
 	public void DoAllAnimations(FadeTypes fadeType) {
 
 		// Stops run before starts, so an effect, light or sound listed in both lists ends up
-		// playing or on. Any fade type other than FadeIn, None included, fades the object out.
+		// playing or on. None leaves the object's alpha as it is.
 		DoAnimations();
 		StopParticleEffects();
 		StartParticleEffects();
@@ -156,7 +156,7 @@ public class AnimateObject : MonoBehaviour {
 		if (fadeType == FadeTypes.FadeIn) {
 			DoFadeIn(null);
 		}
-		else {
+		else if (fadeType == FadeTypes.FadeOut) {
 			DoFadeOut(null);
 		}
 	}
@@ -173,12 +173,9 @@ public class AnimateObject : MonoBehaviour {
 		float alpha = 0;
 		while (alpha < 1f) {
 
+			alpha += _fadeSpeed * Time.deltaTime;
 			foreach (Material mat in _mats) {
-				// alpha carries over from one material to the next within a frame, so each later
-				// material in the same frame gets a value one step further on. Reading it back
-				// with GetFloat makes the loop test the value the last material actually holds.
-				mat.SetFloat("_Alpha", alpha += _fadeSpeed * Time.deltaTime);
-				alpha = mat.GetFloat("_Alpha");
+				mat.SetFloat("_Alpha", alpha);
 			}
 			yield return new WaitForEndOfFrame();
 		}
@@ -210,10 +207,10 @@ public class AnimateObject : MonoBehaviour {
 		
 		// Change the shader of all materials to be a transparent shader.
 		foreach (Material mat in _mats) {
-			// Materials already using the transparent shader are left unchanged and add no entry
-			// to _previousShaders.
+			// Every material stores its shader name, so FadeIn finds each at its own index;
+			// materials already using the transparent shader are left unchanged.
+			_previousShaders.Add(mat.shader.name);
 			if (mat.shader.name != "Mobile/Transparent/Diffuse Set Alpha") {
-				_previousShaders.Add(mat.shader.name);
 				mat.shader = Shader.Find("Mobile/Transparent/Diffuse Set Alpha");
 			}
 		}
@@ -222,9 +219,9 @@ public class AnimateObject : MonoBehaviour {
 		float alpha = 1;
 		while (alpha > 0f) {
 
+			alpha -= _fadeSpeed * Time.deltaTime;
 			foreach (Material mat in _mats) {
-				mat.SetFloat("_Alpha", alpha -= _fadeSpeed * Time.deltaTime);
-				alpha = mat.GetFloat("_Alpha");
+				mat.SetFloat("_Alpha", alpha);
 			}
 			yield return new WaitForEndOfFrame();
 		}

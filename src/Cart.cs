@@ -29,11 +29,13 @@ public class Cart : MonoBehaviour {
         if(_cart == null) {
             Debug.LogError(string.Format("Cart {0} has no cart object set! Disabling...", name));
             gameObject.SetActive(false);
+            return;
         }
 
         if(_wheel == null) {
             Debug.LogError(string.Format("Cart {0} has no wheel object set! Disabling...", name));
             gameObject.SetActive(false);
+            return;
         }
 
         _cartRigidBody = _cart.rigidbody;
@@ -76,6 +78,7 @@ public class Cart : MonoBehaviour {
                         GameManager.Instance.ActionManager.BandageManager.Detach(bandage);
                     }
                 }
+                _bandagesAttached.Clear();
                 GameManager.Instance.ActionManager.SlingshotHandler.AllowSlingshot = true;
 
                 if(_respawn) {

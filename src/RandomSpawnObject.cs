@@ -26,7 +26,7 @@ public class RandomSpawnObject : MonoBehaviour {
         }
 
         //Generates random float value
-        float randomValue = UnityEngine.Random.Range(0, summaryValue + 1);
+        float randomValue = UnityEngine.Random.Range(0, summaryValue);
         float itemValueHolder = 0;
 
         for (int i = 0; i < _spawn.Count; i++)

@@ -692,7 +692,7 @@ public class LevelFlowTests
 		DrawRope rope = null;
 		BuildLevel(() =>
 		{
-			// A gate that opens, swaps effects and lights, creaks and fades its wall out
+			// A gate that opens, swaps effects and lights and creaks; with no fade type its wall stays
 			GameObject go = Inactive("Gate");
 			go.AddComponent<BoxCollider>().isTrigger = true;
 			go.AddComponent<Animator>();
@@ -752,8 +752,8 @@ public class LevelFlowTests
 		Assert.Equal(new Vector3(0, -22, 0), Physics.gravity);
 		Assert.True(RenderSettings.fog);
 
-		// The player walks through the gate, the arrow area and the spawner (whose draw can fall past every weight)
-		UnityEngine.Random.seed = 7;
+		// The player walks through the gate, the arrow area and the spawner (whose draw lands near the top of its range)
+		UnityEngine.Random.seed = 12;
 		Touch(gate);
 		Touch(arrow);
 		Touch(spawner);
@@ -769,14 +769,13 @@ public class LevelFlowTests
 		Assert.Contains(spawned.name, new[] { "Mummy(Clone)", "Snake(Clone)" });
 		Assert.False(spawner.collider.enabled);
 
-		// A second on: the wall has faded out, the wheel turned, the rope and the dust followed
+		// A second on: the wall is as it was, the wheel turned, the rope and the dust followed
 		GameManager.Instance.MainGameCamera.transform.position = new Vector3(3, 4, -20);
 		_player.transform.position = new Vector3(40, 0, 2);
 		Touch(arrow, "OnTriggerExit");
 		EngineHost.RunFrames(60);
 		Material wall = gate._meshesToFadeOut[0].materials[0];
-		Assert.Equal("Mobile/Transparent/Diffuse Set Alpha", wall.shader.name);
-		Assert.True(wall.GetFloat("_Alpha") <= 0f);
+		Assert.Equal("Diffuse", wall.shader.name);
 		Assert.InRange(wheel.transform.eulerAngles.y, Time.time * 90f - 0.1f, Time.time * 90f + 0.1f);
 		Assert.Equal(_player.transform.position, rope.GetComponent<LineRenderer>().GetPosition(1));
 		Assert.Equal(new Vector3(3, 4, 2), dust._sceneEffect.transform.position);
@@ -787,33 +786,43 @@ public class LevelFlowTests
 		Assert.False(arrow._arrowLight.enabled || arrow._animator.GetBool("ShowArrow"));
 	}
 
+	/// <summary>A respawning cart that bandages roll; fadeBody fades its glass (already transparent) and its body.</summary>
+	static Cart AddCart(bool fadeBody)
+	{
+		GameObject go = Inactive("Cart");
+		AnimateObject animate = go.AddComponent<AnimateObject>();
+		GameObject body = Prefab("Body", go);
+		body.AddComponent<Rigidbody>();
+		body.AddComponent<BoxCollider>();
+		body.AddComponent<OnCollider>();
+		animate._meshesToFadeOut = new List<Renderer>();
+		if (fadeBody)
+		{
+			animate._meshesToFadeOut.Add(Child<MeshRenderer>(body, "Glass"));
+			animate._meshesToFadeOut[0].materials = new[] { new Material(Shader.Find("Mobile/Transparent/Diffuse Set Alpha")) };
+			animate._meshesToFadeOut.Add(body.AddComponent<MeshRenderer>());
+		}
+		animate._playSfx = animate._stopSfx = new List<SoundEffectManager> { Sound<SoundEffectManager>(Prefab("Rolling", go), 5f) };
+		animate._waitBeforeFadeStart = 0.1f;
+		animate._fadeSpeed = 5f;
+		Cart cart = go.AddComponent<Cart>();
+		cart._layer = 1 << LayerMask.NameToLayer("Bandages");
+		cart._cart = body;
+		cart._wheel = Prefab("Wheel", go);
+		cart._wheel.AddComponent<Rigidbody>().isKinematic = true;
+		cart._respawn = true;
+		cart._respawnTimer = 1f;
+		go.SetActive(true);
+		return cart;
+	}
+
 	[Fact]
 	public void J41_CartRollsWhenABandageHitsItStopsDetachesAndRespawns()
 	{
 		TestWorld.Reset();
 		Cart cart = null;
-		AnimateObject animate = null;
-		BuildLevel(() =>
-		{
-			GameObject go = Inactive("Cart");
-			animate = go.AddComponent<AnimateObject>();
-			GameObject body = Prefab("Body", go);
-			body.AddComponent<Rigidbody>();
-			body.AddComponent<BoxCollider>();
-			body.AddComponent<OnCollider>();
-			animate._meshesToFadeOut = new List<Renderer> { body.AddComponent<MeshRenderer>() };
-			animate._playSfx = animate._stopSfx = new List<SoundEffectManager> { Sound<SoundEffectManager>(Prefab("Rolling", go), 5f) };
-			animate._waitBeforeFadeStart = 0.1f;
-			animate._fadeSpeed = 5f;
-			cart = go.AddComponent<Cart>();
-			cart._layer = 1 << LayerMask.NameToLayer("Bandages");
-			cart._cart = body;
-			cart._wheel = Prefab("Wheel", go);
-			cart._wheel.AddComponent<Rigidbody>().isKinematic = true;
-			cart._respawn = true;
-			cart._respawnTimer = 1f;
-			go.SetActive(true);
-		});
+		BuildLevel(() => cart = AddCart(true));
+		AnimateObject animate = cart.GetComponent<AnimateObject>();
 		Rigidbody wheel = cart._wheel.rigidbody;
 		Vector3 start = cart._cart.transform.position;
 		SlingshotHandler slingshot = _player.GetComponent<SlingshotHandler>();
@@ -845,5 +854,15 @@ public class LevelFlowTests
 		Assert.True(EngineHost.RunUntil(() => !cart._cart.rigidbody.isKinematic, 300));
 		Assert.Equal(start, cart._cart.transform.position);
 		Assert.Equal("Diffuse", cart._cart.renderer.materials[0].shader.name);
+		Assert.Equal("Mobile/Transparent/Diffuse Set Alpha", animate._meshesToFadeOut[0].materials[0].shader.name);
+
+		// A cart with nothing to fade comes back too
+		Cart bare = AddCart(false);
+		Hit(bare._cart.transform, Bandage());
+		bare._wheel.rigidbody.velocity = Vector3.one;
+		EngineHost.RunFrames(2);
+		bare._wheel.rigidbody.velocity = Vector3.zero;
+		EngineHost.RunFrames(2);
+		Assert.True(EngineHost.RunUntil(() => !bare._cart.rigidbody.isKinematic, 300));
 	}
 }
