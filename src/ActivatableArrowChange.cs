@@ -12,8 +12,11 @@ public class ActivatableArrowChange : ActivatableObject
 	
 	public override void Activate ()
 	{
+		if (!IsActivated)
+		{
+			_previousPosition = _helpingArrowObject.CurrentArrowPosition;
+		}
 		IsActivated = true;
-		_previousPosition = _helpingArrowObject.CurrentArrowPosition;
 		_helpingArrowObject.SetArrowPosition(_positionChangeOnActivate);
 		
 		if (_autoDeactivate) 

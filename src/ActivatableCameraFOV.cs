@@ -14,8 +14,11 @@ public class ActivatableCameraFOV : ActivatableObject
 	
 	public override void Activate ()
 	{
+		if (!IsActivated)
+		{
+			_previousDistance = _cameraController.ZoomDistance;
+		}
 		IsActivated = true;
-		_previousDistance = _cameraController.ZoomDistance;
 		
 		_cameraController.IsZoomingEnabled = false;
 		_cameraController.ZoomDistance = _newCameraDistance;

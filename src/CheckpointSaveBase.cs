@@ -20,13 +20,16 @@ public abstract class CheckpointSaveBase : MonoBehaviour
             return;
         }
 
+        StorePropertiesOnAwake();
+    }
+
+    protected void OnEnable()
+    {
         foreach (Checkpoint checkpoint in _checkPoints)
         {
             checkpoint.OnActivated += OnCheckpointActivated;
             checkpoint.OnPlayerRespawn += OnPlayerCheckpointRespaw;
         }
-
-        StorePropertiesOnAwake();
     }
 
     protected void OnDisable()

@@ -144,6 +144,7 @@ public class FallingPlatform : MonoBehaviour
 		yield return new WaitForSeconds(_respawnTimeSeconds);
 		_hasFallingSequenceStarted = false;
 		collider.enabled = true;
+		_fallingPlatformRigidBody.isKinematic = true;
 		_fallingPlatform.position = _originalPosition;
 		_fallingPlatform.rotation = _originalRotation;
 
