@@ -125,14 +125,8 @@ public class SocialTests
 	[Fact]
 	public void J15_ClaimingAPrintPrizePlacesOneOrderForItsProduct()
 	{
-		MenuScene.Build();
-		HttpServer server = new HttpServer();
-		ThreeDPrintService service = new ThreeDPrintService();
-		server.Register("/orders", service);
-		server.Start();
-		try
+		WithPrintService(service =>
 		{
-			DataManager.Instance.GameSettings.Set("ThreeDPrintingServiceUrl", "http://127.0.0.1:" + server.Port + "/orders");
 			DataManager.Instance.GameSettings.Set("PlayerEmailAddress", "player@example.com");
 			PlayGameServices.authenticate();
 			// All three snake tiers reached, the first two already claimed
@@ -154,24 +148,14 @@ public class SocialTests
 			Assert.Equal("player@example.com", order.email);
 			Assert.StartsWith("Congratulations! Your 3D printable reward", Assert.Single(MenuScene.Dialogs()));
 			Assert.True(DataManager.Instance.PlayerData.IsAchievementClaimed(AchievementsManager.Achievement.SnakeSmash3));
-		}
-		finally
-		{
-			server.Stop();
-		}
+		});
 	}
 
 	[Fact]
 	public void J15_APrintPrizeWaitsForAnEmailAndACancelledPromptLeavesItUnclaimed()
 	{
-		MenuScene.Build();
-		HttpServer server = new HttpServer();
-		ThreeDPrintService service = new ThreeDPrintService();
-		server.Register("/orders", service);
-		server.Start();
-		try
+		WithPrintService(service =>
 		{
-			DataManager.Instance.GameSettings.Set("ThreeDPrintingServiceUrl", "http://127.0.0.1:" + server.Port + "/orders");
 			// Another player's address holds this player's
 			new ParseSignIn.GameUser { Username = "other", Email = "theplayer@example.com" }.SaveAsync().Wait();
 			PlayGameServices.authenticate();
@@ -197,6 +181,21 @@ public class SocialTests
 			Assert.True(WaitUntil(() => MenuScene.Dialogs().Length > 0));
 			Assert.Equal("player@example.com", Assert.Single(service.Orders).email);
 			Assert.True(DataManager.Instance.PlayerData.IsAchievementClaimed(AchievementsManager.Achievement.BungeeMummy));
+		});
+	}
+
+	/// <summary>Builds the menu scene and runs the body with the print service served on a free local port.</summary>
+	static void WithPrintService(Action<ThreeDPrintService> body)
+	{
+		MenuScene.Build();
+		HttpServer server = new HttpServer();
+		ThreeDPrintService service = new ThreeDPrintService();
+		server.Register("/orders", service);
+		server.Start();
+		try
+		{
+			DataManager.Instance.GameSettings.Set("ThreeDPrintingServiceUrl", "http://127.0.0.1:" + server.Port + "/orders");
+			body(service);
 		}
 		finally
 		{
