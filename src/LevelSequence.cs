@@ -166,6 +166,8 @@ public class LevelSequence
 	public WorldLevel PreviousLevel { get; private set; }
 	public bool IsLoadingScene { get; private set; }
 	public bool LoadingSceneDone { get; private set; }
+	// A scene loads, or a loaded one waits to be shown: a new load is refused until then.
+	private bool IsSceneBusy { get { return IsLoadingScene || (LoadingSceneDone && !_loadedSceneShowRequested); } }
 	#endregion
 	
 	#region level loading
@@ -192,7 +194,7 @@ public class LevelSequence
 			return false;
 		}
 		
-		if (IsLoadingScene || (LoadingSceneDone && !_loadedSceneShowRequested))
+		if (IsSceneBusy)
 		{
 			Debug.LogWarning("A scene is still loading or waiting to be shown... Exiting...");
 			return false;
@@ -276,7 +278,7 @@ public class LevelSequence
 	
 	public bool LoadMainMenu ()
 	{
-		if (IsLoadingScene || (LoadingSceneDone && !_loadedSceneShowRequested))
+		if (IsSceneBusy)
 		{
 			return false;
 		}
