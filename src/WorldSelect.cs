@@ -144,7 +144,7 @@ public class WorldSelect : MonoBehaviour
             DataManager.Instance.Worlds.IsLevelUnlocked(GameManager.Instance.LevelSequence.GetPreviousLevel(
                                                                             new LevelSequence.WorldLevel(_world, LevelSequence.Levels.LevelOne))))
         {
-            _unlockCost = (((int)_world - 1) * 15 + 1) * 10;
+            _unlockCost = (((int)_world - 1) * LevelSequence.MAX_LEVELS + 1) * 10;
             GameManager.Instance.UIContoller.ShowDialog("Bungee Mummy", 
                                                         string.Format("{0} scarabs are required to unlock this world.", _unlockCost),
                                                         "Unlock",
