@@ -68,8 +68,8 @@ public class UIStoreSkinHandler : MonoBehaviour
 		
 		_centerOnChild.centeredObject.GetComponent<StoreSkinItem>().EnableItem();
 
-		StoreSkinItem item2 = _centerOnChild.centeredObject.GetComponent<StoreSkinItem>();
-		GameManager.Instance.SkinsHandler.ActivateSkin (_phero, _madu, item2.Skin);
+		StoreSkinItem centeredItem = _centerOnChild.centeredObject.GetComponent<StoreSkinItem>();
+		GameManager.Instance.SkinsHandler.ActivateSkin (_phero, _madu, centeredItem.Skin);
 		
 		_previousItem = _centerOnChild.centeredObject.GetComponent<StoreSkinItem>();
 	}
