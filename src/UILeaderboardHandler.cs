@@ -206,10 +206,10 @@ public class UILeaderboardHandler : MonoBehaviour
         {
             int playerRank = DataManager.Instance.Leaderboard.PlayerRank - 1;
             Transform spaceObject = (Instantiate(_leaderboardItemPrefab) as GameObject).transform;
-            UILeaderboardItem leaderboardItem = spaceObject.GetComponent<UILeaderboardItem>();
-            leaderboardItem._rankIDLabel.text = string.Empty;
-            leaderboardItem._nicknameLabel.text = string.Empty;
-            leaderboardItem._scoreLabel.text = string.Empty;
+            UILeaderboardItem spaceItem = spaceObject.GetComponent<UILeaderboardItem>();
+            spaceItem._rankIDLabel.text = string.Empty;
+            spaceItem._nicknameLabel.text = string.Empty;
+            spaceItem._scoreLabel.text = string.Empty;
             spaceObject.parent = gridObject;
             spaceObject.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
@@ -221,11 +221,11 @@ public class UILeaderboardHandler : MonoBehaviour
                 id++;
 
                 Transform leaderboardObject = (Instantiate(_leaderboardItemPrefab) as GameObject).transform;
-                UILeaderboardItem leaderboardItem2 = leaderboardObject.GetComponent<UILeaderboardItem>();
+                UILeaderboardItem leaderboardItem = leaderboardObject.GetComponent<UILeaderboardItem>();
 
-                leaderboardItem2._rankIDLabel.text = id.ToString();
-                leaderboardItem2._nicknameLabel.text = _leaderboardList[i].Username;
-                leaderboardItem2._scoreLabel.text = _leaderboardList[i].Score.ToString();
+                leaderboardItem._rankIDLabel.text = id.ToString();
+                leaderboardItem._nicknameLabel.text = _leaderboardList[i].Username;
+                leaderboardItem._scoreLabel.text = _leaderboardList[i].Score.ToString();
 
                 leaderboardObject.parent = gridObject;
                 leaderboardObject.localScale = new Vector3(1.0f, 1.0f, 1.0f);
