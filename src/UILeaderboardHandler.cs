@@ -28,8 +28,8 @@ public class UILeaderboardHandler : MonoBehaviour
 	//Contains top players leaderboard data
 	private List<LeaderboardDataManager.Leaderboard> _topLeaderboardList = null;
 
-    private bool _waitingForCurrentPlayerData = false;
-    private bool _waitingForTopPlayersData = false;
+    private bool _isCurrentPlayerLoadDone = false;
+    private bool _isTopPlayersLoadDone = false;
 
     private SoundEffectManager _buttonClickSound = null;
 
@@ -62,7 +62,7 @@ public class UILeaderboardHandler : MonoBehaviour
     // We wait until our data is loaded
     private IEnumerator WaitCurrentPlayerCoroutine()
     {
-        while(!_waitingForCurrentPlayerData)
+        while(!_isCurrentPlayerLoadDone)
         {
             yield return new WaitForEndOfFrame();
         }
@@ -96,7 +96,7 @@ public class UILeaderboardHandler : MonoBehaviour
     // We wait until our data is loaded
     private IEnumerator WaitTopPlayersCoroutine()
     {
-        while (!_waitingForTopPlayersData)
+        while (!_isTopPlayersLoadDone)
         {
             yield return new WaitForEndOfFrame();
         }
@@ -351,7 +351,7 @@ public class UILeaderboardHandler : MonoBehaviour
 		Debug.Log ("Player Data loaded success");
 		Debug.Log ("ListCount: " + DataManager.Instance.Leaderboard.LeaderboardPlayerList.Count);
 		_leaderboardList = DataManager.Instance.Leaderboard.LeaderboardPlayerList;
-		_waitingForCurrentPlayerData = true;
+		_isCurrentPlayerLoadDone = true;
         _loader.SetActive(false);
     }
 
@@ -359,7 +359,7 @@ public class UILeaderboardHandler : MonoBehaviour
 	{
 		Debug.Log ("Player Data loaded failed");
 		_leaderboardList = DataManager.Instance.Leaderboard.LeaderboardPlayerList;
-		_waitingForCurrentPlayerData = true;
+		_isCurrentPlayerLoadDone = true;
         _loader.SetActive(false);
     }
 
@@ -367,7 +367,7 @@ public class UILeaderboardHandler : MonoBehaviour
 	{
 		Debug.Log ("Top Player Data loaded success");
 		_topLeaderboardList = DataManager.Instance.Leaderboard.LeaderboardTopPlayersList;
-        _waitingForTopPlayersData = true;
+        _isTopPlayersLoadDone = true;
         _loader.SetActive(false);
     }
 	
@@ -375,13 +375,13 @@ public class UILeaderboardHandler : MonoBehaviour
 	{
 		Debug.Log ("Top Player Data loaded failed");
 		_topLeaderboardList = DataManager.Instance.Leaderboard.LeaderboardTopPlayersList;
-        _waitingForTopPlayersData = true;
+        _isTopPlayersLoadDone = true;
         _loader.SetActive(false);
     }
 
     private void OnCurrentPlayerConnectionAvailable()
     {
-        _waitingForCurrentPlayerData = false;
+        _isCurrentPlayerLoadDone = false;
         DataManager.Instance.Leaderboard.GetCurrentPlayerDivisionList(DataManager.Instance.PlayerData.Highscore, OnCurrentPlayerRankLoadSuccess, OnCurrentPlayerRankLoadFailed);
         StartCoroutine(WaitCurrentPlayerCoroutine());
     }
@@ -403,7 +403,7 @@ public class UILeaderboardHandler : MonoBehaviour
 
     private void OnTopPlayersConnectionAvailable()
     {
-        _waitingForTopPlayersData = false;
+        _isTopPlayersLoadDone = false;
         DataManager.Instance.Leaderboard.GetTopPlayersList(OnTopPlayersLoadSuccess, OnTopPlayersLoadFailed);
         StartCoroutine(WaitTopPlayersCoroutine());
     }
