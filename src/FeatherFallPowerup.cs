@@ -19,7 +19,7 @@ public class FeatherFallPowerup : PowerupBase
         }
         else
         {
-            LifeTimeSeconds = 25;
+            LifeTimeSeconds = Constants.POWERUP_TIME_FEATHER_FALL;
         }
     }
 

@@ -36,7 +36,7 @@ public class FloatingBandagePowerup : PowerupBase
         }
         else
         {
-            LifeTimeSeconds = 25;
+            LifeTimeSeconds = Constants.POWERUP_TIME_FLOATING_BANDAGE;
         }
     }
 
