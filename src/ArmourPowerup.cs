@@ -30,7 +30,7 @@ public class ArmourPowerup : PowerupBase
         // Update the player's hit points
         _hitPoints = GetComponent<PlayerHitPoints>();
         _originalHitPoints = _hitPoints.CurrentHitPoints;
-        _hitPoints.SetHitPoints(5);
+        _hitPoints.SetHitPoints(Constants.POWERUP_VALUE_ARMOUR_HITPOINTS);
 
         // Listen to when the player gets hit
         _hitPoints.OnHit += OnHit;
