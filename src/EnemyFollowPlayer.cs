@@ -197,7 +197,7 @@ public class EnemyFollowPlayer : MonoBehaviour
 		}
 	}
 	
-	protected void OnHitPlayer(HitObject hitObject, PlayerHitPoints tutDeath)
+	protected void OnHitPlayer(HitObject hitObject, PlayerHitPoints hitPoints)
 	{
 		StartCoroutine(PauseFollowPlayer());
 	}
