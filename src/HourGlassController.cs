@@ -85,13 +85,13 @@ public class HourGlassController : MonoBehaviour
 	private string ConvertSecondsToMinutes (float timeInSeconds)
 	{
 		var elapsedTime = TimeSpan.FromSeconds(timeInSeconds);
-		var addCount = elapsedTime.Seconds.ToString();
+		var secondsString = elapsedTime.Seconds.ToString();
 		if (elapsedTime.Seconds.ToString().Length <= 1)
 		{
-			addCount = string.Format("{0}{1}", "0", elapsedTime.Seconds.ToString ());
+			secondsString = string.Format("{0}{1}", "0", elapsedTime.Seconds.ToString ());
 		}
 		
-		return (string.Format("{0}:{1}", elapsedTime.Minutes, addCount));
+		return (string.Format("{0}:{1}", elapsedTime.Minutes, secondsString));
 	}
 	
 	protected void Awake()
