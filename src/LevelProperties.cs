@@ -194,7 +194,7 @@ public class LevelProperties : MonoBehaviour
     public int GetTimePoints()
     {
         if (_timeElapsedSeconds == -1f)
-            _timeElapsedSeconds = (int)TimeElapsed;
+            _timeElapsedSeconds = TimeElapsed;
 
         float time = _targetTimeSeconds - _timeElapsedSeconds;
 

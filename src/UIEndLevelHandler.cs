@@ -272,7 +272,7 @@ public class UIEndLevelHandler : MonoBehaviour
 
 		// Start updating the score
 		float updateRate = 0.25f;
-		int scoreObtained = (int)(GameManager.Instance.LevelProperties.TotalPoints);
+		int scoreObtained = GameManager.Instance.LevelProperties.TotalPoints;
 		int scoreGiven = 0;
 
 		UILabel highscoreLabel = _highscore.GetComponent<UILabel>();
