@@ -124,12 +124,12 @@ public class LevelProperties : MonoBehaviour
     /// <param name="time">Time left after level completion</param>
     private int GetTimePointsFor(float time)
     {
-        return Mathf.RoundToInt(time * 200);
+        return Mathf.RoundToInt(time * Constants.TIME_POINTS);
     }
 
     private int GetScarabPointsFor(int scarabs)
     {
-        return 1000 * scarabs;
+        return Constants.SCARAB_POINTS * scarabs;
     }
     #endregion
 
@@ -221,11 +221,11 @@ public class LevelProperties : MonoBehaviour
     {
         var stars = WorldsDataManager.LevelStars.ZeroStars;
 
-        if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * 0.75f))
+        if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * Constants.THREE_STAR))
             stars = WorldsDataManager.LevelStars.ThreeStars;
-        else if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * 0.50f))
+        else if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * Constants.TWO_STAR))
             stars = WorldsDataManager.LevelStars.TwoStars;
-        else if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * 0.25f))
+        else if (GameManager.Instance.LevelProperties.TotalPoints >= (GameManager.Instance.LevelProperties.MaxLevelPoints * Constants.ONE_STAR))
             stars = WorldsDataManager.LevelStars.OneStars;
 
         return (int)stars;
@@ -264,7 +264,7 @@ public class LevelProperties : MonoBehaviour
         // Set the level name
         LevelName = GameManager.Instance.LevelSequence.CurrentLevel.ToString();
         // Set max time points for calculations
-        MaxTimePoints = GetTimePointsFor(_targetTimeSeconds - (_targetTimeSeconds * 0.25f)); // Player has a measure to calculate points. Those ahead gain max points, maintains the race competition.
+        MaxTimePoints = GetTimePointsFor(_targetTimeSeconds - (_targetTimeSeconds * Constants.TIME_EXCLUSION)); // Player has a measure to calculate points. Those ahead gain max points, maintains the race competition.
         // Set max scarab points for calculations
         MaxScarabPoints = GetScarabPointsFor(TargetScarabsCount);
         // Set max total level points
