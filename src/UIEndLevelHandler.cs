@@ -271,7 +271,7 @@ public class UIEndLevelHandler : MonoBehaviour
 		}
 
 		// Start updating the score
-		float updateRate = 0.25f;
+		float updateRate = UPDATE_RATE;
 		int scoreObtained = GameManager.Instance.LevelProperties.TotalPoints;
 		int scoreGiven = 0;
 
@@ -288,7 +288,7 @@ public class UIEndLevelHandler : MonoBehaviour
 			scoreGiven += RemainingCounterCalculator(givenScorePercentage, remainingScore);
 
 			// Sound and color effect depending on the score's attainment level
-			if (currentScorePercentage > 0.75f)
+			if (currentScorePercentage > Constants.THREE_STAR)
 			{
                 if (!threeStarPlayed)
                 {
@@ -299,7 +299,7 @@ public class UIEndLevelHandler : MonoBehaviour
                     threeStarPlayed = true;
                 }
 			}
-			else if (currentScorePercentage > 0.50f)
+			else if (currentScorePercentage > Constants.TWO_STAR)
 			{
                 if (!twoStarPlayed)
                 {
@@ -310,7 +310,7 @@ public class UIEndLevelHandler : MonoBehaviour
                     twoStarPlayed = true;
                 }
 			}
-			else if (currentScorePercentage > 0.25f && !oneStarPlayed)
+			else if (currentScorePercentage > Constants.ONE_STAR && !oneStarPlayed)
 			{
 				_pyramidLeft.GetComponent<TweenAlpha>().PlayForward();
 				_pyramidLeft.GetComponent<TweenScale>().PlayForward();
