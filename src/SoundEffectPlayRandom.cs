@@ -18,8 +18,8 @@ public class SoundEffectPlayRandom : SoundEffectManager {
 
 		// The integer Random.Range excludes the maximum, so any index from 0 to Count − 1 can be
 		// picked. An empty list leaves no valid index, and the lookup throws.
-		int seed = Random.Range(0, _soundEffects.Count);
-		AudioSource.clip = _soundEffects[seed];
+		int index = Random.Range(0, _soundEffects.Count);
+		AudioSource.clip = _soundEffects[index];
 		base.Play();
 	}
 }
