@@ -150,14 +150,14 @@ public class UserInputController : MonoBehaviour {
 		Vector2 p0 = zero.position;
 		Vector2 p1 = one.position;
 		
-		Vector2 d = p0 - p1;
+		Vector2 separation = p0 - p1;
 		// The finger separation in the previous frame, rebuilt by subtracting each touch's
 		// movement delta.
-		Vector2 pd = p0 - zero.deltaPosition - (p1 - one.deltaPosition);
+		Vector2 previousSeparation = p0 - zero.deltaPosition - (p1 - one.deltaPosition);
 		
 		// Spreading the fingers from 280 to 300 pixels apart gives 20 * deltaTime, a positive
 		// value; pinching them together gives a negative one.
-		float zoom = (d.magnitude - pd.magnitude) * Time.deltaTime;
+		float zoom = (separation.magnitude - previousSeparation.magnitude) * Time.deltaTime;
 
 		if(OnZoom != null)
 			OnZoom(zoom);
