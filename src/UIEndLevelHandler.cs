@@ -162,8 +162,8 @@ public class UIEndLevelHandler : MonoBehaviour
 		_scarabs.text = string.Format ("{0}/{1}", scarabCount, targetScarabsCount);
 		while (scarabCount < scarabsCollected)
 		{
-			float remainingScarabPercentage = (float)scarabCount / (float)scarabsCollected;
-			scarabCount += RemainingCounterCalculator(remainingScarabPercentage, scarabsCollected - scarabCount);
+			float givenScarabPercentage = (float)scarabCount / (float)scarabsCollected;
+			scarabCount += RemainingCounterCalculator(givenScarabPercentage, scarabsCollected - scarabCount);
 
 			float currentScarabPercentage = ((float)scarabCount / (float)targetScarabsCount);
 			_scarabs.text = string.Format ("{0}/{1}", scarabCount, targetScarabsCount);
@@ -225,8 +225,8 @@ public class UIEndLevelHandler : MonoBehaviour
 		_time.text = "0:00";
 		while (timeCount < targetTime - playerTime)
 		{
-			float remainingTimePercentage = (float)timeCount / (float)targetTime;
-			timeCount += RemainingCounterCalculator(remainingTimePercentage, targetTime - playerTime - timeCount);
+			float givenTimePercentage = (float)timeCount / (float)targetTime;
+			timeCount += RemainingCounterCalculator(givenTimePercentage, targetTime - playerTime - timeCount);
 
 			TimeSpan time = TimeSpan.FromSeconds(timeCount);
 			string seconds = time.Seconds.ToString();
