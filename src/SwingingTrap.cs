@@ -172,18 +172,18 @@ public class SwingingTrap : ActivatableObject {
 	}
 
 	void OnCollisionEnter(Collision collision) {
-		int layer = 1 << collision.gameObject.layer;
+		int collisionLayermask = 1 << collision.gameObject.layer;
 
 		// A mask of -1 (~0) accepts every layer; otherwise the object's layer bit must be set in
 		// the mask.
-		if((int)_collideWith == -1 || (layer & (int)_collideWith) != 0)
+		if((int)_collideWith == -1 || (collisionLayermask & (int)_collideWith) != 0)
 			_trapHingeJoint.useMotor = false;
 	}
 
 	void OnCollisionExit(Collision collision) {
-		int layer = 1 << collision.gameObject.layer;
+		int collisionLayermask = 1 << collision.gameObject.layer;
 		
-		if((int)_collideWith == -1 || (layer & (int)_collideWith) != 0)
+		if((int)_collideWith == -1 || (collisionLayermask & (int)_collideWith) != 0)
 			_trapHingeJoint.useMotor = true;
 	}
 }

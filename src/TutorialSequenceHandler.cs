@@ -173,9 +173,9 @@ public class TutorialSequenceHandler : MonoBehaviour
 	// ------------------------------------------------------------------------
 	private void OnTriggerEnter(Collider collision)
 	{
-		int collisionLayer = (1 << collision.gameObject.layer);
+		int collisionLayermask = (1 << collision.gameObject.layer);
 
-		if (_collideWith == -1 || (collisionLayer & _collideWith) != 0)
+		if (_collideWith == -1 || (collisionLayermask & _collideWith) != 0)
 		{
 			if (_initialized)
 			{
