@@ -391,218 +391,175 @@ public class AchievementsManager
 				break;
 			case Achievement.GoldRush1:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.GoldRush2:
 			{
-				AchievementPrize prize = new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.GoldRush3:
 			{
-				AchievementPrize prize = new AchievementPrize(1000, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(1000, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.Spiked:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ThePerfectPyramid1:
 			{
-				AchievementPrize prize = new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ThePerfectPyramid2:
 			{
-				AchievementPrize prize = new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ThePerfectPyramid3:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "pyramidSTL", InventoryDataManager.Items.PyramidSTL);
-				return prize;
+				return new AchievementPrize(1, "pyramidSTL", InventoryDataManager.Items.PyramidSTL);
 			}
 			case Achievement.Punisher1:
 			{
-				AchievementPrize prize = new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.Punisher2:
 			{
-				AchievementPrize prize = new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.Punisher3:
 			{
-				AchievementPrize prize = new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.FlamingPhero:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.CrushingBlow:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SnakeSmash1:
 			{
-				AchievementPrize prize = new AchievementPrize(15, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(15, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SnakeSmash2:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SnakeSmash3:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "snakeEnemy", InventoryDataManager.Items.SnakeSTL);
-				return prize;
+				return new AchievementPrize(1, "snakeEnemy", InventoryDataManager.Items.SnakeSTL);
 			}
 			case Achievement.Speedy:
 			{
-				AchievementPrize prize = new AchievementPrize(15, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(15, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.Whoopsy:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.IGotThePower:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.PhotoFinish:
 			{
-				AchievementPrize prize = new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.PowerPunch1:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.PowerPunch2:
 			{
-				AchievementPrize prize = new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.PowerPunch3:
 			{
-				AchievementPrize prize = new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.AFamiliarFace1:
 			{
-				AchievementPrize prize = new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.AFamiliarFace2:
 			{
-				AchievementPrize prize = new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.AFamiliarFace3:
 			{
-				AchievementPrize prize = new AchievementPrize(100, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(100, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ElDouble:
 			{
-				AchievementPrize prize = new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SneakySnapper:
 			{
-				AchievementPrize prize = new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(20, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SuitUp1:
 			{
-				AchievementPrize prize = new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SuitUp2:
 			{
-				AchievementPrize prize = new AchievementPrize(100, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(100, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.SuitUp3:
 			{
-				AchievementPrize prize = new AchievementPrize(500, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(500, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ShowStopper1:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ShowStopper2:
 			{
-				AchievementPrize prize = new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(50, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ShowStopper3:
 			{
-				AchievementPrize prize = new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.TheGreatTempleEscape:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "cobraBoss", InventoryDataManager.Items.CobraBossSTL);
-				return prize;
+				return new AchievementPrize(1, "cobraBoss", InventoryDataManager.Items.CobraBossSTL);
 			}
 			case Achievement.Resurrect:
 			{
-				AchievementPrize prize = new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.HolySmokes:
 			{
-				AchievementPrize prize = new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(5, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.BungeeMummy:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "bmLogo", InventoryDataManager.Items.BungeeMummySTL);
-				return prize;
+				return new AchievementPrize(1, "bmLogo", InventoryDataManager.Items.BungeeMummySTL);
 			}
 			case Achievement.ThePerfectMine1:
 			{
-				AchievementPrize prize = new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(10, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ThePerfectMine2:
 			{
-				AchievementPrize prize = new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(25, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.ThePerfectMine3:
 			{
-				AchievementPrize prize = new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
-				return prize;
+				return new AchievementPrize(150, "Scarab_09", InventoryDataManager.Items.Scarab);
 			}
 			case Achievement.BanditBash:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "chameleonBoss", InventoryDataManager.Items.ChameleonBossSTL);
-				return prize;
+				return new AchievementPrize(1, "chameleonBoss", InventoryDataManager.Items.ChameleonBossSTL);
 			}
 			case Achievement.Phero3DPrintCoin:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "pheroKeychain", InventoryDataManager.Items.PheroCoinSTL);
-				return prize;
+				return new AchievementPrize(1, "pheroKeychain", InventoryDataManager.Items.PheroCoinSTL);
 			}
 			case Achievement.Madu3DPrintCoin:
 			{
-				AchievementPrize prize = new AchievementPrize(1, "maduKeychain", InventoryDataManager.Items.MaduCoinSTL);
-				return prize;
+				return new AchievementPrize(1, "maduKeychain", InventoryDataManager.Items.MaduCoinSTL);
 			}
             default:
                 break;
