@@ -94,9 +94,7 @@ public class LevelSelect : MonoBehaviour
     {
         LevelSequence.WorldLevel worldLevel = new LevelSequence.WorldLevel(_world, _level);
 
-        bool setItemUsed = DataManager.Instance.Inventory.SetItemUsed(InventoryDataManager.Items.Scarab, _unlockCost);
-
-        if(setItemUsed)
+        if(DataManager.Instance.Inventory.SetItemUsed(InventoryDataManager.Items.Scarab, _unlockCost))
         {
             DataManager.Instance.ScarabTransactions.AddScarabTransaction(_unlockCost, 
                 string.Format("Unlocked {0} for {1} scarabs.", worldLevel.ToString(), _unlockCost));
