@@ -214,7 +214,7 @@ public class LevelSelect : MonoBehaviour
             return;
         }
 
-        _unlockCost = (((int)_world - 1) * 15 + (int)_level) * 10;
+        _unlockCost = (((int)_world - 1) * LevelSequence.MAX_LEVELS + (int)_level) * 10;
         //Every level has a base cost of 10 which we gradually increase.
 
         if (_selectedLevel.World == LevelSequence.Worlds.Temple && _selectedLevel.Level == LevelSequence.Levels.LevelOne)
