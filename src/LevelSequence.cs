@@ -149,7 +149,7 @@ public class LevelSequence
 		/// </summary>
 		public int GetActualLevelNumber()
 		{
-			if ((int) Level == 0) 
+			if (Level == Levels.None) 
 			{
 				return 0;
 			}
