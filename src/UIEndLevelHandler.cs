@@ -271,7 +271,6 @@ public class UIEndLevelHandler : MonoBehaviour
 		}
 
 		// Start updating the score
-		float updateRate = UPDATE_RATE;
 		int scoreObtained = GameManager.Instance.LevelProperties.TotalPoints;
 		int scoreGiven = 0;
 
@@ -321,7 +320,7 @@ public class UIEndLevelHandler : MonoBehaviour
 
 			_score.text = scoreGiven.ToString();
 			_score.GetComponent<SoundEffectManager>().Play();
-			yield return new WaitForSeconds(updateRate / remainingScore);
+			yield return new WaitForSeconds(UPDATE_RATE / remainingScore);
 		}
 
 		if (GameManager.Instance.LevelProperties.TotalPoints >= GameManager.Instance.LevelProperties.HighestScore)
